@@ -1,0 +1,9 @@
+/// <summary>
+/// Uses the base collection mission unchanged.
+/// </summary>
+public class DeadWoodMission : SingleDestructableCollection
+{
+    public DeadWoodMission()
+    {
+    }
+}

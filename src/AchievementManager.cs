@@ -5,11 +5,7 @@ using System.Collections.Generic;
 using pumpkin.events;
 using pumpkin.display;
 using pumpkin.text;
-using pumpkin.remoting;
-using pumpkin.tweens;
-using pumpkin.util;
 
-using com.ankamagames.xulor2.display;
 using Steamworks;
 
 /// <summary>

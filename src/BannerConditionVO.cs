@@ -5,9 +5,7 @@ using pumpkin.core.utils;
 
 using UnityEngine;
 
-using pumpkin.core.user;
 using pumpkin.core.net;
-using pumpkin.core.promo;
 
 /// <summary>
 /// One banner test: property name p, operator op, and comparison value valStr.

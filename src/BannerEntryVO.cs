@@ -8,9 +8,7 @@ using pumpkin.core.utils;
 
 using UnityEngine;
 
-using pumpkin.core.user;
 using pumpkin.core.net;
-using pumpkin.core.promo;
 
 [Serializable]
 public class BannerEntryVO : ValueObject {

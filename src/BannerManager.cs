@@ -8,8 +8,6 @@ using pumpkin.swf;
 using pumpkin.core;
 using pumpkin.core.utils;
 using pumpkin.core.net;
-using pumpkin.core.user;
-using pumpkin.core.promo;
 using pumpkin.core.resources;
 
 

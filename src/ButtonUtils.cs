@@ -6,14 +6,9 @@ using pumpkin.events;
 using pumpkin.text;
 using pumpkin.display;
 using pumpkin.geom;
-using pumpkin.external;
 using pumpkin.swf;
 using pumpkin.ui;
-using pumpkin.ui.preloader;
-using pumpkin.tools;
 using pumpkin.core.text;
-using pumpkin.data;
-using pumpkin.audio;
 
 public class ButtonUtils {
 
@@ -86,7 +81,7 @@ public class ButtonUtils {
     /// Refits on every pointer event, because state changes can swap the button frame and reset the
     /// text field.
     /// </summary>
-    public static void autoFitButtonText(MovieClip btn, Vector2 txtOffset, float scalePadding) {
+    public static void autoFitButtonText(MovieClip btn, Vector2 txtOffset, float scalePadding = 1) {
         
         _autoFitButtonText(btn, txtOffset, scalePadding);
         
@@ -118,7 +113,7 @@ public class ButtonUtils {
     /// Shrinks text wider than its source box. Example: srcWidth 100, text 200 wide, padding 0.1
     /// gives scaleX 0.45.
     /// </summary>
-    public static void autoFitTextField(TextField txt, Vector2 txtOffset, float scalePadding = 0.01f) {
+    public static void autoFitTextField(TextField txt, Vector2 txtOffset = default(Vector2), float scalePadding = 0.01f) {
         // Starts from the source transform so repeated fits do not compound.
         txt.setTransformInfo(txt.srcTransformInfo);
         TextFormat org_fmt = txt.textFormat.clone();

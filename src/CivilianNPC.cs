@@ -897,7 +897,7 @@ public class CivilianNPC : NPCBehaviour
 	    // on the HUD.
 	    if (HUD.instance.civBarks == null || HUD.instance.civBarks.Length == 0)
 	    {
-		    var localBarks = pumpkin.core.text.Localization.t("ID_CIV_BARKS_1", null);
+		    var localBarks = pumpkin.core.text.Localization.t("ID_CIV_BARKS_1");
 		    HUD.instance.civBarks = localBarks.Split(';');
 	    }
 	    

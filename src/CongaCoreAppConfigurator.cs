@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using pumpkin.events;
-using pumpkin.core;
 using pumpkin.core.events;
 using pumpkin.ui;
 using pumpkin.display;

@@ -72,7 +72,7 @@ public class CongaUIController : MonoBehaviour
     /// <summary>
     /// Shows the fade right away at alpha v and moves it above everything else on the stage.
     /// </summary>
-    public void initFade(float v)
+    public void initFade(float v = 1)
     {
         if (this.screenFade == null)
         {

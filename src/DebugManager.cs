@@ -1,5 +1,4 @@
 using System;
-using Midalix.scripts.data;
 
 using pumpkin.display;
 using pumpkin.game;

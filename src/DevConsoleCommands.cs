@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using pumpkin.data;
 using pumpkin.events;
 using pumpkin.game;
-using pumpkin.net;
 using pumpkin.swf;
 using pumpkin.utils;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using pumpkin.core.text;
-using pumpkin.core.audio;
 using UnityEngine;
 				
 /// <summary>

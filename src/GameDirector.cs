@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using pumpkin.events;
-using com.pump.geom;
 
 /// <summary>
 /// Scene director that keeps lists of the zombies, civilians, placed objects and pickups currently

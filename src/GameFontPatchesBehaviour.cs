@@ -7,9 +7,7 @@ using pumpkin.events;
 using pumpkin.swf;
 
 using pumpkin.serialization.json;
-using pumpkin.swf.commAs3;
 using pumpkin.text;
-using pumpkin.events.net;
 using pumpkin.core.net;
 using pumpkin.utils;
 using UnityEngine;

@@ -49,7 +49,7 @@ public class HUD : MonoBehaviour
 		float WAVE_PROGRESS_WIDTH = 728f;
 		float m_LastProgress = -1;
 
-		public void setWaveProgress(float v, float total, float lerpTime, bool showTotal = false)
+		public void setWaveProgress(float v, float total, float lerpTime = 1, bool showTotal = false)
 		{
 			// Progress is clamped to the total. A value equal to the last one applied returns
 			// early, so repeated calls do not restart the tweens.

@@ -264,7 +264,7 @@ public class LevelUpScreen : CongaUIScreen
 		
 		MovieClip levelname_container = this.inner.getChildByName<MovieClip>("level_name_container");
 		TextField levelname_txt = levelname_container.getChildByName<TextField>("txt");
-		levelname_txt.text = Localization.t(this.m_LevelUpInfo.displayName, null);
+		levelname_txt.text = Localization.t(this.m_LevelUpInfo.displayName);
 		levelname_container.alpha = 1;
 		ButtonUtils.autoFitTextField(levelname_txt, new Vector2(0, -6));
 		

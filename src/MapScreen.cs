@@ -5,13 +5,11 @@ using UnityEngine;
 using pumpkin.events;
 using pumpkin.ui;
 using pumpkin.utils;
-using pumpkin.motion;
 using pumpkin.display;
 using pumpkin.analytics;
 using pumpkin.text;
 using pumpkin.tweener;
 using pumpkin.swf;
-using pumpkin.attr;
 using pumpkin.geom;
 
 public class MapScreen : CongaUIScreen

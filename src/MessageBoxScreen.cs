@@ -5,8 +5,8 @@ using pumpkin.text;
 using pumpkin.events;
 using pumpkin.tweener;
 using pumpkin.ui;
+using pumpkin.swf;
 using pumpkin.core.text;
-using pumpkin.models.congaline;
 
 /// <summary>
 /// Modal box with an optional back button and optional cancel button; confirmed tells which button

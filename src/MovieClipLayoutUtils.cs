@@ -9,7 +9,6 @@ using pumpkin.swf;
 using pumpkin.utils;
 
 using pumpkin.text;
-using pumpkin.events.net;
 using pumpkin.core.net;
 
 public class MovieClipLayoutUtils : MonoBehaviour {

@@ -71,7 +71,7 @@ public class NameDatabase : CoreComponentBehaviour
 	/// <summary>
 	/// Logs every record in file order with its char id; a null filter logs all ids.
 	/// </summary>
-	public void dumpAllNames( int[] charIdFilter = null ) {
+	public void dumpAllNames( params int[] charIdFilter ) {
 	
 		int lastReadPos = 9;
 		while( true ) {

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using pumpkin.events;
-using pumpkin.tweens;
 using pumpkin.text;
 
 public class PauseManager : MonoBehaviour

@@ -7,7 +7,6 @@ using pumpkin.display;
 using pumpkin.core.text;
 using pumpkin.analytics;
 using pumpkin.text;
-using pumpkin.libUniSWF;
 using pumpkin.ui;
 
 public class PauseScreen : CongaUIScreen

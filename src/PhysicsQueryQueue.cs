@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using pumpkin.debug;
 
 /// <summary>
 /// Runs queued physics callbacks at a rate of one per fixed update, spreading their cost across

@@ -9,23 +9,8 @@ using pumpkin.utils;
 using pumpkin.text;
 using pumpkin.tweener;
 using pumpkin.ui;
-using pumpkin.core.getset;
 using pumpkin.core.text;
-using pumpkin.managers;
-using pumpkin.controls;
-using pumpkin.data;
-using pumpkin.display.renderManagers;
-using pumpkin.io;
-using pumpkin.utils.math;
-using pumpkin.utils.timer;
 using pumpkin.swf;
-using pumpkin.debug;
-using pumpkin.gestures;
-using pumpkin.text.truetype;
-using pumpkin.text.core;
-using pumpkin.display.specialy;
-using pumpkin.atlas;
-using pumpkin.components;
 using pumpkin;
 
 /// <summary>

@@ -6,25 +6,12 @@ using pumpkin.events;
 using UnityEngine;
 using pumpkin.tweener;
 using pumpkin.utils;
-using pumpkin.managers;
-using pumpkin.components;
 using pumpkin.text;
-using pumpkin.tutorial;
-using pumpkin.utils.timer;
 using pumpkin.swf;
-using pumpkin.controls;
 using pumpkin.ui;
-using pumpkin.debug;
 using pumpkin.core.text;
-using pumpkin.text.core;
-using pumpkin.atlas;
-using pumpkin.text.truetype;
-using pumpkin.gestures;
-using pumpkin.sound;
-using pumpkin.display.specialy;
 using Tweener = pumpkin.tweener.Tweener;
 using pumpkin.analytics;
-using pumpkin.net;
 using pumpkin.core.serialization.json;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Conga;
 using pumpkin.analytics;
 using pumpkin.display;
 using pumpkin.events;

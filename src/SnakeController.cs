@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using pumpkin.audio;
 using pumpkin.core;
 using pumpkin.display;
 using pumpkin.events;
@@ -12,7 +11,6 @@ using pumpkin.utils;
 using pumpkin.core.net;
 using pumpkin.core.text;
 using pumpkin.analytics;
-using pumpkin.test;
 
 /// <summary>
 /// Drives the head of the zombie chain from swipe or joystick input, decides whether a hit ends the

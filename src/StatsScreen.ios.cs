@@ -6,7 +6,6 @@ using pumpkin.ui;
 using pumpkin.core;
 using pumpkin.core.text;
 using pumpkin.swf;
-using pumpkin.ui.widgets;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
@@ -279,7 +278,7 @@ public class StatsScreen : CongaUIScreen {
 
         TextField txt = levelHeader.getChildByName<TextField>("txt");
         txt.text = m_LevelInfo.displayName;
-        ButtonUtils.autoFitTextField(txt, offset: new Vector2(0, -6), step: 0.1f);
+        ButtonUtils.autoFitTextField(txt, txtOffset: new Vector2(0, -6), scalePadding: 0.1f);
 
         MovieClip mc;
         for(int i = 0; i < itemRows.Count; i++) {
@@ -295,10 +294,10 @@ public class StatsScreen : CongaUIScreen {
                 // with no text after the colon would give an empty id.
                 var splits = data.Split(':');
                 TextField headerTxt = mc.getChildByName<TextField>("txt");
-                headerTxt.text = Localization.t( splits[1], null );
+                headerTxt.text = Localization.t( splits[1] );
                 ButtonUtils.autoFitTextField(headerTxt,
-                                             offset: new Vector2(0, -6),
-                                             step: 0.1f);                
+                                             txtOffset: new Vector2(0, -6),
+                                             scalePadding: 0.1f);                
             } else {
                 txt = mc.getChildByName<TextField>("txt");
                 // Each stat key is both the suffix of the localization id and the attribute name
@@ -306,8 +305,8 @@ public class StatsScreen : CongaUIScreen {
                 // ID_LEVELINFO_ string and a matching attribute.
                 txt.text = Localization.t("ID_LEVELINFO_" + data, Localization.Hash("value", levelProgress.LastLevelStats.getAttribute(data)));
                 ButtonUtils.autoFitTextField(txt,
-                                             offset: new Vector2(0, -6),
-                                             step: 0.1f);  
+                                             txtOffset: new Vector2(0, -6),
+                                             scalePadding: 0.1f);  
             }
 
         }

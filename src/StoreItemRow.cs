@@ -8,10 +8,7 @@ using pumpkin.text;
 using pumpkin.analytics;
 using pumpkin.ui;
 using pumpkin.swf;
-using pumpkin.externs;
-using pumpkin.display.primitives;
 using pumpkin.platform;
-using pumpkin.memory;
 
 public class StoreItemRow : Sprite
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using pumpkin.events;
 using pumpkin.geom;
 using pumpkin.display;
-using pumpkin.tweens;
 
 #pragma warning disable 0618
 

@@ -5,7 +5,6 @@ using pumpkin.text;
 using pumpkin.events;
 using pumpkin.geom;
 using pumpkin.utils;
-using pumpkin.external;
 using pumpkin.swf;
 
 /// <summary>

@@ -188,7 +188,7 @@ public class VeryBasicLevelBuilderBehaviour : MonoBehaviour {
 	/// Spreads spawning over physics ticks, one civilian or failed try per tick; result is cleared
 	/// first and filled as it goes.
 	/// </summary>
-	public IEnumerator PlaceHumansCo( List<CivilianNPC> result, int amount, bool addSpawnEffect = false, bool hitTest = true, string[] customPrefabs = null ){
+	public IEnumerator PlaceHumansCo( List<CivilianNPC> result, int amount = 1, bool addSpawnEffect = false, bool hitTest = true, string[] customPrefabs = null ){
 		
 		if( result != null )
 			result.Clear();

@@ -2,11 +2,9 @@ using pumpkin.events;
 using pumpkin.display;
 using pumpkin.core.text;
 using pumpkin.tweener;
-using pumpkin.display.primitives;
 using pumpkin.text;
 using pumpkin.ui;
 using UnityEngine;
-using pumpkin.memory;
 
 public class Widget: MovieClip, IWidget
 {

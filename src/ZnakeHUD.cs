@@ -6,13 +6,9 @@ using pumpkin.events;
 using pumpkin.text;
 using pumpkin.display;
 using pumpkin.geom;
-using pumpkin.external;
 using pumpkin.swf;
 using pumpkin.ui;
-using pumpkin.ui.preloader;
-using pumpkin.tools;
 using pumpkin.core.text;
-using pumpkin.data;
 using pumpkin.analytics;
 
 /// <summary>

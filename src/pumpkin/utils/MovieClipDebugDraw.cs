@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using pumpkin.core;
 using pumpkin.swf;
 using pumpkin.display;
 using pumpkin.events;
@@ -71,7 +70,7 @@ namespace pumpkin.utils
 		/**
 		 * Prints entire DisplayObject graph
 		 */
-		public static string dumpHierarchy(DisplayObjectContainer parent, int depth, bool detailed, bool renderOps)
+		public static string dumpHierarchy(DisplayObjectContainer parent, int depth = 0, bool detailed = false, bool renderOps = false)
 		{
 			string r = string.Empty;
 

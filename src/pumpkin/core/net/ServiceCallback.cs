@@ -1,0 +1,4 @@
+namespace pumpkin.core.net
+{
+	public delegate void ServiceCallback(IServiceCall call);
+}

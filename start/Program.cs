@@ -1,0 +1,98 @@
+// The start: does the host's part of the engine (registers the scenes' builders, loads the first scene,
+// runs frames) and reads a player's commands from standard input, printing what the screen would show.
+using System;
+using System.Text;
+using UnityEngine;
+using pumpkin.display;
+using pumpkin.events;
+using pumpkin.text;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		Scenes.register();
+		EngineHost.LoadScene(GameConstants.LEVEL_MENU);
+		EngineHost.RunFrames(1);
+		Console.WriteLine("commands: frames N, show, click PATH, event PATH TYPE, key NAME, gui LABEL, type TEXT, quit");
+		string line;
+		while (!EngineHost.quitRequested && (line = Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line == "quit") { Application.Quit(); break; }
+			if (line.Length > 0) Console.WriteLine(run(line));
+		}
+		return 0;
+	}
+
+	/// Runs one command of the player and returns what it prints.
+	public static string run(string line)
+	{
+		string[] words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		string arg = words.Length > 1 ? line.Substring(line.IndexOf(' ') + 1).Trim() : "";
+		switch (words[0])
+		{
+		case "frames":
+			EngineHost.RunFrames(int.Parse(arg));
+			return "frame " + Time.frameCount;
+		case "show":
+			return show();
+		case "click":
+		case "event":
+			DisplayObject target = find(words.Length > 1 ? words[1] : "");
+			if (target == null) return "no display object at " + arg;
+			target.dispatchEvent(words[0] == "click" ? new MouseEvent(MouseEvent.CLICK) : new CEvent(words.Length > 2 ? words[2] : ""));
+			EngineHost.RunFrames(1);
+			return "ok";
+		case "key":
+			EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+			EngineHost.RunFrames(1);
+			return "ok";
+		case "gui":
+			EngineHost.PressGuiButton(arg);
+			EngineHost.RunFrames(1);
+			return "ok";
+		case "type":
+			EngineHost.TypeText(arg);
+			EngineHost.RunFrames(1);
+			return "ok";
+		}
+		return "unknown command: " + words[0];
+	}
+
+	/// The display object at PATH: child names from the stage, joined by '/'.
+	public static DisplayObject find(string path)
+	{
+		DisplayObject current = stage;
+		foreach (string name in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+		{
+			DisplayObjectContainer container = current as DisplayObjectContainer;
+			current = container == null ? null : container.getChildByName(name);
+			if (current == null) return null;
+		}
+		return current;
+	}
+
+	static Stage stage { get { return MovieClipOverlayCameraBehaviour.instance == null ? null : MovieClipOverlayCameraBehaviour.instance.stage; } }
+
+	/// The stage as an indented tree of visible display objects, then the IMGUI lines of the last frame.
+	public static string show()
+	{
+		StringBuilder sb = new StringBuilder();
+		if (stage != null) print(stage, 0, sb);
+		foreach (string gui in EngineHost.guiLines) sb.AppendLine("gui " + gui);
+		return sb.ToString().TrimEnd();
+	}
+
+	static void print(DisplayObject obj, int depth, StringBuilder sb)
+	{
+		if (!obj.visible) return;
+		sb.Append(' ', depth * 2).Append(obj.name).Append(" (").Append(obj.GetType().Name).Append(')');
+		TextField txt = obj as TextField;
+		if (txt != null && !string.IsNullOrEmpty(txt.text)) sb.Append(" \"").Append(txt.text).Append('"');
+		sb.AppendLine();
+		DisplayObjectContainer container = obj as DisplayObjectContainer;
+		if (container == null) return;
+		for (int i = 0; i < container.numChildren; i++) print(container.getChildAt(i), depth + 1, sb);
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the UI library's bitmap-font glyph record (UI library not available).
+namespace pumpkin.text
+{
+	public class BitmapCharInfo
+	{
+		public float charWidth;
+	}
+}

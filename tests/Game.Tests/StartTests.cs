@@ -1,0 +1,19 @@
+using UnityEngine;
+using Xunit;
+
+public class StartTests : GameTest
+{
+	[Fact]
+	public void StartBuildsTheMenuRunsFramesAndQuits()
+	{
+		Scenes.register();
+		EngineHost.LoadScene(GameConstants.LEVEL_MENU);
+
+		Assert.Equal("frame 10", Program.run("frames 10"));
+		Assert.NotNull(CoreApplication.instance);
+		Assert.Equal(GameConstants.LEVEL_MENU, Application.loadedLevelName);
+
+		Application.Quit();
+		Assert.True(EngineHost.quitRequested);
+	}
+}

@@ -81,7 +81,7 @@ public class ButtonUtils {
     /// Refits on every pointer event, because state changes can swap the button frame and reset the
     /// text field.
     /// </summary>
-    public static void autoFitButtonText(MovieClip btn, Vector2 txtOffset, float scalePadding = 1) {
+    public static void autoFitButtonText(MovieClip btn, Vector2 txtOffset, float scalePadding = 0.1f) {
         
         _autoFitButtonText(btn, txtOffset, scalePadding);
         

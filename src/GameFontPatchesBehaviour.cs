@@ -50,9 +50,7 @@ public class FontPatchData
 
 		if (dict.ContainsKey("spaceWidth"))
 		{
-			// The double cast assumes the JSON decoder yields doubles for numbers; an integer
-			// value here would fail the unbox.
-			spaceWidth = (float)(double)dict["spaceWidth"];
+			spaceWidth = ValueObject.convertToFloat(dict["spaceWidth"]);
 		}
 	}
 

@@ -47,8 +47,8 @@ public class TopDownSortBehaivour : MonoBehaviour
             }
 
             m_LastZ = nextZ;
-            // Maps z to y depth: y = baseLayer + (z + offset.z - basePos.z) × zScale. With layerId
-            // 1, z 10 and no offset, y = 1 + 10 × 0.1 = 2.
+            // Maps z to y depth: y = baseLayer - (z + offset.z - basePos.z) × zScale. With layerId
+            // 1, z 10 and no offset, y = 1 - 10 × 0.1 = 0.
             vecY = baseLayer - (((basePos.z)) - (nextZ + offset.z)) * -zScale;
 
             m_Vec = position;

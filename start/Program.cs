@@ -60,14 +60,17 @@ public static class Program
 		return "unknown command: " + words[0];
 	}
 
-	/// The display object at PATH: child names from the stage, joined by '/'.
+	/// The display object at PATH: child names (#index for one without a name) from the stage, joined by '/'.
 	public static DisplayObject find(string path)
 	{
 		DisplayObject current = stage;
 		foreach (string name in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
 		{
 			DisplayObjectContainer container = current as DisplayObjectContainer;
-			current = container == null ? null : container.getChildByName(name);
+			if (container == null) return null;
+			current = null;
+			for (int i = 0; i < container.numChildren && current == null; i++)
+				if (label(container.getChildAt(i), i) == name) current = container.getChildAt(i);
 			if (current == null) return null;
 		}
 		return current;
@@ -79,20 +82,26 @@ public static class Program
 	public static string show()
 	{
 		StringBuilder sb = new StringBuilder();
-		if (stage != null) print(stage, 0, sb);
+		if (stage != null) print(stage, 0, 0, sb);
 		foreach (string gui in EngineHost.guiLines) sb.AppendLine("gui " + gui);
 		return sb.ToString().TrimEnd();
 	}
 
-	static void print(DisplayObject obj, int depth, StringBuilder sb)
+	/// A child's name in a path: its name, or #index when it has none.
+	static string label(DisplayObject obj, int index)
+	{
+		return string.IsNullOrEmpty(obj.name) ? "#" + index : obj.name;
+	}
+
+	static void print(DisplayObject obj, int index, int depth, StringBuilder sb)
 	{
 		if (!obj.visible) return;
-		sb.Append(' ', depth * 2).Append(obj.name).Append(" (").Append(obj.GetType().Name).Append(')');
+		sb.Append(' ', depth * 2).Append(label(obj, index)).Append(" (").Append(obj.GetType().Name).Append(')');
 		TextField txt = obj as TextField;
 		if (txt != null && !string.IsNullOrEmpty(txt.text)) sb.Append(" \"").Append(txt.text).Append('"');
 		sb.AppendLine();
 		DisplayObjectContainer container = obj as DisplayObjectContainer;
 		if (container == null) return;
-		for (int i = 0; i < container.numChildren; i++) print(container.getChildAt(i), depth + 1, sb);
+		for (int i = 0; i < container.numChildren; i++) print(container.getChildAt(i), i, depth + 1, sb);
 	}
 }

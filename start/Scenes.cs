@@ -7,12 +7,68 @@ public static class Scenes
 	public static void register()
 	{
 		EngineHost.RegisterScene(GameConstants.LEVEL_MENU, menu);
+		EngineHost.RegisterScene(GameConstants.CREDITS_LEVEL, credits);
+		EngineHost.RegisterScene(GameConstants.LEVEL_GAMBLE, routlette);
+		// art the screens find by class: the perk slot template, the sound controls
+		pumpkin.display.MovieClip.artChildren["loadout_container"] = new string[] { "StoreItemIcon" };
+		pumpkin.display.MovieClip.artChildren["SoundOptionsRow"] = new string[] { "SoundControlsContainer" };
+		Prefabs.register();
 	}
 
-	/// The title menu scene: the app object with its core components.
+	/// The title menu scene: the overlay camera, the app object with its core components (a copy
+	/// removes itself when the app already lives), sound, performance, input and the menu UI.
 	public static void menu()
 	{
+		overlayCamera().AddComponent<UniSWFGesturesBehaviour>();
 		GameObject app = new GameObject("CoreApplication");
 		app.AddComponent<CoreApplication>();
+		app.AddComponent<BuildInfoBehaviour>();
+		app.AddComponent<CongaCoreAppConfigurator>();
+		child<ManifestDownloaderComponent>(app, 100).configSectionName = ManifestDownloaderComponent.SECTION_NAME;
+		child<AnalyticsComponent>(app, 90).configSectionName = AnalyticsComponent.SECTION_NAME;
+		child<LoadingScreenComponent>(app, 80);
+		child<CongaLocalizaionComponent>(app, 70);
+		child<GameConfigComponent>(app, 60);
+		child<NameDatabase>(app, 50);
+		new GameObject("GameSoundManager").AddComponent<GameSoundManager>();
+		new GameObject("GamePerformanceMonitor").AddComponent<GamePerformanceMonitorBehaviour>();
+		new GameObject("PumpkinInputManager").AddComponent<PumpkinInputManager>();
+		GameObject ui = new GameObject("UI");
+		ui.AddComponent<CongaUIController>();
+		ui.AddComponent<CongaRootMenu>();
+		new GameObject("BannerManager").AddComponent<BannerManager>();
+	}
+
+	/// The credits scene: the credits screen over its map tiles and zombies.
+	public static void credits()
+	{
+		overlayCamera();
+		new GameObject("CreditsScreen").AddComponent<CreditsScreen>();
+	}
+
+	/// The roulette scene.
+	public static void routlette()
+	{
+		overlayCamera();
+		GameObject screen = new GameObject("RoutletteScreen");
+		screen.AddComponent<MovieClipBehaviour>();
+		screen.AddComponent<RoutletteScreen>();
+	}
+
+	static GameObject overlayCamera()
+	{
+		GameObject cam = new GameObject("OverlayCamera");
+		cam.AddComponent<Camera>();
+		cam.AddComponent<MovieClipOverlayCameraBehaviour>();
+		return cam;
+	}
+
+	static T child<T>(GameObject app, int initPriority) where T : CoreComponentBehaviour
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.transform.parent = app.transform;
+		T c = go.AddComponent<T>();
+		c.initPriority = initPriority;
+		return c;
 	}
 }

@@ -47,9 +47,10 @@ namespace pumpkin.display
 			return child;
 		}
 
-		/// <summary>The child at index, or null if there is none.</summary>
+		/// <summary>The child at index, or null if there is none. On a clip, asking for the next free index adds a blank clip there, as the missing art would have held one.</summary>
 		public DisplayObject getChildAt(int index)
 		{
+			if (index == m_Children.Count && holdsArt) return addBlankChild<MovieClip>(null);
 			if (index < 0 || index >= m_Children.Count) return null;
 			return m_Children[index];
 		}
@@ -70,13 +71,20 @@ namespace pumpkin.display
 		/// </summary>
 		public T getChildByName<T>(string name) where T : DisplayObject
 		{
-			DisplayObject child = getChildByName(name);
+			DisplayObject child = findChild(name);
 			if (child == null && holdsArt) return addBlankChild<T>(name);
 			return child as T;
 		}
 
-		/// <summary>The first child named name, or null.</summary>
+		/// <summary>The first child named name; on a clip that has none, a blank clip with that name is added, else null.</summary>
 		public DisplayObject getChildByName(string name)
+		{
+			DisplayObject child = findChild(name);
+			if (child == null && holdsArt) return addBlankChild<MovieClip>(name);
+			return child;
+		}
+
+		DisplayObject findChild(string name)
 		{
 			foreach (DisplayObject child in m_Children) {
 				if (child.name == name) return child;
@@ -161,12 +169,14 @@ namespace pumpkin.display
 		{
 			T child;
 			try {
-				child = (T)Activator.CreateInstance(typeof(T));
+				// a clip the art placed is a timeline player
+				child = (T)Activator.CreateInstance(typeof(T) == typeof(MovieClip) ? typeof(pumpkin.swf.MovieClipPlayer) : typeof(T));
 			} catch (MemberAccessException) {
 				return null;
 			}
 			child.name = name;
 			addChild(child);
+			if (child is MovieClip) (child as MovieClip).addArtChildren();
 			return child;
 		}
 

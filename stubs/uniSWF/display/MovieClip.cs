@@ -27,6 +27,29 @@ namespace pumpkin.display
 				int colon = symbolUri.LastIndexOf(':');
 				name = colon >= 0 ? symbolUri.Substring(colon + 1) : symbolUri;
 			}
+			// A symbol comes with the layout its screens read (mcl.localScreenSize).
+			movieClipLayout = new MovieClipLayout(MovieClipLayout.LayoutVersion.V1);
+			addArtChildren();
+		}
+
+		/// <summary>
+		/// Host-side: children the missing art held that the code finds by class rather than by name.
+		/// A clip with the key's name holds one child named after each class listed, made as the type
+		/// registered for that linkage (a timeline clip if none).
+		/// </summary>
+		public static readonly System.Collections.Generic.Dictionary<string, string[]> artChildren = new System.Collections.Generic.Dictionary<string, string[]>();
+
+		internal void addArtChildren()
+		{
+			string[] classes;
+			if (name == null || !artChildren.TryGetValue(name, out classes)) return;
+			foreach (string className in classes) {
+				System.Type type;
+				if (!pumpkin.swf.MovieClipPlayer.globalLinkages.TryGetValue(className, out type)) type = typeof(pumpkin.swf.MovieClipPlayer);
+				DisplayObject child = (DisplayObject)System.Activator.CreateInstance(type);
+				child.name = className;
+				addChild(child);
+			}
 		}
 
 		/// <summary>1-based; setting it moves there (clamped to the frames) without changing play state.</summary>

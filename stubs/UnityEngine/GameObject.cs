@@ -157,6 +157,15 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_gameObject = this;
+			// As the engine's serializer does, a serialized list or array of a game class starts empty, not null.
+			for (Type t = componentType; t != null && t.Namespace != "UnityEngine"; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if ((f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) && isSerialized(f) && f.GetValue(c) == null)
+						f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+				}
+			}
 			m_components.Add(c);
 			if (!m_isAsset && c is MonoBehaviour) EngineHost.s_behaviours.Add((MonoBehaviour)c);
 			return c;

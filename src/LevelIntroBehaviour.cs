@@ -82,6 +82,8 @@ public class LevelIntroBehaviour : MonoBehaviour
 
 		SnakeController.instance.gameStarted = true;
 		SnakeController.instance.enabled = true;
+		// The HUD turns pausing off while the level loads; the player may pause from here on.
+		PauseManager.enableGamePause = true;
 
 		if (HUD.instance)
 		{

@@ -37,9 +37,11 @@ public class MovieClipBehaviour : MonoBehaviour
 	/// <summary>If set before Start, the component stops ticking its clip once started.</summary>
 	public bool staticRemoveOnStart { get; set; }
 
-	/// <summary>Makes a fresh stage and placeholder clip (so a copied component does not share them).</summary>
+	/// <summary>Makes a fresh stage and placeholder clip (so a copied component does not share them),
+	/// and the renderer the component requires, when the object has none.</summary>
 	public void Awake()
 	{
+		if (GetComponent<Renderer>() == null) gameObject.AddComponent<MeshRenderer>();
 		m_Stage = new Stage();
 		m_GfxGenerator = new GraphicsGenerator();
 		m_MovieClip = null;

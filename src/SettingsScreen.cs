@@ -324,6 +324,11 @@ public class SettingsScreen : CongaUIScreen
         button.addEventListener(MouseEvent.CLICK, onSupportWebsite, false);
         widgets.Add(button);
 
+        button = new BtnSingle("swf/ui/settings_screen.swf:BtnSingle");
+        button.label = "PROMO CODE";
+        button.addEventListener(MouseEvent.CLICK, onPromoCode, false);
+        widgets.Add(button);
+
         // Credits
         header = new BtnHeader(GameConstants.SETTINGS_HEADER_MC);
         header.setText("txt", "ID_SETTINGS_TITLE_CREDITS");

@@ -12,6 +12,8 @@ public static class Scenes
 		// art the screens find by class: the perk slot template, the sound controls
 		pumpkin.display.MovieClip.artChildren["loadout_container"] = new string[] { "StoreItemIcon" };
 		pumpkin.display.MovieClip.artChildren["SoundOptionsRow"] = new string[] { "SoundControlsContainer" };
+		// and by index: the credits zombie's walk clip holds its angle clip second
+		pumpkin.display.MovieClip.artChildren["zombie1_mapWalk"] = new string[] { "body", "angle" };
 		Prefabs.register();
 	}
 
@@ -24,6 +26,7 @@ public static class Scenes
 		app.AddComponent<CoreApplication>();
 		app.AddComponent<BuildInfoBehaviour>();
 		app.AddComponent<CongaCoreAppConfigurator>();
+		app.AddComponent<BetaUserCheckVersion>();
 		child<ManifestDownloaderComponent>(app, 100).configSectionName = ManifestDownloaderComponent.SECTION_NAME;
 		child<AnalyticsComponent>(app, 90).configSectionName = AnalyticsComponent.SECTION_NAME;
 		child<LoadingScreenComponent>(app, 80);
@@ -42,17 +45,29 @@ public static class Scenes
 	/// The credits scene: the credits screen over its map tiles and zombies.
 	public static void credits()
 	{
-		overlayCamera();
+		levelCommon();
 		new GameObject("CreditsScreen").AddComponent<CreditsScreen>();
 	}
 
-	/// The roulette scene.
+	/// The roulette scene: the wheel screen and the level objects it finds by name.
 	public static void routlette()
 	{
-		overlayCamera();
+		levelCommon();
+		foreach (string name in new string[] { "Ball", "Brass", RoutletteScreen.TITLE_MAIN, RoutletteScreen.TITLE_WIN, RoutletteScreen.TITLE_LOSE })
+			new GameObject(name);
 		GameObject screen = new GameObject("RoutletteScreen");
 		screen.AddComponent<MovieClipBehaviour>();
 		screen.AddComponent<RoutletteScreen>();
+	}
+
+	/// What a scene loaded after the menu holds besides its screen: the overlay camera, its copy of
+	/// the app (which hands over to the running one, so the scene hears OnAppReady), sound and the UI controller.
+	static void levelCommon()
+	{
+		overlayCamera();
+		new GameObject("CoreApplication").AddComponent<CoreApplication>();
+		new GameObject("GameSoundManager").AddComponent<GameSoundManager>();
+		new GameObject("UI").AddComponent<CongaUIController>();
 	}
 
 	static GameObject overlayCamera()

@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine.WWW (engine not available): real HTTP through HttpClient on a background task (GET, or POST of form or raw bytes), and file:// URLs read from disk.
+// Stand-in for UnityEngine.WWW (engine not available): real HTTP through HttpClient (GET, or POST of form or raw bytes), and file:// URLs read from disk.
+// The request completes before the constructor returns, so to the game the network answers within the frame
+// (frames run faster than real time, and a game-time timeout must not fire before a real reply).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +13,7 @@ namespace UnityEngine
 {
 	public class WWW : IDisposable
 	{
-		static readonly HttpClient s_client = new HttpClient();
+		static readonly HttpClient s_client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
 
 		readonly string m_url;
 		readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
@@ -82,7 +84,7 @@ namespace UnityEngine
 				readFile();
 				return;
 			}
-			Task.Run(() => fetch(postData, headers));
+			Task.Run(() => fetch(postData, headers)).Wait();
 		}
 
 		void readFile()

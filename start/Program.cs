@@ -22,6 +22,7 @@ public static class Program
 			if (line == "quit") { Application.Quit(); break; }
 			if (line.Length > 0) Console.WriteLine(run(line));
 		}
+		Application.Quit();
 		return 0;
 	}
 
@@ -60,7 +61,7 @@ public static class Program
 		return "unknown command: " + words[0];
 	}
 
-	/// The display object at PATH: child names (#index for one without a name) from the stage, joined by '/'.
+	/// The display object at PATH: child names (or #index, for one without a name or not the first of its name) from the stage, joined by '/'.
 	public static DisplayObject find(string path)
 	{
 		DisplayObject current = stage;
@@ -70,7 +71,7 @@ public static class Program
 			if (container == null) return null;
 			current = null;
 			for (int i = 0; i < container.numChildren && current == null; i++)
-				if (label(container.getChildAt(i), i) == name) current = container.getChildAt(i);
+				if (label(container.getChildAt(i), i) == name || "#" + i == name) current = container.getChildAt(i);
 			if (current == null) return null;
 		}
 		return current;

@@ -102,4 +102,116 @@ public class StartJobsTests : GameTest
 		Assert.Contains("\"RESET PROGRESS\"", shown);
 		Assert.DoesNotContain("\"ID_", shown);
 	}
+
+	const string SETTINGS = "SettingScreen/inner/#2/#0/";
+
+	static void toMap(string button = null)
+	{
+		startMenu();
+		Program.run("key Return");
+		Program.run("frames 40");
+		if (button != null) { Program.run("click " + button); Program.run("frames 30"); }
+	}
+
+	[Fact]
+	public void SettingsSoundToggleAndQualitySliderAreSavedAndApplied()
+	{
+		toMap("MapHud/settings_btn/btn");
+		Program.run("click " + SETTINGS + "SoundOptionsRow/SoundControlsContainer/btn_sfx");
+		Assert.False(SoundManager.instance.enableSfx);
+		Program.run("event " + SETTINGS + "#14/btn mouseDown");
+		Program.run("event / mouseMove");
+		Assert.Equal("0", text(SETTINGS + "#14/btn/txt"));
+		Program.run("click SettingScreen/inner/back_btn");
+		Assert.Equal(1, QualitySettings.masterTextureLimit);
+		string saved = PlayerPrefs.GetString(GameConfigVO.PREFS_KEY);
+		Assert.Contains("\"enableSfx\":false", saved);
+		Assert.Contains("\"qualitySetting\":0", saved);
+	}
+
+	[Fact]
+	public void SettingsResetProgressAsksTwiceThenReopensTheMapWithDefaults()
+	{
+		toMap("MapHud/settings_btn/btn");
+		progress.coins = 5;
+		Program.run("click " + SETTINGS + "#18");
+		Assert.Equal("RESET GAME?", text("MessageBox2/inner/title_txt"));
+		Program.run("click MessageBox2/inner/ok_btn");
+		Program.run("frames 20");
+		Assert.Equal("REALLY RESET GAME?", text("MessageBox2/inner/title_txt"));
+		Program.run("click MessageBox2/inner/ok_btn");
+		Program.run("frames 60");
+		Assert.Equal(1000, progress.coins);
+		Assert.Equal("1,000", text("MapHud/coins_container/coins_txt"));
+	}
+
+	[Fact]
+	public void SettingsShowCreditsLoadsTheCreditsSceneWhichEndsOnTheMap()
+	{
+		toMap("MapHud/settings_btn/btn");
+		Program.run("click " + SETTINGS + "#8");
+		for (int i = 0; i < 200 && Application.loadedLevelName != GameConstants.CREDITS_LEVEL; i++) Program.run("frames 1");
+		Assert.Equal(GameConstants.CREDITS_LEVEL, Application.loadedLevelName);
+		Program.run("frames 2");
+		Assert.NotEmpty(Object.FindObjectOfType<CreditsScreen>().m_MapTiles);
+		Program.run("frames 300");
+		Assert.Equal(GameConstants.LEVEL_MENU, Application.loadedLevelName);
+		Assert.NotNull(Program.find("MapHud/shop_btn"));
+	}
+
+	[Fact]
+	public void MapOpensPlayerLevelAndLevelInfoOpensStatsSkirmishAndCloses()
+	{
+		toMap();
+		progress.getLevelProgressForLevelId("guzzleville_1_tut_1", true).playCount = 1;
+		GameConfigVO.instance.globalEnableSkirmishAllLevels = true;
+		Program.run("click MapHud/level_container");
+		Program.run("frames 30");
+		Assert.Equal("LEVEL 1", text("PlayerLevelScreen/inner/level_num_container/txt"));
+		Program.run("click PlayerLevelScreen/inner/back_btn");
+		Program.run("click " + TOWN + "m0");
+		Program.run("frames 30");
+		Program.run("click LevelInfoScreen/inner/btn_stats");
+		Program.run("frames 30");
+		Assert.True(CongaUIController.instance.isTopModal(Object.FindObjectOfType<StatsScreen>()));
+		Program.run("click " + TOWN + "m0");
+		Program.run("frames 30");
+		Program.run("click LevelInfoScreen/inner/btn_skirmish");
+		Program.run("frames 30");
+		Assert.True(CongaUIController.instance.isTopModal(Object.FindObjectOfType<LevelSkirmishScreen>()));
+		Program.run("click " + TOWN + "m0");
+		Program.run("frames 30");
+		Program.run("click LevelInfoScreen/inner/back_btn");
+		Assert.False(CongaUIController.instance.hasModal());
+	}
+
+	[Fact]
+	public void LevelInfoSlotEquipsAPerkBoughtInTheStore()
+	{
+		toMap();
+		progress.getLevelProgressForLevelId("guzzleville_1_tut_1", true).playCount = 1;
+		Program.run("click " + TOWN + "m0");
+		Program.run("frames 30");
+		Program.run("click LevelInfoScreen/inner/loadout_container/#1");
+		Program.run("frames 30");
+		Program.run("click StoreScreen/inner/#3/#0/#2/StoreItemRow/buy_btn");
+		Program.run("frames 30");
+		Assert.StartsWith("bomb_proof", progress.getLoadoutSlot(1).itemId);
+		Assert.True(CongaUIController.instance.isTopModal(CongaUIController.instance.levelInfo));
+	}
+
+	/// The scene shows the player's coins and its back button returns to the map. (The spin needs the wheel's
+	/// 80-frame timeline: the placeholder art has one frame, so the intro spin already ends the round.)
+	[Fact]
+	public void RouletteSceneShowsTheCoinsAndGoesBackToTheMap()
+	{
+		toMap();
+		CoreApplication.instance.loadLevel(GameConstants.LEVEL_GAMBLE, new MenuOptionsVO("map"));
+		Program.run("frames 60");
+		Assert.Equal("1,000", text("GambleContainer/coins_container/coins_txt"));
+		Program.run("click GambleContainer/btn_back");
+		Program.run("frames 120");
+		Assert.Equal(GameConstants.LEVEL_MENU, Application.loadedLevelName);
+		Assert.NotNull(Program.find("MapHud/shop_btn"));
+	}
 }

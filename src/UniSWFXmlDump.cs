@@ -75,7 +75,7 @@ public class UniSWFXmlDump
                 xmlStr += values[i].ToString();
             }
         }
-        xmlStr += "</array>" + "\n";
+        xmlStr += "</" + name + ">" + "\n";
     }
 
     public void addArray(string name, int[] values)
@@ -92,7 +92,7 @@ public class UniSWFXmlDump
                 xmlStr += values[i].ToString();
             }
         }
-        xmlStr += "</array>" + "\n";
+        xmlStr += "</" + name + ">" + "\n";
     }
 
     public void addArray(string name, Vector3[] values)
@@ -111,7 +111,7 @@ public class UniSWFXmlDump
                 xmlStr += "(" + values[i].x + "," + values[i].y + "," + values[i].z + ")";
             }
         }
-        xmlStr += "</array>" + "\n";
+        xmlStr += "</" + name + ">" + "\n";
     }
 
     public void addArray(string name, Color[] values)
@@ -128,14 +128,14 @@ public class UniSWFXmlDump
                 xmlStr += "(" + values[i].r + "," + values[i].g + "," + values[i].b + "," + values[i].a + ")";
             }
         }
-        xmlStr += "</array>" + "\n";
+        xmlStr += "</" + name + ">" + "\n";
     }
 
     public void addArray(string name, string[] values)
     {
         name = xmlExcapeNodeAttr(name);
         addIndent();
-        xmlStr += "<" + name + " type=\"float\">";
+        xmlStr += "<" + name + " type=\"string\">";
         if (values != null)
         {
             for (int i = 0; i < values.Length; i++)
@@ -147,7 +147,7 @@ public class UniSWFXmlDump
                 xmlStr += xmlExcapeNodeContent(values[i].ToString());
             }
         }
-        xmlStr += "</array>" + "\n";
+        xmlStr += "</" + name + ">" + "\n";
     }
 
 

@@ -84,7 +84,7 @@ public class ValueObjectFileUtils
         try
         {
             string s =	System.IO.File.ReadAllText(filename);
-            jsonObj = s;
+            jsonObj = JSON.decode(s, true);
             
         }
         catch (JSONParserException e)

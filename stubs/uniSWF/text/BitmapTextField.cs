@@ -1,5 +1,6 @@
 // Stand-in for pumpkin.text.BitmapTextField (UI library not available): a text field set in a bitmap font; nothing is drawn.
 using pumpkin.display;
+using pumpkin.swf;
 
 namespace pumpkin.text
 {
@@ -19,7 +20,23 @@ namespace pumpkin.text
 		{
 		}
 
-		public BitmapFontAssetInfo bitmapFontAssetInfo { get; set; }
+		BitmapFontAssetInfo m_Font;
+
+		/// <summary>The font set, or else the loaded swfs' font export named by the text format's font class.</summary>
+		public BitmapFontAssetInfo bitmapFontAssetInfo
+		{
+			get
+			{
+				if (m_Font != null || textFormat == null) return m_Font;
+				foreach (SwfAssetContext context in MovieClipPlayer.getGlobalContextCache().Values)
+				{
+					BitmapFontAssetInfo font = context.getAssetInfoByName<BitmapFontAssetInfo>(textFormat.fontClassName);
+					if (font != null) return font;
+				}
+				return null;
+			}
+			set { m_Font = value; }
+		}
 
 		public PixelSnapping pixelSnapping { get; set; }
 

@@ -9,9 +9,10 @@ public static class Scenes
 		EngineHost.RegisterScene(GameConstants.LEVEL_MENU, menu);
 		EngineHost.RegisterScene(GameConstants.CREDITS_LEVEL, credits);
 		EngineHost.RegisterScene(GameConstants.LEVEL_GAMBLE, routlette);
-		// art the screens find by class: the perk slot template, the sound controls
+		// art the screens find by class: the perk slot templates, the sound controls
 		pumpkin.display.MovieClip.artChildren["loadout_container"] = new string[] { "StoreItemIcon" };
 		pumpkin.display.MovieClip.artChildren["SoundOptionsRow"] = new string[] { "SoundControlsContainer" };
+		pumpkin.display.MovieClip.artChildren["slots_container"] = new string[] { "PerkSlotIcon" };
 		// and by index: the credits zombie's walk clip holds its angle clip second
 		pumpkin.display.MovieClip.artChildren["zombie1_mapWalk"] = new string[] { "body", "angle" };
 		Prefabs.register();

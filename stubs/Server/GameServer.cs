@@ -41,6 +41,7 @@ namespace StandInServer
 			{ "FREEPERK", new Promo(2, 1, "extra_life_1") },
 			{ "LEVEL2", new Promo(3, 1, "guzzleville_2") },
 			{ "UNLOCKALL", new Promo(666, 1) },
+			{ "DEVCONSOLE", new Promo(86815, 1) },
 		};
 
 		readonly object sync = new object();

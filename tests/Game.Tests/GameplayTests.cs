@@ -151,6 +151,8 @@ public class GameplayTests : GameTest
 		EngineHost.SetAxis("Vertical", 0);
 		for (int i = 0; i < followers; i++) ZombieFollow.instance.OnPickupCivilian("Bob", "civi_1");
 		snake.forceColliderQueue();
+		// No extra lives from the loadout: the first fatal hit ends the run.
+		snake.zombieLives = 0;
 		// The physics engine would move the head; the line spreads out behind it.
 		for (int i = 0; i < 30; i++)
 		{

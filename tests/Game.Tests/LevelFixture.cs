@@ -6,10 +6,18 @@ using UnityEngine;
 /// and collision messages the physics engine would send.
 public static class LevelFixture
 {
-	/// Registers the prefabs, starts the app and loads the level levelId through
+	/// Registers the host's art and prefabs, starts the app and loads the level levelId through
 	/// CoreApplication.loadLevel, as the map does; returns once the HUD is ready.
 	public static void load(string levelId = "guzzleville_2")
 	{
+		load(levelId, null);
+	}
+
+	/// load, with the level's own placed objects (named civilians, objectives, ...) added to its
+	/// scene by extras after buildLevel.
+	public static void load(string levelId, Action extras)
+	{
+		Scenes.register();
 		registerPrefabs();
 		GameObject app = new GameObject("CoreApplication");
 		app.AddComponent<CoreApplication>();
@@ -28,7 +36,7 @@ public static class LevelFixture
 		for (int i = 0; i < 10 && GameConfigComponent.instance == null; i++) EngineHost.RunFrame();
 
 		MapLevelInfoVO info = MapService.instance.findLevelById(levelId);
-		EngineHost.RegisterScene(info.unityLevelName, buildLevel);
+		EngineHost.RegisterScene(info.unityLevelName, () => { buildLevel(); if (extras != null) extras(); });
 		CoreApplication.instance.loadLevel(info.unityLevelName, info);
 		for (int i = 0; i < 10 && (HUD.instance == null || HUD.instance.m_LevelStats == null); i++) EngineHost.RunFrame();
 	}

@@ -164,10 +164,12 @@ public class MenuScreen: CongaUIScreen
 		}
 
 		/// <summary>
-		/// Kill is skipped inside the editor so the editor process keeps running.
+		/// Kill is skipped inside the editor so the editor process keeps running. A kill skips the
+		/// engine's save at quit, so the prefs are saved first.
 		/// </summary>
 		private void onQuitGame (CEvent e) {
 				ButtonUtils.bounceAnim (e.currentTarget as DisplayObject);
+				PlayerPrefs.Save();
 				if(!UnityEngine.Application.isEditor)
 					Process.GetCurrentProcess().Kill();
 		}

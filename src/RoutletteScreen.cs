@@ -489,7 +489,7 @@ public class RoutletteScreen : CongaUIScreen
         {
             btn_add.visible = allowBetInc;
         }
-        var btn_dec = inner.getChildByName<MovieClip>("btn_dec");
+        var btn_dec = inner.getChildByName<MovieClip>("btn_sub");
         if (btn_dec != null)
         {
             btn_dec.visible = allowBetInc;

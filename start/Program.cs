@@ -54,7 +54,11 @@ public static class Program
 			EngineHost.RunFrames(1);
 			return "ok";
 		case "type":
-			EngineHost.TypeText(arg);
+			// "type PATH TEXT" fills the text field at PATH of a clip (as its art holds it); "type TEXT" the IMGUI text field.
+			int slash = words.Length > 2 ? words[1].LastIndexOf('/') : -1;
+			MovieClip clip = slash > 0 ? find(words[1].Substring(0, slash)) as MovieClip : null;
+			if (clip != null) clip.getChildByName<TextField>(words[1].Substring(slash + 1)).text = words[2];
+			else EngineHost.TypeText(arg);
 			EngineHost.RunFrames(1);
 			return "ok";
 		}

@@ -15,6 +15,14 @@ public static class Scenes
 		pumpkin.display.MovieClip.artChildren["slots_container"] = new string[] { "PerkSlotIcon" };
 		// and by index: the credits zombie's walk clip holds its angle clip second
 		pumpkin.display.MovieClip.artChildren["zombie1_mapWalk"] = new string[] { "body", "angle" };
+		// the town's gamble building, which opens the roulette (MapTile: children named "gamble...")
+		pumpkin.display.MovieClip.artChildren["Town_guzzleville"] = new string[] { "gamble1" };
+		// timelines the code counts on: the wheel loops to frame 80 then plays on to its landing
+		// frames; the credits path plays past frame 25 (the reveal) on to its end
+		pumpkin.display.MovieClip.artFrames["main"] = 100;
+		pumpkin.display.MovieClip.artFrames["path_mc"] = 150;
+		// the one-button message box: its OK closes it and runs onCloseEvent (MenuScreen reads confirmed there)
+		pumpkin.display.DisplayObjectContainer.artLacks.Add("MessageBox1/inner/cancel_btn");
 		Prefabs.register();
 	}
 

@@ -154,7 +154,11 @@ public class StartJobsTests : GameTest
 		Assert.Equal(GameConstants.CREDITS_LEVEL, Application.loadedLevelName);
 		Program.run("frames 2");
 		Assert.NotEmpty(Object.FindObjectOfType<CreditsScreen>().m_MapTiles);
-		Program.run("frames 300");
+		Assert.True(Program.find("LoadingAnimated1").visible);
+		Program.run("frames 60");
+		Assert.Null(Program.find("LoadingAnimated1"));
+		Assert.Equal(GameConstants.CREDITS_LEVEL, Application.loadedLevelName);
+		Program.run("frames 700");
 		Assert.Equal(GameConstants.LEVEL_MENU, Application.loadedLevelName);
 		Assert.NotNull(Program.find("MapHud/shop_btn"));
 	}
@@ -200,18 +204,69 @@ public class StartJobsTests : GameTest
 		Assert.True(CongaUIController.instance.isTopModal(CongaUIController.instance.levelInfo));
 	}
 
-	/// The scene shows the player's coins and its back button returns to the map. (The spin needs the wheel's
-	/// 80-frame timeline: the placeholder art has one frame, so the intro spin already ends the round.)
+	/// The town's gamble building opens the roulette, whose wheel keeps looping until a bet; a bet on red
+	/// leaves the balance, the wheel spins on and lands, a win pays double on continue, back to the map.
 	[Fact]
-	public void RouletteSceneShowsTheCoinsAndGoesBackToTheMap()
+	public void RouletteFromTheMapBetsSpinsPaysAWinAndGoesBack()
 	{
-		toMap();
-		CoreApplication.instance.loadLevel(GameConstants.LEVEL_GAMBLE, new MenuOptionsVO("map"));
+		const string BET = "GambleContainer/inner/PlaceBet/";
+		toMap(TOWN + "gamble1");
 		Program.run("frames 60");
 		Assert.Equal("1,000", text("GambleContainer/coins_container/coins_txt"));
+		GameConfigVO.instance.gambleWinChance = 100;
+		Program.run("click " + BET + "btn_add");
+		Program.run("click " + BET + "red_btn");
+		Assert.Equal(900, progress.coins);
+		Program.run("frames 90");
+		Assert.Null(Program.find("GambleContainer/inner/WinInner"));
+		Program.run("frames 200");
+		Assert.Equal("WIN COINS X2", text("GambleContainer/inner/WinInner/msg_txt"));
+		Program.run("click GambleContainer/inner/WinInner/btn_continue");
+		Program.run("frames 120");
+		Assert.Equal(1100, progress.coins);
+		Assert.Equal(GameConstants.LEVEL_MENU, Application.loadedLevelName);
+
+		Program.run("click " + TOWN + "gamble1");
+		Program.run("frames 90");
 		Program.run("click GambleContainer/btn_back");
 		Program.run("frames 120");
-		Assert.Equal(GameConstants.LEVEL_MENU, Application.loadedLevelName);
 		Assert.NotNull(Program.find("MapHud/shop_btn"));
+	}
+
+	/// Coins for money: billing answers unpaid, so the coins stay and the player is told; the store comes back.
+	[Fact]
+	public void StoreCoinsForMoneyAnswerUnpaidWithAMessageAndKeepTheCoins()
+	{
+		const string ROW = "StoreScreen/inner/#3/#0/#11/";
+		toMap("MapHud/coins_container/btn_add");
+		Assert.Equal("BAG OF COINS", text(ROW + "StoreItemRow/title_txt"));
+		Program.run("click " + ROW);
+		Program.run("frames 20");
+		Program.run("click " + ROW + "StoreItemRow/buy_btn");
+		Program.run("frames 60");
+		Assert.Equal("Purchase failed", text("MessageBox1/inner/message_txt"));
+		Assert.Equal(1000, progress.coins);
+		Program.run("click MessageBox1/inner/ok_btn");
+		Program.run("frames 30");
+		Assert.True(CongaUIController.instance.isTopModal(Object.FindObjectOfType<StoreScreen>()));
+	}
+
+	/// The title's quit button kills the start's own process (outside the editor) after saving the prefs.
+	[Fact]
+	public void TitleQuitButtonEndsTheProgramWithThePrefsSaved()
+	{
+		var info = new System.Diagnostics.ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\"");
+		info.RedirectStandardInput = info.RedirectStandardOutput = true;
+		info.Environment["XDG_DATA_HOME"] = dataPath;
+		using (var start = System.Diagnostics.Process.Start(info))
+		{
+			start.StandardInput.Write("frames 400\nevent Screen_Widescreen/bg5/inner INTRO_DONE\nclick Screen_Widescreen/btn_close\nframes 1\n");
+			start.StandardInput.Close();
+			string shown = start.StandardOutput.ReadToEnd();
+			Assert.True(start.WaitForExit(60000));
+			Assert.NotEqual(0, start.ExitCode);
+			Assert.EndsWith("ok", shown.Trim());
+		}
+		Assert.Contains("PumpkinCore_UUID", System.IO.File.ReadAllText(System.IO.Path.Combine(dataPath, "engine-standin-game", "PlayerPrefs.json")));
 	}
 }

@@ -72,7 +72,7 @@ namespace pumpkin.display
 		public T getChildByName<T>(string name) where T : DisplayObject
 		{
 			DisplayObject child = findChild(name);
-			if (child == null && holdsArt) return addBlankChild<T>(name);
+			if (child == null && artHolds(name)) return addBlankChild<T>(name);
 			return child as T;
 		}
 
@@ -80,8 +80,19 @@ namespace pumpkin.display
 		public DisplayObject getChildByName(string name)
 		{
 			DisplayObject child = findChild(name);
-			if (child == null && holdsArt) return addBlankChild<MovieClip>(name);
+			if (child == null && artHolds(name)) return addBlankChild<MovieClip>(name);
 			return child;
+		}
+
+		/// <summary>
+		/// Host-side: optional children the missing art did not hold, which the code checks for null, as
+		/// "parent/clip/child" names (e.g. "MessageBox1/inner/cancel_btn"); asking for one answers null.
+		/// </summary>
+		public static readonly HashSet<string> artLacks = new HashSet<string>();
+
+		bool artHolds(string name)
+		{
+			return holdsArt && !artLacks.Contains((parent != null ? parent.name : "") + "/" + this.name + "/" + name);
 		}
 
 		DisplayObject findChild(string name)

@@ -1,4 +1,4 @@
-// Stand-in for pumpkin.display.MovieClip (UI library not available): a symbol's clip; the swf art is not here, so it is a blank one-frame clip.
+// Stand-in for pumpkin.display.MovieClip (UI library not available): a symbol's clip; the swf art is not here, so it is a blank clip of one frame (or the frames the host declares).
 using System.Collections.Generic;
 using UnityEngine;
 using pumpkin.events;
@@ -69,10 +69,16 @@ namespace pumpkin.display
 
 		public MovieClipLayout movieClipLayout { get; set; }
 
-		/// <summary>Placeholder art has one frame and no labels.</summary>
+		/// <summary>
+		/// Host-side: how many frames the missing art's timeline held, for the clips (by name) whose
+		/// code counts frames; any other placeholder has one.
+		/// </summary>
+		public static readonly Dictionary<string, int> artFrames = new Dictionary<string, int>();
+
+		/// <summary>The frames the art held (artFrames), else one. No labels.</summary>
 		public int totalFrames
 		{
-			get { return 1; }
+			get { int frames; return name != null && artFrames.TryGetValue(name, out frames) ? frames : 1; }
 		}
 
 		/// <summary>Runs script when playing enters frame (after the last frame, a looping clip enters frame 1 again).</summary>

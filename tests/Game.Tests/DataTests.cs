@@ -53,7 +53,7 @@ public class DataTests : GameTest
 		Assert.Equal("guzzleville", day2.parentTown.name);
 		Assert.Equal(1, day2.townLevelIndex);
 		Assert.Equal("guzzleville_1_tut_1", MapService.instance.getAllLevels(false)[0].uniqueLevelId);
-		Assert.True(MapService.instance.findLevelById("guzzleville_4").isLastLevel);
+		Assert.True(MapService.instance.findLevelById("guzzleville_10").isLastLevel);
 		Assert.True(MapService.instance.findLevelById("guzzleville_survival_1").isSurvival);
 
 		Assert.Equal(new[] { "day_2_primary", "day_2_combos", "day_2_pickups" }, MapService.instance.getLevelMissions("guzzleville_2").Select(m => m.name));
@@ -161,7 +161,7 @@ public class DataTests : GameTest
 		Assert.True(day3.unlockLevel(false, true));
 		Assert.True(day3Progress.isUnlocked);
 
-		MapService.instance.findLevelById("guzzleville_4").unlockNextLevel(true);
+		MapService.instance.findLevelById("guzzleville_10").unlockNextLevel(true);
 		Assert.Equal(new[] { "guzzleville_survival_1" }, progress.queuedLevelUnlocks);
 	}
 

@@ -317,7 +317,7 @@ public class PerkAndLevelEndTests : GameTest
 		Assert.Equal(new[] { "guzzleville_4" }, progress.queuedLevelUnlocks);
 
 		MapLevelInfoVO survival = MapService.instance.findLevelById("guzzleville_survival_1");
-		Assert.True(levels[3].unlockNextLevel());
+		Assert.True(levels[levels.Count - 1].unlockNextLevel());
 		Assert.True(progress.getLevelProgressForLevelId(survival.uniqueLevelId).isUnlocked);
 		Assert.False(survival.unlockNextLevel());
 	}

@@ -212,8 +212,8 @@ namespace StandInServer
 			}
 			if (path.StartsWith("/api/redeemPromo/code/"))
 			{
-				// /api/redeemPromo/code/C/uid/U
-				string[] parts = path.Substring("/api/redeemPromo/".Length).Split('/');
+				// /api/redeemPromo/code/C/uid/U (the uid is sent unescaped and may hold a '/')
+				string[] parts = path.Substring("/api/redeemPromo/".Length).Split('/', 4);
 				if (parts.Length != 4 || parts[2] != "uid") { status = 400; return text("bad request"); }
 				string code = Uri.UnescapeDataString(parts[1].Replace('+', ' ')).Trim();
 				lock (sync)

@@ -82,6 +82,8 @@ public class TurretBehaivour : MonoBehaviour{
 		// we are in sleep mode?
 		if( m_SleepSteps > 0 ){
 			m_SleepSteps--;
+			// The queued state counts down while asleep, so it lands as the sleep ends.
+			nextStateSleep--;
 			return;
 		}
 		

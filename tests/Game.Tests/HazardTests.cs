@@ -1,0 +1,439 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class HazardTests : GameTest
+{
+	SnakeController snake { get { return SnakeController.instance; } }
+
+	/// The level started, the line moving up with followers behind the head.
+	ZombieDroneBehaviour movingLine(int followers)
+	{
+		LevelFixture.load();
+		ZombieDroneBehaviour head = LevelFixture.play();
+		EngineHost.SetAxis("Vertical", 1);
+		EngineHost.RunFrame();
+		EngineHost.SetAxis("Vertical", 0);
+		for (int i = 0; i < followers; i++) ZombieFollow.instance.OnPickupCivilian("Bob", "civi_1");
+		snake.forceColliderQueue();
+		// No extra lives from the loadout: the first fatal hit ends the run.
+		snake.zombieLives = 0;
+		for (int i = 0; i < 30; i++)
+		{
+			head.transform.position += new Vector3(0, 0, 0.25f);
+			EngineHost.RunFrame();
+		}
+		return head;
+	}
+
+	public override void Dispose()
+	{
+		pumpkin.display.MovieClip.artFrames.Remove("inner");
+		base.Dispose();
+	}
+
+	static GameObject child(GameObject parent, string name)
+	{
+		GameObject g = new GameObject(name);
+		g.transform.parent = parent.transform;
+		return g;
+	}
+
+	/// A "gfx" child drawn by a movie clip (MovieClipBehaviour unless T says otherwise).
+	static GameObject gfx<T>(GameObject parent, string name = "gfx") where T : Component
+	{
+		GameObject g = child(parent, name);
+		g.AddComponent<MeshRenderer>();
+		g.AddComponent<T>();
+		return g;
+	}
+
+	static GameObject grenade()
+	{
+		GameObject g = new GameObject("Grenade");
+		g.AddComponent<SphereCollider>().isTrigger = true;
+		gfx<MovieClipBehaviour>(g).AddComponent<TopDownSortBehaivour>();
+		g.AddComponent<GrenadeBehaivour>();
+		return g;
+	}
+
+	[Fact]
+	public void AGrenadeACivilianDropsBlastsTheHeadAndATurretAndFades()
+	{
+		EngineHost.RegisterPrefab("prefabs/military/Grenade", grenade);
+		EngineHost.RegisterPrefab("prefabs/projectile_turret_1", rocket);
+		ZombieDroneBehaviour head = movingLine(2);
+		CivilianNPC civ = LevelFixture.civilian(head.transform.position + new Vector3(4, 0, 0));
+		EngineHost.RunFrame();
+		civ.dropGrenade();
+
+		GrenadeBehaivour g = Object.FindObjectOfType<GrenadeBehaivour>();
+		EngineHost.RunFrames(60);
+		// The physics engine moves the head onto it.
+		head.transform.position = g.transform.position;
+		GameObject t = turret(g.transform.position + new Vector3(0, 0, -0.5f));
+		LevelFixture.trigger(g.gameObject, head.gameObject);
+		EngineHost.RunFrame();
+		Assert.NotEmpty(Object.FindObjectsOfType(typeof(GibBehaivour)));
+		Assert.False(snake.isGameOver);
+
+		EngineHost.RunFrames(90 + 35);
+		Assert.True(snake.isGameOver);
+		Assert.False(g.collider.enabled);
+		EngineHost.RunFrames(10);
+		Assert.False(t);
+		Assert.NotEmpty(Object.FindObjectsOfType(typeof(ExplosionBehaivour)));
+		EngineHost.RunFrames(200);
+		Assert.False(g);
+	}
+
+	static GameObject rocket()
+	{
+		GameObject r = new GameObject("rocket");
+		r.tag = "Projectile";
+		r.AddComponent<SphereCollider>().isTrigger = true;
+		r.AddComponent<Rigidbody>().isKinematic = true;
+		r.AddComponent<ProjectileBehaviour>().damageAmount = 100;
+		return r;
+	}
+
+	static List<ProjectileBehaviour> projectiles()
+	{
+		List<ProjectileBehaviour> list = new List<ProjectileBehaviour>();
+		foreach (Object o in Object.FindObjectsOfType(typeof(ProjectileBehaviour))) list.Add((ProjectileBehaviour)o);
+		return list;
+	}
+
+	static GameObject turret(Vector3 pos)
+	{
+		GameObject t = LevelFixture.placed("turret", "Untagged", pos);
+		gfx<MovieClipBehaviour>(t);
+		t.AddComponent<PawnBehaviour>();
+		// Blasts reach the turret's health through its proxy collider.
+		LevelFixture.placed("proxy", "ZombieProxy", pos, true).transform.parent = t.transform;
+		t.AddComponent<TurretBehaivour>();
+		return t;
+	}
+
+	[Fact]
+	public void ATurretWakesAimsAtTheLineAndFiresRocketsThatKillTheHead()
+	{
+		EngineHost.RegisterPrefab("prefabs/projectile_turret_1", rocket);
+		ZombieDroneBehaviour head = movingLine(2);
+		GameObject t = turret(head.transform.position + new Vector3(5, 0, 0));
+		// It sleeps the 2 s start delay (30 steps a second).
+		EngineHost.RunFrames(55);
+		Assert.Empty(projectiles());
+		Assert.Equal("Enemy", t.tag);
+
+		EngineHost.RunFrames(10);
+		ProjectileBehaviour p = Assert.Single(projectiles());
+		Assert.True(p.isEnemy);
+		Assert.Same(t, p.owner);
+		Vector3 toTarget = (ZombieFollow.instance.zombieGOs[0].transform.position - t.transform.position).normalized;
+		Assert.True(Vector3.Dot(p.dir, toTarget) > 0.99f);
+
+		// It passes its owner and other shots, and kills the head it reaches.
+		LevelFixture.trigger(p.gameObject, t);
+		LevelFixture.trigger(p.gameObject, rocket());
+		Assert.False(snake.isGameOver);
+		LevelFixture.trigger(p.gameObject, head.gameObject);
+		Assert.True(snake.isGameOver);
+		EngineHost.RunFrame();
+		Assert.False(p);
+	}
+
+	[Fact]
+	public void AShotHitsOnlyZombiesAPlayerShotStopsAtDeploymentsAndAMissGoesAfterItsTime()
+	{
+		LevelFixture.load();
+		ProjectileBehaviour shot = rocket().GetComponent<ProjectileBehaviour>();
+		GameObject zombie = LevelFixture.placed("z", "zombieDrone", Vector3.zero);
+		List<float> hits = new List<float>();
+		zombie.AddComponent<DamageProbe>().hits = hits;
+		EngineHost.RunFrame();
+
+		LevelFixture.trigger(shot.gameObject, LevelFixture.placed("wall", "Obstacle", Vector3.zero));
+		LevelFixture.trigger(shot.gameObject, LevelFixture.placed("me", "Player", Vector3.zero));
+		LevelFixture.trigger(shot.gameObject, zombie);
+		Assert.Equal(new[] { 100f }, hits);
+		Assert.False(shot.enabled);
+
+		ProjectileBehaviour enemy = rocket().GetComponent<ProjectileBehaviour>();
+		enemy.isEnemy = true;
+		ProjectileBehaviour player = rocket().GetComponent<ProjectileBehaviour>();
+		EngineHost.RunFrame();
+		LevelFixture.trigger(player.gameObject, LevelFixture.placed("tower", "PlayerDeployment", Vector3.zero));
+		Assert.False(player.enabled);
+		Assert.Single(hits);
+
+		EngineHost.RunFrames(80);
+		Assert.True(enemy.enabled);
+		EngineHost.RunFrames(15);
+		Assert.False(enemy);
+	}
+
+	class DamageProbe : MonoBehaviour
+	{
+		public List<float> hits;
+		public void Damage(DamageInfo d) { hits.Add(d.damageAmount); }
+	}
+
+	[Fact]
+	public void ASentryFiresARocketWestWhenItsBeamMeetsTheHeadThenScansAgain()
+	{
+		EngineHost.RegisterPrefab("prefabs/projectile_rocket", rocket);
+		ZombieDroneBehaviour head = movingLine(0);
+		GameObject s = new GameObject("sentry");
+		s.transform.position = head.transform.position + new Vector3(4, 0, 3);
+		GameObject beam = child(s, "beam");
+		gfx<MovieClipBehaviour>(s);
+		// The mask stands in the distance argument: 256 units.
+		s.AddComponent<SentryBehaviour>().zombieLayerMask = 1 << 8;
+		EngineHost.RunFrames(10);
+		Assert.Empty(projectiles());
+
+		// The head comes into the beam.
+		head.transform.position += new Vector3(0, 0, 3);
+		EngineHost.RunFrames(2);
+		ProjectileBehaviour p = Assert.Single(projectiles());
+		Assert.Equal(Vector3.left, p.dir);
+		Assert.InRange(beam.transform.localScale.y, -4f, -3f);
+		EngineHost.RunFrames(62);
+		Assert.Equal(2, projectiles().Count);
+	}
+
+	[Fact]
+	public void ASoldierNearTheLineTurnsToItAndFiresARocket()
+	{
+		EngineHost.RegisterPrefab("prefabs/projectile_rocket", rocket);
+		ZombieDroneBehaviour head = movingLine(1);
+		GameObject s = LevelFixture.placed("soldier", "Enemy", head.transform.position + new Vector3(5, 0, 0));
+		s.GetComponent<Rigidbody>().isKinematic = false;
+		gfx<SoldierRenderableComponent>(s);
+		SoldierBehaviour soldier = s.AddComponent<SoldierBehaviour>();
+		soldier.enableQueueRayTest = false;
+		for (int i = 0; i < 90 && projectiles().Count == 0; i++)
+		{
+			// Nothing moves it by its velocity.
+			s.transform.position = head.transform.position + new Vector3(5, 0, 0);
+			EngineHost.RunFrame();
+		}
+		ProjectileBehaviour p = Assert.Single(projectiles());
+		Assert.True(p.isEnemy);
+		Assert.Same(s, p.owner);
+		Assert.True(Vector3.Dot(p.dir, Vector3.left) > 0.99f);
+		Assert.Equal(SoldierBehaviour.STATE_ATTACK_CHECK_TARGET, soldier.npcState);
+	}
+
+	static GameObject dropped(string name)
+	{
+		GameObject g = new GameObject(name);
+		g.AddComponent<SphereCollider>();
+		gfx<MovieClipBehaviour>(g);
+		g.AddComponent<ObjectiveDestructableBehaviour>();
+		return g;
+	}
+
+	static TankBossBehaviour tank(Vector3 from, Vector3 to)
+	{
+		GameObject t = LevelFixture.placed("tank", "Enemy", from);
+		gfx<MovieClipBehaviour>(t).AddComponent<TopDownSortBehaivour>();
+		child(t, "marker0").transform.position = from;
+		child(t, "marker1").transform.position = to;
+		foreach (string n in new[] { "runoverTrigger0", "runoverTrigger1" })
+		{
+			GameObject r = LevelFixture.placed(n, "Trigger", from, true);
+			r.transform.parent = t.transform;
+			r.AddComponent<TriggerProxyBehaviour>();
+		}
+		return t.AddComponent<TankBossBehaviour>();
+	}
+
+	[Fact]
+	public void TheTankRollsBetweenItsMarkersAndRunningOverTheLineKillsTheHead()
+	{
+		ZombieDroneBehaviour head = movingLine(3);
+		Vector3 a = head.transform.position + new Vector3(-3, 0, 4);
+		TankBossBehaviour boss = tank(a, a + new Vector3(6, 0, 0));
+		boss.speed = 1;
+		EngineHost.RunFrames(15);
+		Assert.Equal(a.x + 3, boss.transform.position.x, 0);
+		EngineHost.RunFrames(16);
+		Assert.Equal(a.x + 6, boss.transform.position.x, 0);
+		// On the way back only the trigger on that side runs over.
+		Assert.False(boss.transform.FindChild("runoverTrigger1").collider.enabled);
+
+		GameObject front = boss.transform.FindChild("runoverTrigger0").gameObject;
+		LevelFixture.trigger(front, head.gameObject);
+		Assert.False(snake.isGameOver);
+		LevelFixture.trigger(front, ZombieFollow.instance.zombieGOs[2].gameObject);
+		Assert.True(snake.isGameOver);
+	}
+
+	[Fact]
+	public void RammingTheTankWithTheHeadWearsItDownUntilItBlowsUpAndDropsTheBoss()
+	{
+		foreach (string n in new[] { "prefabs/military/NakeBoss_1", "prefabs/military/NakeBoss_1_shadow" })
+		{
+			string name = n.Substring(n.LastIndexOf('/') + 1);
+			EngineHost.RegisterPrefab(n, () => dropped(name));
+		}
+		ZombieDroneBehaviour head = movingLine(3);
+		TankBossBehaviour boss = tank(head.transform.position + new Vector3(0, 0, 2), head.transform.position + new Vector3(6, 0, 2));
+		boss.totalDamage = 8;
+		EngineHost.RunFrame();
+
+		// Four zombies hit for 4, once a second at most.
+		LevelFixture.collide(boss.gameObject, head.gameObject, Vector3.back);
+		LevelFixture.collide(boss.gameObject, head.gameObject, Vector3.back);
+		Assert.Equal(4, boss.damage);
+		LevelFixture.collide(boss.gameObject, ZombieFollow.instance.zombieGOs[0].gameObject, Vector3.back);
+		EngineHost.RunFrames(31);
+		LevelFixture.collide(boss.gameObject, head.gameObject, Vector3.back);
+		Assert.True(boss.isDestorying);
+		Assert.False(boss.collider.enabled);
+
+		for (int i = 0; i < 600 && !boss.nakedGuy; i++) EngineHost.RunFrame();
+		Assert.True(boss.tankDestroyed);
+		Assert.NotEmpty(Object.FindObjectsOfType(typeof(GibBehaivour)));
+		Assert.Equal("NakeBoss_1(Clone)", boss.nakedGuy.name);
+		Assert.Equal("NakeBoss_1_shadow(Clone)", boss.nakedGuy.linkedShadow.name);
+		Assert.Equal(boss.transform.position.z, boss.nakedGuy.transform.position.z, 2);
+	}
+
+	static ObjectiveDestructableBehaviour destructable(Vector3 pos)
+	{
+		GameObject o = LevelFixture.placed("depot", "Destructable", pos);
+		gfx<MovieClipBehaviour>(o);
+		child(o, "civspawn").transform.position = pos + new Vector3(2, 0, -6);
+		return o.AddComponent<ObjectiveDestructableBehaviour>();
+	}
+
+	[Fact]
+	public void ADestructableTakesHeadHitsOnlyWhenItIsTheObjectiveSpawnsCiviliansThenBlowsUp()
+	{
+		ZombieDroneBehaviour head = movingLine(1);
+		ObjectiveDestructableBehaviour depot = destructable(head.transform.position + Vector3.forward);
+		depot.civiliansPerAttack = 1;
+		EngineHost.RunFrame();
+		int civilians = GameDirector.instance.civilians.Count;
+
+		LevelFixture.collide(depot.gameObject, head.gameObject, Vector3.forward);
+		EngineHost.RunFrames(60);
+		Assert.Equal(0, depot.attackCount);
+
+		depot.isObjectiveAvailable = true;
+		LevelFixture.collide(depot.gameObject, ZombieFollow.instance.zombieGOs[0].gameObject, Vector3.forward);
+		LevelFixture.collide(depot.gameObject, head.gameObject, Vector3.forward);
+		EngineHost.RunFrames(90);
+		Assert.Equal(1, depot.attackCount);
+		Assert.Equal(civilians + 1, GameDirector.instance.civilians.Count);
+		// A head-on hit turns the line aside.
+		Assert.Equal(1f, Mathf.Abs(snake.m_PlayerMoveVec.x));
+
+		LevelFixture.collide(depot.gameObject, head.gameObject, Vector3.forward);
+		EngineHost.RunFrames(55);
+		Assert.True(depot.completed);
+		Assert.False(depot.collider.enabled);
+		EngineHost.RunFrames(60);
+		Assert.False(depot);
+		Assert.NotEmpty(Object.FindObjectsOfType(typeof(GibBehaivour)));
+	}
+
+	static GameObject pickupTemplate()
+	{
+		GameObject p = new GameObject("pickup");
+		p.AddComponent<SphereCollider>().isTrigger = true;
+		gfx<StaticMovieClipBehaviour>(p).AddComponent<TopDownSortBehaivour>();
+		p.AddComponent<PickupBehaviour>();
+		return p;
+	}
+
+	static T till<T>(Vector3 pos, SingleSupermarketCheckoutMission mission) where T : CheckoutBehaviour
+	{
+		GameObject c = LevelFixture.placed("till", "Untagged", pos);
+		gfx<StaticMovieClipBehaviour>(c, "indicator");
+		child(c, "PickupTarget").transform.position = pos + Vector3.forward;
+		GameObject proxy = LevelFixture.placed("trigger", "Trigger", pos, true);
+		proxy.transform.parent = c.transform;
+		proxy.AddComponent<TriggerProxyBehaviour>();
+		T t = c.AddComponent<T>();
+		t.supermarketMission = mission;
+		return t;
+	}
+
+	SingleSupermarketCheckoutMission checkoutMission(params string[] queued)
+	{
+		EngineHost.RegisterPrefab(GameConstants.PICKUP_TEMPLATE, pickupTemplate);
+		EngineHost.RegisterPrefab("Prefabs/OffScreenIndicator", () =>
+		{
+			GameObject i = new GameObject("indicator");
+			i.AddComponent<MeshRenderer>();
+			i.AddComponent<OffScreenIndicator>();
+			return i;
+		});
+		// The mission's own loop is not run: it holds the queue the tills take from.
+		SingleSupermarketCheckoutMission m = new GameObject("mission").AddComponent<SingleSupermarketCheckoutMission>();
+		m.enabled = false;
+		m.objectiveTotal = queued.Length;
+		m.addedPickups.AddRange(queued);
+		return m;
+	}
+
+	[Fact]
+	public void AnActiveCheckoutTakesTheHeadsItemsOneATimeToItsTill()
+	{
+		ZombieDroneBehaviour head = movingLine(1);
+		SingleSupermarketCheckoutMission mission = checkoutMission("can_1", "burger_1");
+		CheckoutBehaviour c = till<CheckoutBehaviour>(head.transform.position + Vector3.right, mission);
+		GameObject proxy = c.transform.FindChild("trigger").gameObject;
+		EngineHost.RunFrame();
+
+		LevelFixture.trigger(proxy, head.gameObject);
+		Assert.Equal(2, mission.addedPickups.Count);
+
+		c.setCheckoutActive(true);
+		Assert.True(Object.FindObjectOfType<OffScreenIndicator>().trackObject == c.gameObject);
+		LevelFixture.trigger(proxy, ZombieFollow.instance.zombieGOs[0].gameObject);
+		LevelFixture.trigger(proxy, head.gameObject);
+		Assert.Equal(new[] { "burger_1" }, mission.addedPickups);
+		PickupBehaviour item = Object.FindObjectOfType<PickupBehaviour>();
+		Assert.Equal("can_1", item.itemEntry.name);
+		Assert.False(item.collider.enabled);
+		EngineHost.RunFrames(40);
+		Assert.Equal(0, mission.pickupsCheckedOut);
+		EngineHost.RunFrames(25);
+		Assert.Equal(1, mission.pickupsCheckedOut);
+		Assert.False(item);
+	}
+
+	[Fact]
+	public void FatSteveGrowsWithEachItemHeEatsAndBurstsOnTheLast()
+	{
+		// His art's "inner" clip: 1 idle, 3 eating.
+		pumpkin.display.MovieClip.artFrames["inner"] = 3;
+		ZombieDroneBehaviour head = movingLine(0);
+		SingleSupermarketCheckoutMission mission = checkoutMission("can_1", "burger_1");
+		ObjectiveDestructableBehaviour steve = destructable(head.transform.position + new Vector3(3, 0, 0));
+		FatSteveCheckoutBehaviour c = till<FatSteveCheckoutBehaviour>(head.transform.position + Vector3.right, mission);
+		c.checkoutActive = true;
+		c.steveDestrucable = steve;
+		c.leftMoveObject = child(c.gameObject, "left");
+		c.rightMoveObject = child(c.gameObject, "right");
+		GameObject proxy = c.transform.FindChild("trigger").gameObject;
+		EngineHost.RunFrame();
+
+		LevelFixture.trigger(proxy, head.gameObject);
+		Assert.Equal(3, steve.inner.currentFrame);
+		EngineHost.RunFrames(90);
+		Assert.Equal(1.1f, steve.transform.localScale.x, 3);
+		Assert.Equal(1, steve.inner.currentFrame);
+		Assert.False(steve.completed);
+
+		LevelFixture.trigger(proxy, head.gameObject);
+		EngineHost.RunFrames(90);
+		Assert.Equal(1.2f, steve.transform.localScale.x, 3);
+		Assert.True(steve.completed);
+	}
+}

@@ -265,19 +265,6 @@ public class DevToolsTests : GameTest
 		Assert.False(achieved);
 	}
 
-	static T find<T>(Func<T, bool> match, DisplayObject from = null) where T : DisplayObject
-	{
-		from = from ?? MovieClipOverlayCameraBehaviour.instance.stage;
-		if (from is T t && match(t)) return t;
-		DisplayObjectContainer c = from as DisplayObjectContainer;
-		for (int i = 0; c != null && i < c.numChildren; i++)
-		{
-			T found = find(match, c.getChildAt(i));
-			if (found != null) return found;
-		}
-		return null;
-	}
-
 	[Fact]
 	public void TheMapShowsEachHouseBannerWhoseConditionsHoldOnce()
 	{

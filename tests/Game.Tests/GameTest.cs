@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using pumpkin.display;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -15,6 +16,20 @@ public abstract class GameTest : IDisposable
 	{
 		Directory.CreateDirectory(dataPath);
 		EngineHost.Reset(dataPath);
+	}
+
+	/// The first display object of type T on the stage (or under from) that match accepts.
+	protected static T find<T>(Func<T, bool> match, DisplayObject from = null) where T : DisplayObject
+	{
+		from = from ?? MovieClipOverlayCameraBehaviour.instance.stage;
+		if (from is T t && match(t)) return t;
+		DisplayObjectContainer c = from as DisplayObjectContainer;
+		for (int i = 0; c != null && i < c.numChildren; i++)
+		{
+			T found = find(match, c.getChildAt(i));
+			if (found != null) return found;
+		}
+		return null;
 	}
 
 	public virtual void Dispose()

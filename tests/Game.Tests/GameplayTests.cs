@@ -141,26 +141,9 @@ public class GameplayTests : GameTest
 
 	ZombieDroneBehaviour movingLine(int followers)
 	{
-		return moving(startLevel(), followers);
+		return LevelFixture.moving(startLevel(), followers);
 	}
 
-	ZombieDroneBehaviour moving(ZombieDroneBehaviour head, int followers)
-	{
-		EngineHost.SetAxis("Vertical", 1);
-		EngineHost.RunFrame();
-		EngineHost.SetAxis("Vertical", 0);
-		for (int i = 0; i < followers; i++) ZombieFollow.instance.OnPickupCivilian("Bob", "civi_1");
-		snake.forceColliderQueue();
-		// No extra lives from the loadout: the first fatal hit ends the run.
-		snake.zombieLives = 0;
-		// The physics engine would move the head; the line spreads out behind it.
-		for (int i = 0; i < 30; i++)
-		{
-			head.transform.position += new Vector3(0, 0, 0.25f);
-			EngineHost.RunFrame();
-		}
-		return head;
-	}
 
 	[Fact]
 	public void HittingAWallOrItsOwnLineHeadOnEndsTheRunAndBreaksTheLine()
@@ -190,7 +173,7 @@ public class GameplayTests : GameTest
 		snake.OnLifeLost(hit);
 		Assert.False(snake.isGameOver);
 
-		ZombieDroneBehaviour head = moving(LevelFixture.play(), 0);
+		ZombieDroneBehaviour head = LevelFixture.moving(LevelFixture.play(), 0);
 		GameObject wall = LevelFixture.placed("wall", "Obstacle", head.transform.position + Vector3.forward);
 		snake.setNoDeathForSeconds(1);
 		LevelFixture.collide(head.gameObject, wall, Vector3.back);

@@ -10,20 +10,7 @@ public class HazardTests : GameTest
 	ZombieDroneBehaviour movingLine(int followers)
 	{
 		LevelFixture.load();
-		ZombieDroneBehaviour head = LevelFixture.play();
-		EngineHost.SetAxis("Vertical", 1);
-		EngineHost.RunFrame();
-		EngineHost.SetAxis("Vertical", 0);
-		for (int i = 0; i < followers; i++) ZombieFollow.instance.OnPickupCivilian("Bob", "civi_1");
-		snake.forceColliderQueue();
-		// No extra lives from the loadout: the first fatal hit ends the run.
-		snake.zombieLives = 0;
-		for (int i = 0; i < 30; i++)
-		{
-			head.transform.position += new Vector3(0, 0, 0.25f);
-			EngineHost.RunFrame();
-		}
-		return head;
+		return LevelFixture.moving(LevelFixture.play(), followers);
 	}
 
 	public override void Dispose()

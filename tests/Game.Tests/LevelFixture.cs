@@ -107,6 +107,25 @@ public static class LevelFixture
 		return SnakeController.instance.currentHead;
 	}
 
+	/// The line moving up with followers behind the head (the physics engine would move the head).
+	public static ZombieDroneBehaviour moving(ZombieDroneBehaviour head, int followers)
+	{
+		EngineHost.SetAxis("Vertical", 1);
+		EngineHost.RunFrame();
+		EngineHost.SetAxis("Vertical", 0);
+		for (int i = 0; i < followers; i++) ZombieFollow.instance.OnPickupCivilian("Bob", "civi_1");
+		SnakeController.instance.forceColliderQueue();
+		// No extra lives from the loadout: the first fatal hit ends the run.
+		SnakeController.instance.zombieLives = 0;
+		// The physics engine would move the head; the line spreads out behind it.
+		for (int i = 0; i < 30; i++)
+		{
+			head.transform.position += new Vector3(0, 0, 0.25f);
+			EngineHost.RunFrame();
+		}
+		return head;
+	}
+
 	/// A civilian from the pool (prefabs/civi_N) standing at pos.
 	public static CivilianNPC civilian(Vector3 pos, int n = 1)
 	{

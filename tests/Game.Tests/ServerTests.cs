@@ -106,19 +106,6 @@ public class ServerTests : GameTest
 		return box.inner.getChildByName<TextField>("title_txt").text + ": " + box.inner.getChildByName<TextField>("message_txt").text;
 	}
 
-	static T find<T>(Func<T, bool> match, DisplayObject from = null) where T : DisplayObject
-	{
-		from = from ?? MovieClipOverlayCameraBehaviour.instance.stage;
-		if (from is T t && match(t)) return t;
-		DisplayObjectContainer c = from as DisplayObjectContainer;
-		for (int i = 0; c != null && i < c.numChildren; i++)
-		{
-			T found = find(match, c.getChildAt(i));
-			if (found != null) return found;
-		}
-		return null;
-	}
-
 	[Fact]
 	public void APromoCodeFromTheSettingsGivesItsRewardOnce()
 	{

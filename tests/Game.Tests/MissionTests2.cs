@@ -174,7 +174,7 @@ public class MissionTests2 : GameTest
 		camp.objectiveTargetTotal = GameDirector.instance.adjustedZombieCount + 3;
 		playToTheExit(head, camp);
 		Assert.True(target.completed);
-		Assert.Contains("ID_MISSION_MISSIONCOMPLETE", hud);
+		Assert.Contains("MISSION COMPLETE", hud);
 	}
 
 	[Fact]
@@ -226,6 +226,6 @@ public class MissionTests2 : GameTest
 		Assert.Equal("narr_soldier_1", ((LevelIntroBehaviour)Object.FindObjectOfType(typeof(LevelIntroBehaviour))).targetCivilian.name);
 		lawn.objectiveTotal = GameDirector.instance.adjustedZombieCount + 4;
 		playToTheExit(head, lawn);
-		Assert.Contains("ID_MISSION_MISSIONCOMPLETE", hud);
+		Assert.Contains("MISSION COMPLETE", hud);
 	}
 }

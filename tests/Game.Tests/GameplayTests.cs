@@ -210,7 +210,6 @@ public class GameplayTests : GameTest
 	public void AMineKillsTheHeadAndIsDisarmedByAFollower()
 	{
 		LevelFixture.registerPrefabs();
-		EngineHost.RegisterPrefab("prefabs/military/Mine", mine);
 		ZombieDroneBehaviour head = movingLine(4);
 		ZombieDroneBehaviour follower = ZombieFollow.instance.zombieGOs[3];
 
@@ -230,24 +229,6 @@ public class GameplayTests : GameTest
 		EngineHost.RunFrames(3);
 		Assert.True(snake.isGameOver);
 		Assert.Equal(2, HUD.instance.m_LevelStats.minesDetonated);
-	}
-
-	static GameObject mine()
-	{
-		GameObject m = new GameObject("Mine");
-		m.tag = "Mine";
-		m.AddComponent<SphereCollider>().isTrigger = true;
-		GameObject gfx = new GameObject("gfx");
-		gfx.transform.parent = m.transform;
-		gfx.AddComponent<MeshRenderer>();
-		gfx.AddComponent<SpriteSheetMovieClipBehaviour>();
-		gfx.AddComponent<TopDownSortBehaivour>();
-		GameObject boom = new GameObject("explosion");
-		boom.transform.parent = m.transform;
-		boom.AddComponent<MeshRenderer>();
-		boom.AddComponent<SpriteSheetMovieClipBehaviour>();
-		m.AddComponent<MineBehaivour>();
-		return m;
 	}
 
 	static PickupBehaviour dropPickup(Vector3 pos)

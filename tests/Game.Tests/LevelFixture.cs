@@ -173,6 +173,8 @@ public static class LevelFixture
 		}
 		EngineHost.RegisterPrefab("prefabs/chicken_normal", () => civilianPrefab("chicken_normal", CivilianNPC.NpcType.Chicken));
 		EngineHost.RegisterPrefab(GameConstants.PICKUP_TEMPLATE, pickupPrefab);
+		EngineHost.RegisterPrefab("prefabs/military/Mine", mine);
+		EngineHost.RegisterPrefab("prefabs/military/Mine_shadow", () => new GameObject("shadow"));
 		EngineHost.RegisterPrefab(GameConstants.MISSION_EXIT_PORTAL, portalPrefab);
 		foreach (string p in new[] { GameConstants.FX_SMOKE_POP_PREFAB, "Prefabs/bloodDirectionalSplat", "Prefabs/bigExplosion", "prefabs/military/explosion",
 			GameConstants.FX_BLOOD_STAIN_PREFABS[0], GameConstants.FX_BLOOD_STAIN_PREFABS[1], GameConstants.FX_BLOOD_STAIN_PREFABS[2] })
@@ -254,5 +256,23 @@ public static class LevelFixture
 		gfx.AddComponent<StaticMovieClipBehaviour>();
 		g.AddComponent<GibBehaivour>();
 		return g;
+	}
+
+	/// The mine the missions drop (its falling shadow is a plain object): a trigger with its art and blast clips.
+	static GameObject mine()
+	{
+		GameObject m = new GameObject("Mine");
+		m.tag = "Mine";
+		m.AddComponent<SphereCollider>().isTrigger = true;
+		foreach (string child in new[] { "gfx", "explosion" })
+		{
+			GameObject c = new GameObject(child);
+			c.transform.parent = m.transform;
+			c.AddComponent<MeshRenderer>();
+			c.AddComponent<SpriteSheetMovieClipBehaviour>();
+		}
+		m.transform.FindChild("gfx").gameObject.AddComponent<TopDownSortBehaivour>();
+		m.AddComponent<MineBehaivour>();
+		return m;
 	}
 }

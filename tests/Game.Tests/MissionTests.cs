@@ -157,7 +157,6 @@ public class MissionTests : GameTest
 	{
 		MovieClip.artChildren["slots_container"] = new[] { "PerkSlotIcon" };
 		PlayerPrefs.SetString("PlayerProgressVO_local", "{\"purchasedItems\": {\"fast_zombie_1\": {\"itemId\": \"fast_zombie_1\", \"count\": 2, \"slotId\": 0}}}");
-		EngineHost.RegisterPrefab("prefabs/military/Mine", mine);
 		ZombieDroneBehaviour head = play("guzzleville_3");
 		MissionBehaviour mines = levelMission<DissarmXMinesMission>(), perks = levelMission<UseXPerksMission>();
 		MissionBehaviour pickups = add("day_2_pickups"), destroy = add("day_4_destroy"), blank = add("day_4_blank");
@@ -221,22 +220,5 @@ public class MissionTests : GameTest
 		run(2);
 		Assert.True(kill.m_Complete);
 		Assert.Single(manager.completedMissions.FindAll(m => m == kill));
-	}
-
-	static GameObject mine()
-	{
-		GameObject m = new GameObject("Mine");
-		m.tag = "Mine";
-		m.AddComponent<SphereCollider>().isTrigger = true;
-		foreach (string child in new[] { "gfx", "explosion" })
-		{
-			GameObject c = new GameObject(child);
-			c.transform.parent = m.transform;
-			c.AddComponent<MeshRenderer>();
-			c.AddComponent<SpriteSheetMovieClipBehaviour>();
-		}
-		m.transform.FindChild("gfx").gameObject.AddComponent<TopDownSortBehaivour>();
-		m.AddComponent<MineBehaivour>();
-		return m;
 	}
 }

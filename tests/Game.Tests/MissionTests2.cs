@@ -30,23 +30,6 @@ public class MissionTests2 : GameTest
 		return (T)manager.activeMissions.Find(m => m is T);
 	}
 
-	static GameObject mine()
-	{
-		GameObject m = new GameObject("Mine");
-		m.tag = "Mine";
-		m.AddComponent<SphereCollider>().isTrigger = true;
-		foreach (string child in new[] { "gfx", "explosion" })
-		{
-			GameObject c = new GameObject(child);
-			c.transform.parent = m.transform;
-			c.AddComponent<MeshRenderer>();
-			c.AddComponent<SpriteSheetMovieClipBehaviour>();
-		}
-		m.transform.FindChild("gfx").gameObject.AddComponent<TopDownSortBehaivour>();
-		m.AddComponent<MineBehaivour>();
-		return m;
-	}
-
 	/// Every message the HUD's confirm queue showed, read after each frame.
 	readonly List<string> hud = new List<string>();
 
@@ -79,7 +62,6 @@ public class MissionTests2 : GameTest
 	[Fact]
 	public void MinesDisarmedByFollowersCompleteTheMinesMission()
 	{
-		EngineHost.RegisterPrefab("prefabs/military/Mine", mine);
 		ZombieDroneBehaviour head = spreadLine(play("guzzleville_3"), 10);
 		DissarmXMinesMission mines = levelMission<DissarmXMinesMission>();
 		// One mine a follower steps on; the blast reaches the drones next to it, never the head.
@@ -193,11 +175,9 @@ public class MissionTests2 : GameTest
 		Assert.True(towers.TrueForAll(t => t.completed));
 	}
 
-	/// The mine, its falling shadow and the plane that drops them.
+	/// The plane that drops the mines.
 	static void militaryPrefabs()
 	{
-		EngineHost.RegisterPrefab("prefabs/military/Mine", mine);
-		EngineHost.RegisterPrefab("prefabs/military/Mine_shadow", () => new GameObject("shadow"));
 		EngineHost.RegisterPrefab("prefabs/military/PlaneAnim", () => new GameObject("plane"));
 	}
 

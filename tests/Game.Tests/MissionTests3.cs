@@ -215,19 +215,6 @@ public class MissionTests3 : GameTest
 	{
 		EngineHost.RegisterPrefab("prefabs/military/NakeBoss_1", () => { GameObject b = withGfx<MovieClipBehaviour>("NakeBoss_1"); b.AddComponent<ObjectiveDestructableBehaviour>().isObjectiveAvailable = true; return b; });
 		EngineHost.RegisterPrefab("prefabs/military/NakeBoss_1_shadow", () => new GameObject("NakeBoss_1_shadow"));
-		EngineHost.RegisterPrefab("prefabs/military/Mine", () =>
-		{
-			GameObject m = withGfx<SpriteSheetMovieClipBehaviour>("Mine");
-			m.tag = "Mine";
-			m.collider.isTrigger = true;
-			m.transform.FindChild("gfx").gameObject.AddComponent<TopDownSortBehaivour>();
-			GameObject x = child(m, "explosion");
-			x.AddComponent<MeshRenderer>();
-			x.AddComponent<SpriteSheetMovieClipBehaviour>();
-			m.AddComponent<MineBehaivour>();
-			return m;
-		});
-		EngineHost.RegisterPrefab("prefabs/military/Mine_shadow", () => new GameObject("shadow"));
 		TankBossBehaviour boss = null;
 		ZombieDroneBehaviour head = play("guzzleville_10", () =>
 		{

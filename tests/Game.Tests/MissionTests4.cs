@@ -1,0 +1,200 @@
+using System.Collections.Generic;
+using pumpkin.display;
+using pumpkin.text;
+using UnityEngine;
+using Xunit;
+
+public class MissionTests4 : GameTest
+{
+	MissionManagerBehaviour manager { get { return MissionManagerBehaviour.instance; } }
+
+	/// What the HUD showed while frames ran: the speech bubble, confirm messages, objective bar counts.
+	readonly List<string> seen = new List<string>();
+
+	void see(string t)
+	{
+		if (t != null && !seen.Contains(t)) seen.Add(t);
+	}
+
+	void run(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			EngineHost.RunFrame();
+			if (NarritiveSpeechBehaviour.g_confirmation && NarritiveSpeechBehaviour.g_confirmation.enabled) see(NarritiveSpeechBehaviour.g_confirmation.txtField.text);
+			foreach (HUD.ConfirmQueueEntry e in HUD.instance.confirmQueue) see(e.mc.getChildByName<TextField>("txt").text);
+			DisplayObjectContainer c = HUD.instance.screenMc.getChildByName<MovieClip>("mode_container");
+			if (c.numChildren > 0) see("bar " + ((MovieClip)c.getChildAt(c.numChildren - 1)).getChildByName<TextField>("txt_count").text);
+		}
+	}
+
+	/// Runs frames until the HUD has shown text.
+	void until(string text, int frames = 900)
+	{
+		for (int f = 0; f < frames && !seen.Contains(text); f++) run(1);
+		Assert.True(seen.Contains(text), text + " not in " + string.Join("|", seen));
+	}
+
+	/// A key held for a frame, once the player may steer.
+	void key(string axis, float v)
+	{
+		for (int f = 0; f < 300 && !SnakeController.instance.enabled; f++) run(1);
+		EngineHost.SetAxis(axis, v);
+		run(1);
+		EngineHost.SetAxis(axis, 0);
+	}
+
+	static GameObject at(string name, Vector3 pos)
+	{
+		GameObject g = new GameObject(name);
+		g.transform.position = pos;
+		return g;
+	}
+
+	static GameObject copyOf(string prefab)
+	{
+		return (GameObject)Object.Instantiate(Resources.Load(prefab));
+	}
+
+	[Fact]
+	public void TheTutorialWalksItsStepsFromTheFirstSwipeToTheExit()
+	{
+		EngineHost.RegisterPrefab(GameConstants.TUT_START_CIV_DRONE_PREFAB, () => copyOf(ZombieFollow.ZOMBIE_DRONE_1));
+		EngineHost.RegisterPrefab(GameConstants.TUT_PICKUP1, () => copyOf(GameConstants.PICKUP_TEMPLATE));
+		// the turn-back arrows, with the three targets to reach in turn
+		EngineHost.RegisterPrefab(GameConstants.TUT_SWIPEBACK1, () =>
+		{
+			GameObject s = new GameObject("TutorialSwipeBack");
+			s.AddComponent<MovieClipBehaviour>();
+			for (int i = 1; i <= 3; i++)
+			{
+				GameObject t = copyOf(GameConstants.PICKUP_TEMPLATE);
+				t.name = "TutMovebackTargetPickupTrigger_" + i;
+				t.transform.parent = s.transform;
+			}
+			return s;
+		});
+		LevelFixture.load("guzzleville_1_tut_1", () =>
+		{
+			at("TutStartPos1", new Vector3(0, 0, -2));
+			at("TutPickupPos1", new Vector3(3, 0, -2));
+			at("SwipeBackPos1", new Vector3(0, 0, 3));
+			at("TutCivSpawn1", new Vector3(-3, 0, 0));
+		});
+		Tutorial1Mission tut = Assert.IsType<Tutorial1Mission>(manager.activePrimaryMission);
+		until(text("ID_TUT_HOWDY"));
+		until(text("ID_TUT_SWIPELEFT"));
+		// a wrong swipe first: the step starts over
+		key("Horizontal", 1);
+		until(text("ID_TUT_THE_OTHER_LEFT"));
+		seen.Clear();
+		until(text("ID_TUT_SWIPELEFT"));
+		key("Horizontal", -1);
+		until(text("ID_TUT_YEEHAW"));
+		until(text("ID_TUT_SWIPE_RIGHT"));
+		key("Horizontal", 1);
+		until(text("ID_TUT_YESS"));
+		until(text("ID_TUT_SWIPE_UP"));
+		key("Vertical", 1);
+		until(text("ID_TUT_THINGS_ARE_LOOKING_UP"));
+		until(text("ID_TUT_SWIPE_DOWN"));
+		key("Vertical", -1);
+		until(text("ID_TUT_WOOOP"));
+		until(text("ID_TUT_MOVE_TO_ITEM"));
+		key("Horizontal", 1);
+		ZombieDroneBehaviour head = SnakeController.instance.currentHead;
+		GameObject item = ((PickupBehaviour)Object.FindObjectOfType(typeof(PickupBehaviour))).gameObject;
+		LevelFixture.trigger(item, head.gameObject);
+		until(text("ID_TUT_WHAT_THE"));
+		until(text("ID_TUT_BRAINZ"));
+		Assert.NotSame(head, SnakeController.instance.currentHead);
+		head = SnakeController.instance.currentHead;
+		until(text("ID_TUT_RIGHT_DOWN_LEFT"));
+		// right, down, left: each swipe reaches the next green arrow
+		string[] turns = { "Horizontal", "Vertical", "Horizontal" };
+		for (int i = 0; i < 3; i++)
+		{
+			key(turns[i], i == 0 ? 1 : -1);
+			LevelFixture.trigger(GameObject.Find("TutMovebackTargetPickupTrigger_" + (i + 1)), head.gameObject);
+			run(2);
+		}
+		Assert.Contains(text("ID_TUT_SWIPE_DOWN_THEN_LEFT"), seen);
+		until(text("ID_TUT_OH_YEAH"));
+		until(text("ID_TUT_EATHUMAN"));
+		Assert.Equal(GameConstants.PLAYERSPEED_NORMAL, SnakeController.instance.moveSpeed);
+		// the humans it sends, eaten one by one as they come
+		key("Horizontal", -1);
+		LevelExitBehaviour exit = null;
+		for (int f = 1; f < 3000 && exit == null; f++)
+		{
+			run(1);
+			if (f % 90 == 0 && GameDirector.instance.civilians.Count > 0) LevelFixture.trigger(head.gameObject, GameDirector.instance.civilians[0].gameObject);
+			exit = (LevelExitBehaviour)Object.FindObjectOfType(typeof(LevelExitBehaviour));
+		}
+		Assert.Same(tut, exit.completionMissionOnExit);
+		foreach (string id in new[] { "ID_TUT_MMMMMMMMMMMMMM", "ID_TUT_MOREBRAINSTHEBETTER", "ID_TUT_2_MORE_TO_GO", "ID_TUT_LAST_ONE" })
+			Assert.True(seen.Contains(text(id)), string.Join("|", seen));
+		Assert.False(tut.missionState.completed);
+		LevelFixture.trigger(exit.gameObject, head.gameObject);
+		run(1);
+		Assert.True(tut.missionState.completed);
+		Assert.Contains(tut, manager.completedMissions);
+	}
+
+	[Fact]
+	public void BogShotsSpeakersTalkThenTheObjectiveIsSmashedAndTheExitOpens()
+	{
+		EngineHost.RegisterPrefab("Prefabs/OffScreenIndicator", () =>
+		{
+			GameObject i = new GameObject("indicator");
+			i.AddComponent<MeshRenderer>();
+			i.AddComponent<OffScreenIndicator>();
+			return i;
+		});
+		ObjectiveDestructableBehaviour bog = null;
+		LevelFixture.load("guzzleville_3", () =>
+		{
+			// run as the skirmish screen plays the level
+			CoreApplication.instance.currentLevelOptions = new CustomMapLevelInfoVO { mapLevelInfo = MapService.instance.findLevelById("guzzleville_3"), isSkirmish = true };
+			GameObject speakers = at("intro_civ1", Vector3.zero);
+			foreach (int n in new[] { 2, 8 })
+				LevelFixture.civilian(new Vector3(n - 5, 0, 3), n).transform.parent = speakers.transform;
+			GameObject o = LevelFixture.placed("bog", "Obstacle", new Vector3(5, 0, -5));
+			GameObject gfx = at("gfx", o.transform.position);
+			gfx.transform.parent = o.transform;
+			gfx.AddComponent<MovieClipBehaviour>();
+			bog = o.AddComponent<ObjectiveDestructableBehaviour>();
+			bog.requiredAttacks = 1;
+		});
+		BogShot1Mission shot = Assert.IsType<BogShot1Mission>(Assert.Single(manager.activeMissions));
+		Assert.Same(bog, shot.BogObjective);
+		shot.objectiveTargetTotal = GameDirector.instance.adjustedZombieCount + 3;
+		until(text("ID_MISSION_BOGSHOT_INTROSPEECH_1"));
+		until(text("ID_MISSION_BOGSHOT_INTROSPEECH_2"));
+		ZombieDroneBehaviour head = LevelFixture.play();
+		// the intro turned neither speaker
+		Assert.NotNull(GameObject.Find(shot.char_1));
+		Assert.NotNull(GameObject.Find(shot.char_2));
+		key("Vertical", 1);
+		LevelExitBehaviour exit = null;
+		for (int f = 0; f < 3000 && exit == null; f++)
+		{
+			run(1);
+			if (f % 10 != 0) continue;
+			foreach (CivilianNPC civ in GameDirector.instance.civilians.ToArray()) LevelFixture.trigger(head.gameObject, civ.gameObject);
+			if (bog.isObjectiveAvailable && !bog.completed) LevelFixture.collide(bog.gameObject, head.gameObject, Vector3.back);
+			exit = (LevelExitBehaviour)Object.FindObjectOfType(typeof(LevelExitBehaviour));
+		}
+		Assert.True(bog.completed);
+		Assert.Contains("MISSION COMPLETE", seen);
+		Assert.False(shot.missionState.completed);
+		LevelFixture.trigger(exit.gameObject, head.gameObject);
+		run(1);
+		Assert.True(shot.missionState.completed);
+	}
+
+	static string text(string id)
+	{
+		return pumpkin.core.text.Localization.t(id);
+	}
+}

@@ -328,15 +328,6 @@ public class HazardTests : GameTest
 		Assert.NotEmpty(Object.FindObjectsOfType(typeof(GibBehaivour)));
 	}
 
-	static GameObject pickupTemplate()
-	{
-		GameObject p = new GameObject("pickup");
-		p.AddComponent<SphereCollider>().isTrigger = true;
-		gfx<StaticMovieClipBehaviour>(p).AddComponent<TopDownSortBehaivour>();
-		p.AddComponent<PickupBehaviour>();
-		return p;
-	}
-
 	static T till<T>(Vector3 pos, SingleSupermarketCheckoutMission mission) where T : CheckoutBehaviour
 	{
 		GameObject c = LevelFixture.placed("till", "Untagged", pos);
@@ -352,14 +343,6 @@ public class HazardTests : GameTest
 
 	SingleSupermarketCheckoutMission checkoutMission(params string[] queued)
 	{
-		EngineHost.RegisterPrefab(GameConstants.PICKUP_TEMPLATE, pickupTemplate);
-		EngineHost.RegisterPrefab("Prefabs/OffScreenIndicator", () =>
-		{
-			GameObject i = new GameObject("indicator");
-			i.AddComponent<MeshRenderer>();
-			i.AddComponent<OffScreenIndicator>();
-			return i;
-		});
 		// The mission's own loop is not run: it holds the queue the tills take from.
 		SingleSupermarketCheckoutMission m = new GameObject("mission").AddComponent<SingleSupermarketCheckoutMission>();
 		m.enabled = false;

@@ -176,6 +176,9 @@ public static class LevelFixture
 		EngineHost.RegisterPrefab("prefabs/military/Mine", mine);
 		EngineHost.RegisterPrefab("prefabs/military/Mine_shadow", () => new GameObject("shadow"));
 		EngineHost.RegisterPrefab(GameConstants.MISSION_EXIT_PORTAL, portalPrefab);
+		EngineHost.RegisterPrefab("Prefabs/OffScreenIndicator", offScreenIndicator);
+		// The plane that flies over as the military drop their mines.
+		EngineHost.RegisterPrefab("prefabs/military/PlaneAnim", () => new GameObject("plane"));
 		foreach (string p in new[] { GameConstants.FX_SMOKE_POP_PREFAB, "Prefabs/bloodDirectionalSplat", "Prefabs/bigExplosion", "prefabs/military/explosion",
 			GameConstants.FX_BLOOD_STAIN_PREFABS[0], GameConstants.FX_BLOOD_STAIN_PREFABS[1], GameConstants.FX_BLOOD_STAIN_PREFABS[2] })
 			EngineHost.RegisterPrefab(p, fxPrefab);
@@ -223,6 +226,8 @@ public static class LevelFixture
 		GameObject gfx = gfxChild(p, "gfx");
 		gfx.AddComponent<MeshRenderer>();
 		gfx.AddComponent<StaticMovieClipBehaviour>();
+		// the pickup art sorts itself on screen
+		gfx.AddComponent<TopDownSortBehaivour>();
 		p.AddComponent<PickupBehaviour>();
 		return p;
 	}
@@ -234,6 +239,14 @@ public static class LevelFixture
 		p.AddComponent<SphereCollider>().isTrigger = true;
 		p.AddComponent<LevelExitBehaviour>();
 		return p;
+	}
+
+	static GameObject offScreenIndicator()
+	{
+		GameObject i = new GameObject("indicator");
+		i.AddComponent<MeshRenderer>();
+		i.AddComponent<OffScreenIndicator>();
+		return i;
 	}
 
 	static GameObject fxPrefab()

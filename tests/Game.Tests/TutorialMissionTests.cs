@@ -1,33 +1,8 @@
-using System.Collections.Generic;
-using pumpkin.display;
-using pumpkin.text;
 using UnityEngine;
 using Xunit;
 
-public class MissionTests4 : GameTest
+public class TutorialMissionTests : MissionTest
 {
-	MissionManagerBehaviour manager { get { return MissionManagerBehaviour.instance; } }
-
-	/// What the HUD showed while frames ran: the speech bubble, confirm messages, objective bar counts.
-	readonly List<string> seen = new List<string>();
-
-	void see(string t)
-	{
-		if (t != null && !seen.Contains(t)) seen.Add(t);
-	}
-
-	void run(int frames)
-	{
-		for (int i = 0; i < frames; i++)
-		{
-			EngineHost.RunFrame();
-			if (NarritiveSpeechBehaviour.g_confirmation && NarritiveSpeechBehaviour.g_confirmation.enabled) see(NarritiveSpeechBehaviour.g_confirmation.txtField.text);
-			foreach (HUD.ConfirmQueueEntry e in HUD.instance.confirmQueue) see(e.mc.getChildByName<TextField>("txt").text);
-			DisplayObjectContainer c = HUD.instance.screenMc.getChildByName<MovieClip>("mode_container");
-			if (c.numChildren > 0) see("bar " + ((MovieClip)c.getChildAt(c.numChildren - 1)).getChildByName<TextField>("txt_count").text);
-		}
-	}
-
 	/// Runs frames until the HUD has shown text.
 	void until(string text, int frames = 900)
 	{
@@ -134,23 +109,12 @@ public class MissionTests4 : GameTest
 		Assert.Same(tut, exit.completionMissionOnExit);
 		foreach (string id in new[] { "ID_TUT_MMMMMMMMMMMMMM", "ID_TUT_MOREBRAINSTHEBETTER", "ID_TUT_2_MORE_TO_GO", "ID_TUT_LAST_ONE" })
 			Assert.True(seen.Contains(text(id)), string.Join("|", seen));
-		Assert.False(tut.missionState.completed);
-		LevelFixture.trigger(exit.gameObject, head.gameObject);
-		run(1);
-		Assert.True(tut.missionState.completed);
-		Assert.Contains(tut, manager.completedMissions);
+		enter(exit, head, tut);
 	}
 
 	[Fact]
 	public void BogShotsSpeakersTalkThenTheObjectiveIsSmashedAndTheExitOpens()
 	{
-		EngineHost.RegisterPrefab("Prefabs/OffScreenIndicator", () =>
-		{
-			GameObject i = new GameObject("indicator");
-			i.AddComponent<MeshRenderer>();
-			i.AddComponent<OffScreenIndicator>();
-			return i;
-		});
 		ObjectiveDestructableBehaviour bog = null;
 		LevelFixture.load("guzzleville_3", () =>
 		{
@@ -159,12 +123,7 @@ public class MissionTests4 : GameTest
 			GameObject speakers = at("intro_civ1", Vector3.zero);
 			foreach (int n in new[] { 2, 8 })
 				LevelFixture.civilian(new Vector3(n - 5, 0, 3), n).transform.parent = speakers.transform;
-			GameObject o = LevelFixture.placed("bog", "Obstacle", new Vector3(5, 0, -5));
-			GameObject gfx = at("gfx", o.transform.position);
-			gfx.transform.parent = o.transform;
-			gfx.AddComponent<MovieClipBehaviour>();
-			bog = o.AddComponent<ObjectiveDestructableBehaviour>();
-			bog.requiredAttacks = 1;
+			bog = objective("bog", new Vector3(5, 0, -5));
 		});
 		BogShot1Mission shot = Assert.IsType<BogShot1Mission>(Assert.Single(manager.activeMissions));
 		Assert.Same(bog, shot.BogObjective);
@@ -176,21 +135,10 @@ public class MissionTests4 : GameTest
 		Assert.NotNull(GameObject.Find(shot.char_1));
 		Assert.NotNull(GameObject.Find(shot.char_2));
 		key("Vertical", 1);
-		LevelExitBehaviour exit = null;
-		for (int f = 0; f < 3000 && exit == null; f++)
-		{
-			run(1);
-			if (f % 10 != 0) continue;
-			foreach (CivilianNPC civ in GameDirector.instance.civilians.ToArray()) LevelFixture.trigger(head.gameObject, civ.gameObject);
-			if (bog.isObjectiveAvailable && !bog.completed) LevelFixture.collide(bog.gameObject, head.gameObject, Vector3.back);
-			exit = (LevelExitBehaviour)Object.FindObjectOfType(typeof(LevelExitBehaviour));
-		}
+		LevelExitBehaviour exit = exitOpens(head, shot, true);
 		Assert.True(bog.completed);
 		Assert.Contains("MISSION COMPLETE", seen);
-		Assert.False(shot.missionState.completed);
-		LevelFixture.trigger(exit.gameObject, head.gameObject);
-		run(1);
-		Assert.True(shot.missionState.completed);
+		enter(exit, head, shot);
 	}
 
 	static string text(string id)

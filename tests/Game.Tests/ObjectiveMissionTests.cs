@@ -1,51 +1,9 @@
 using System.Collections.Generic;
-using pumpkin.display;
-using pumpkin.text;
 using UnityEngine;
 using Xunit;
 
-public class MissionTests2 : GameTest
+public class ObjectiveMissionTests : MissionTest
 {
-	MissionManagerBehaviour manager { get { return MissionManagerBehaviour.instance; } }
-
-	ZombieDroneBehaviour play(string levelId, System.Action extras = null)
-	{
-		EngineHost.RegisterPrefab("Prefabs/OffScreenIndicator", () =>
-		{
-			GameObject i = new GameObject("indicator");
-			i.AddComponent<MeshRenderer>();
-			i.AddComponent<OffScreenIndicator>();
-			return i;
-		});
-		LevelFixture.load(levelId, extras);
-		ZombieDroneBehaviour head = LevelFixture.play();
-		EngineHost.SetAxis("Vertical", 1);
-		EngineHost.RunFrame();
-		EngineHost.SetAxis("Vertical", 0);
-		return head;
-	}
-
-	T levelMission<T>() where T : MissionBehaviour
-	{
-		return (T)manager.activeMissions.Find(m => m is T);
-	}
-
-	/// Every message the HUD's confirm queue showed, read after each frame.
-	readonly List<string> hud = new List<string>();
-
-	void run(int frames)
-	{
-		for (int i = 0; i < frames; i++)
-		{
-			foreach (HUD.ConfirmQueueEntry e in HUD.instance.confirmQueue)
-			{
-				string t = e.mc.getChildByName<TextField>("txt").text;
-				if (!hud.Contains(t)) hud.Add(t);
-			}
-			EngineHost.RunFrame();
-		}
-	}
-
 	/// The line moving up, its drones spaced out behind the head as they follow it.
 	ZombieDroneBehaviour spreadLine(ZombieDroneBehaviour head, int followers)
 	{
@@ -76,8 +34,8 @@ public class MissionTests2 : GameTest
 		Assert.False(SnakeController.instance.isGameOver);
 		Assert.Equal(3, mines.missionState.count);
 		Assert.True(mines.missionState.completed);
-		Assert.Contains("DISARM 3 MINES", hud);
-		Assert.Contains("COMPLETED: DISARM 3 MINES", hud);
+		Assert.Contains("DISARM 3 MINES", seen);
+		Assert.Contains("COMPLETED: DISARM 3 MINES", seen);
 	}
 
 	/// A civilian of the level, placed by name.
@@ -89,56 +47,14 @@ public class MissionTests2 : GameTest
 		return c.GetComponent<CivilianNPC>();
 	}
 
-	/// A destructable objective of the level: smashed by one hit of the head once it is the target.
-	static ObjectiveDestructableBehaviour objective(string name, Vector3 pos)
-	{
-		GameObject o = LevelFixture.placed(name, "Obstacle", pos);
-		GameObject gfx = new GameObject("gfx");
-		gfx.transform.parent = o.transform;
-		gfx.AddComponent<MeshRenderer>();
-		gfx.AddComponent<MovieClipBehaviour>();
-		ObjectiveDestructableBehaviour d = o.AddComponent<ObjectiveDestructableBehaviour>();
-		d.requiredAttacks = 1;
-		d.hudIcon = "icon_" + name;
-		d.hudObjectiveProgressDesc = "Smash " + name;
-		return d;
-	}
-
-	/// The counts the HUD's objective progress bars showed.
-	readonly List<string> progress = new List<string>();
-
-	void recordProgress()
-	{
-		DisplayObjectContainer c = HUD.instance.screenMc.getChildByName<MovieClip>("mode_container");
-		if (c.numChildren == 0) return;
-		string t = ((MovieClip)c.getChildAt(c.numChildren - 1)).getChildByName<TextField>("txt_count").text;
-		if (progress.Count == 0 || progress[progress.Count - 1] != t) progress.Add(t);
-	}
-
 	/// Plays as the player would until the mission's exit portal opens: eats the civilians that
 	/// come, smashes each objective that becomes the target; then enters the portal.
-	void playToTheExit(ZombieDroneBehaviour head, MissionBehaviour mission, int frames = 3000)
+	void playToTheExit(ZombieDroneBehaviour head, MissionBehaviour mission)
 	{
-		LevelExitBehaviour exit = null;
-		for (int f = 0; f < frames && exit == null; f++)
-		{
-			run(1);
-			recordProgress();
-			if (f % 10 != 0) continue;
-			foreach (CivilianNPC civ in GameDirector.instance.civilians.ToArray()) LevelFixture.trigger(head.gameObject, civ.gameObject);
-			foreach (ObjectiveDestructableBehaviour o in (ObjectiveDestructableBehaviour[])Object.FindObjectsOfType(typeof(ObjectiveDestructableBehaviour)))
-				if (o.isObjectiveAvailable && !o.completed) LevelFixture.collide(o.gameObject, head.gameObject, Vector3.back);
-			foreach (LevelExitBehaviour e in (LevelExitBehaviour[])Object.FindObjectsOfType(typeof(LevelExitBehaviour)))
-				if (e.isOpen && e.completionMissionOnExit == mission) exit = e;
-		}
-		Assert.NotNull(exit);
+		LevelExitBehaviour exit = exitOpens(head, mission, true);
 		// the objective bars counted down to done
-		Assert.Contains("0", progress);
-		Assert.False(mission.missionState.completed);
-		LevelFixture.trigger(exit.gameObject, head.gameObject);
-		run(1);
-		Assert.True(mission.missionState.completed);
-		Assert.Contains(mission, manager.completedMissions);
+		Assert.Contains("bar 0", seen);
+		enter(exit, head, mission);
 	}
 
 	[Fact]
@@ -156,7 +72,7 @@ public class MissionTests2 : GameTest
 		camp.objectiveTargetTotal = GameDirector.instance.adjustedZombieCount + 3;
 		playToTheExit(head, camp);
 		Assert.True(target.completed);
-		Assert.Contains("MISSION COMPLETE", hud);
+		Assert.Contains("MISSION COMPLETE", seen);
 	}
 
 	[Fact]
@@ -175,16 +91,9 @@ public class MissionTests2 : GameTest
 		Assert.True(towers.TrueForAll(t => t.completed));
 	}
 
-	/// The plane that drops the mines.
-	static void militaryPrefabs()
-	{
-		EngineHost.RegisterPrefab("prefabs/military/PlaneAnim", () => new GameObject("plane"));
-	}
-
 	[Fact]
 	public void TheObjectiveUnderFireOpensTheExitOnceSmashed()
 	{
-		militaryPrefabs();
 		ObjectiveDestructableBehaviour target = null;
 		ZombieDroneBehaviour head = play("guzzleville_8", () => target = objective("depot", new Vector3(5, 0, -5)));
 		SingleObjectiveWithMissionWithMillitary depot = levelMission<SingleObjectiveWithMissionWithMillitary>();
@@ -196,7 +105,6 @@ public class MissionTests2 : GameTest
 	[Fact]
 	public void TheLawnPartyIntroFocusesItsSoldierAndTheWaveOpensTheExit()
 	{
-		militaryPrefabs();
 		ZombieDroneBehaviour head = play("guzzleville_6", () =>
 		{
 			named("narr_soldier_1", new Vector3(3, 0, 3));
@@ -206,6 +114,6 @@ public class MissionTests2 : GameTest
 		Assert.Equal("narr_soldier_1", ((LevelIntroBehaviour)Object.FindObjectOfType(typeof(LevelIntroBehaviour))).targetCivilian.name);
 		lawn.objectiveTotal = GameDirector.instance.adjustedZombieCount + 4;
 		playToTheExit(head, lawn);
-		Assert.Contains("MISSION COMPLETE", hud);
+		Assert.Contains("MISSION COMPLETE", seen);
 	}
 }

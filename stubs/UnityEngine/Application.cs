@@ -34,7 +34,7 @@ namespace UnityEngine
 			{
 				if (s_persistentDataPath == null)
 				{
-					string local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+					string local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
 					if (string.IsNullOrEmpty(local)) local = Path.GetTempPath();
 					s_persistentDataPath = Path.Combine(local, "engine-standin-game");
 					Directory.CreateDirectory(s_persistentDataPath);

@@ -51,13 +51,7 @@ public class LevelExitBehaviour : MonoBehaviour
 			return;
 		}
 
-		// The head is hit either by its own collider or by the zomtrigger sphere it carries.
-		ZombieDroneBehaviour drone = other.GetComponent<ZombieDroneBehaviour>();
-		if (!drone && other.transform.parent)
-		{
-			drone = other.transform.parent.GetComponent<ZombieDroneBehaviour>();
-		}
-		if (!drone || !SnakeController.instance || SnakeController.instance.currentHead != drone)
+		if (!PickupBehaviour.currentHead(other))
 		{
 			return;
 		}

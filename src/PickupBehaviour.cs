@@ -63,6 +63,24 @@ public class PickupBehaviour : MonoBehaviour
 		unregister();
 	}
 
+	/// <summary>
+	/// The conga line's current head, when it is what entered the trigger: by its own collider or by
+	/// the zomtrigger sphere it carries. Null for anything else.
+	/// </summary>
+	public static ZombieDroneBehaviour currentHead(Collider other)
+	{
+		ZombieDroneBehaviour drone = other.GetComponent<ZombieDroneBehaviour>();
+		if (!drone && other.transform.parent)
+		{
+			drone = other.transform.parent.GetComponent<ZombieDroneBehaviour>();
+		}
+		if (!drone || !SnakeController.instance || SnakeController.instance.currentHead != drone)
+		{
+			return null;
+		}
+		return drone;
+	}
+
 	void OnTriggerEnter(Collider other)
 	{
 		if (m_PhaseId != PHASE_LANDED)
@@ -70,13 +88,8 @@ public class PickupBehaviour : MonoBehaviour
 			return;
 		}
 
-		// The head is hit either by its own collider or by the zomtrigger sphere it carries.
-		ZombieDroneBehaviour drone = other.GetComponent<ZombieDroneBehaviour>();
-		if (!drone && other.transform.parent)
-		{
-			drone = other.transform.parent.GetComponent<ZombieDroneBehaviour>();
-		}
-		if (!drone || !SnakeController.instance || SnakeController.instance.currentHead != drone)
+		ZombieDroneBehaviour drone = currentHead(other);
+		if (!drone)
 		{
 			return;
 		}

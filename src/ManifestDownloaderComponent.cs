@@ -176,7 +176,7 @@ public class ManifestDownloaderComponent : CoreComponentBehaviour
 		m_SummaryInProgress = true;
 		m_LastValidManifestSummary = null;
 		
-		string absCheckUrl = this.manifestCheckUrl + "?psig=" + this.generatePlatformIdentifier() + "&aid=" + BuildInfoBehaviour.buildName + "&aver=" + BuildInfoBehaviour.buildVersion + "&buildId=" + BuildInfoBehaviour.buildInfo.buildId + "&mver=" + cManifestVersionStr + "&luid=" + UUID.cacheduuid + "&suid=" + (UUID.isLocal ? null : UUID.uuid) + "&dc=" + PlayerPrefs.GetInt("_developer_manifest_code=", 0);
+		string absCheckUrl = this.manifestCheckUrl + "?psig=" + this.generatePlatformIdentifier() + "&aid=" + BuildInfoBehaviour.buildName + "&aver=" + BuildInfoBehaviour.buildVersion + "&buildId=" + BuildInfoBehaviour.buildInfo.buildId + "&mver=" + cManifestVersionStr + "&luid=" + UUID.cacheduuid + "&suid=" + (UUID.isLocal ? null : UUID.uuid) + "&dc=" + PlayerPrefs.GetInt("_developer_manifest_code", 0);
 		if (this.verboseLogging)
 		{
 			Debug.Log("CoGetManifestSummary absCheckUrl=" + absCheckUrl);

@@ -88,8 +88,32 @@ public static class Program
 	{
 		StringBuilder sb = new StringBuilder();
 		if (stage != null) print(stage, 0, 0, sb);
+		if (SnakeController.instance) printLevel(sb);
 		foreach (string gui in EngineHost.guiLines) sb.AppendLine("gui " + gui);
 		return sb.ToString().TrimEnd();
+	}
+
+	/// The level's objects a player would see: each solid or trigger object within its bounds (tag, or
+	/// name when it has none) at its x, z, and the clips shown in the level (the speech bubbles) with their text.
+	static void printLevel(StringBuilder sb)
+	{
+		Bounds bounds = VeryBasicLevelBuilderBehaviour.instance.m_BoundsRestriction;
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(Collider)))
+		{
+			Collider c = (Collider)o;
+			GameObject go = c.gameObject;
+			// not the bounds, nor a part of a body (the head's trigger)
+			if (!c.enabled || go.layer == 2 || (c.attachedRigidbody && c.attachedRigidbody.gameObject != go) || !bounds.Contains(go.transform.position)) continue;
+			string name = go == SnakeController.instance.currentHead?.gameObject ? "head" : go.tag != "Untagged" ? go.tag : go.name;
+			sb.Append("level ").Append(name).Append(" (").Append(Mathf.RoundToInt(go.transform.position.x)).Append(", ").Append(Mathf.RoundToInt(go.transform.position.z)).AppendLine(")");
+		}
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(MovieClipBehaviour)))
+		{
+			Stage clips = ((MovieClipBehaviour)o).stage;
+			StringBuilder clip = new StringBuilder();
+			if (clips != null) print(clips, 0, 1, clip);
+			if (clip.ToString().Contains('"')) sb.Append(clip);
+		}
 	}
 
 	/// A child's name in a path: its name, or #index when it has none.

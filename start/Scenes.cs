@@ -1,5 +1,7 @@
 // The host's part of the scenes whose content is the project's own: each builder adds the project's
-// components that the engine scene held. Level art and placed objects are not here.
+// components that the engine scene held. Level art and the objects one level places are not here.
+using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public static class Scenes
@@ -9,6 +11,10 @@ public static class Scenes
 		EngineHost.RegisterScene(GameConstants.LEVEL_MENU, menu);
 		EngineHost.RegisterScene(GameConstants.CREDITS_LEVEL, credits);
 		EngineHost.RegisterScene(GameConstants.LEVEL_GAMBLE, routlette);
+		// every level scene the map names
+		foreach (Match m in Regex.Matches(File.ReadAllText(Path.Combine(EngineHost.resourcesPath, "levelData/local_Towns_all.json")), "\"unityLevelName\":\\s*\"([^\"]+)\""))
+			EngineHost.RegisterScene(m.Groups[1].Value, level);
+		EngineHost.RegisterScene("guzzleville_1_tut_1", tutorial);
 		// art the screens find by class: the perk slot templates, the sound controls
 		pumpkin.display.MovieClip.artChildren["loadout_container"] = new string[] { "StoreItemIcon" };
 		pumpkin.display.MovieClip.artChildren["SoundOptionsRow"] = new string[] { "SoundControlsContainer" };
@@ -36,6 +42,7 @@ public static class Scenes
 		app.AddComponent<BuildInfoBehaviour>();
 		app.AddComponent<CongaCoreAppConfigurator>();
 		app.AddComponent<BetaUserCheckVersion>();
+		app.AddComponent<PlatformAppRatingComponent>();
 		child<ManifestDownloaderComponent>(app, 100).configSectionName = ManifestDownloaderComponent.SECTION_NAME;
 		child<AnalyticsComponent>(app, 90).configSectionName = AnalyticsComponent.SECTION_NAME;
 		child<LoadingScreenComponent>(app, 80);
@@ -67,6 +74,78 @@ public static class Scenes
 		GameObject screen = new GameObject("RoutletteScreen");
 		screen.AddComponent<MovieClipBehaviour>();
 		screen.AddComponent<RoutletteScreen>();
+	}
+
+	/// A game level: what every level scene holds besides its art. The bounds, walled (the head dies
+	/// on a wall), the level object with its director, builder, managers and HUD, the intro, the
+	/// camera, the snake and the confirm pop-ups.
+	public static void level()
+	{
+		levelCommon();
+		GameObject bounds = new GameObject(GameConstants.OBJECT_LEVEL_BOUNDS_NAME);
+		BoxCollider box = bounds.AddComponent<BoxCollider>();
+		box.size = new Vector3(40, 1, 40);
+		box.isTrigger = true;
+		bounds.layer = 2;
+		for (int side = 0; side < 4; side++)
+		{
+			GameObject wall = new GameObject("Wall");
+			wall.tag = "Obstacle";
+			wall.transform.position = side < 2 ? new Vector3(side == 0 ? -21 : 21, 0, 0) : new Vector3(0, 0, side == 2 ? -21 : 21);
+			wall.AddComponent<BoxCollider>().size = side < 2 ? new Vector3(2, 1, 44) : new Vector3(44, 1, 2);
+		}
+
+		GameObject level = new GameObject("Level");
+		level.AddComponent<GameDirector>();
+		level.AddComponent<LevelDataBehaviour>();
+		level.AddComponent<VeryBasicLevelBuilderBehaviour>();
+		level.AddComponent<PauseManager>();
+		level.AddComponent<MissionManagerBehaviour>();
+		level.AddComponent<PerkManagerBehaviour>();
+		level.AddComponent<ComboManagerBehaviour>();
+		level.AddComponent<SwipeController>().samplePoints = new System.Collections.Generic.List<Vector2>();
+		level.AddComponent<HUD>();
+		new GameObject("GamePerformanceMonitor").AddComponent<GamePerformanceMonitorBehaviour>();
+		new GameObject("LevelIntro").AddComponent<LevelIntroBehaviour>();
+		new GameObject("LevelInstanceObjects");
+
+		GameObject cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.transform.position = new Vector3(0, 20, 0);
+		cam.AddComponent<Camera>().orthographicSize = 7.5f;
+		cam.AddComponent<CameraFollowBehaivour>();
+
+		GameObject snake = new GameObject("Snake");
+		ZombieFollow follow = snake.AddComponent<ZombieFollow>();
+		follow.segments = new System.Collections.Generic.List<Transform>();
+		follow.zombieGOs = new System.Collections.Generic.List<ZombieDroneBehaviour>();
+		follow.dronePrefabs = new System.Collections.Generic.List<string>();
+		follow.segmentSpacing = 0.6f;
+		SnakeController sc = snake.AddComponent<SnakeController>();
+		sc.swipeController = SwipeController.instance;
+		sc.moveSpeed = GameConstants.PLAYERSPEED_NORMAL;
+
+		confirmPopup("XAnim");
+		confirmPopup("IGConfirmPlus");
+	}
+
+	/// The tutorial level, with the places its steps send the line to.
+	public static void tutorial()
+	{
+		level();
+		string[] places = { "TutStartPos1", "TutPickupPos1", "SwipeBackPos1", "TutCivSpawn1" };
+		Vector3[] at = { new Vector3(0, 0, -2), new Vector3(3, 0, -2), new Vector3(0, 0, 3), new Vector3(-3, 0, 0) };
+		for (int i = 0; i < places.Length; i++) new GameObject(places[i]).transform.position = at[i];
+	}
+
+	static void confirmPopup(string name)
+	{
+		GameObject go = new GameObject(name);
+		GameObject clip = new GameObject("mc");
+		clip.transform.parent = go.transform;
+		clip.AddComponent<MeshRenderer>();
+		clip.AddComponent<StaticMovieClipBehaviour>();
+		go.AddComponent<IGPlayerConfirmFollow>();
 	}
 
 	/// What a scene loaded after the menu holds besides its screen: the overlay camera, its copy of

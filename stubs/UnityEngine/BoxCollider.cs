@@ -41,11 +41,16 @@ namespace UnityEngine
 
 		internal override float distanceTo(Vector3 point)
 		{
+			float radius;
+			return (point - core(point, out radius)).magnitude;
+		}
+
+		internal override Vector3 core(Vector3 toward, out float radius)
+		{
+			radius = 0f;
 			Vector3 middle, half;
 			frameBox(out middle, out half);
-			Vector3 q = toFrame(point);
-			Vector3 closest = Vector3.Min(Vector3.Max(q, middle - half), middle + half);
-			return (q - closest).magnitude;
+			return fromFrame(Vector3.Min(Vector3.Max(toFrame(toward), middle - half), middle + half));
 		}
 
 		internal override bool raycast(Vector3 origin, Vector3 direction, float maxDistance, out float distance, out Vector3 normal)

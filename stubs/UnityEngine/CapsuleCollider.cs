@@ -69,6 +69,13 @@ namespace UnityEngine
 			return bounds;
 		}
 
+		internal override Vector3 core(Vector3 toward, out float radius)
+		{
+			Vector3 a, b;
+			worldShape(out a, out b, out radius);
+			return closestOnSegment(toward, a, b);
+		}
+
 		internal override float distanceTo(Vector3 point)
 		{
 			Vector3 a, b;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Collider (engine not available): a shape placed by its transform that Physics queries answer from; no simulation, no contact messages.
+// Stand-in for UnityEngine.Collider (engine not available): a shape placed by its transform that Physics queries and the fixed step's contacts answer from.
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -49,6 +49,14 @@ namespace UnityEngine
 		internal virtual float distanceTo(Vector3 point)
 		{
 			return float.PositiveInfinity;
+		}
+
+		// The shape as a core nearest to toward, rounded by radius: a sphere's centre, the nearest
+		// point of a capsule's segment, or of a box (radius 0).
+		internal virtual Vector3 core(Vector3 toward, out float radius)
+		{
+			radius = 0f;
+			return transform.position;
 		}
 
 		// Where a ray (unit direction) first enters the shape within maxDistance. A ray that starts

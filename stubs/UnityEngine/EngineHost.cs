@@ -48,6 +48,7 @@ namespace UnityEngine
 			s_pendingDestroys.Clear();
 			s_timedDestroys.Clear();
 			s_fixedAccumulator = 0;
+			Physics.s_contacts.Clear();
 			s_buildingPrefab = 0;
 			Time.reset();
 			Application.s_pendingLevel = null;
@@ -273,6 +274,7 @@ namespace UnityEngine
 				runStarts();
 				Time.s_inFixedStep = true;
 				forEachLive(mb => mb.messages.FixedUpdate);
+				Physics.step(Time.s_fixedDeltaTime);
 				Coroutine.resume(Coroutine.WaitFixed);
 				Time.s_inFixedStep = false;
 			}

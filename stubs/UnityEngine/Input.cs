@@ -65,11 +65,20 @@ namespace UnityEngine
 			return false;
 		}
 
-		// The value the host set for the axis (0 if none).
+		// The value the host set for the axis; else, as the engine's default axes, the arrow keys and
+		// W/A/S/D held this frame for "Horizontal" and "Vertical" (0 for other axes).
 		public static float GetAxis(string axisName)
 		{
 			float v;
-			return axisName != null && s_axes.TryGetValue(axisName, out v) ? v : 0f;
+			if (axisName != null && s_axes.TryGetValue(axisName, out v)) return v;
+			if (axisName == "Horizontal") return keyAxis(KeyCode.RightArrow, KeyCode.D) - keyAxis(KeyCode.LeftArrow, KeyCode.A);
+			if (axisName == "Vertical") return keyAxis(KeyCode.UpArrow, KeyCode.W) - keyAxis(KeyCode.DownArrow, KeyCode.S);
+			return 0f;
+		}
+
+		static float keyAxis(KeyCode arrow, KeyCode letter)
+		{
+			return GetKey(arrow) || GetKey(letter) ? 1f : 0f;
 		}
 
 		internal static KeyCode mouseKey(int button)

@@ -1,12 +1,13 @@
-// Stand-in for UnityEngine.Random (engine not available): seedable, deterministic random numbers.
+// Stand-in for UnityEngine.Random (engine not available): seedable random numbers, seeded from the clock at start.
 using System;
 
 namespace UnityEngine
 {
 	public sealed class Random
 	{
-		static int s_Seed;
-		static System.Random s_Rng = new System.Random(0);
+		// Seeded from the clock at start, as the engine does (EngineHost.Reset fixes it for tests).
+		static int s_Seed = Environment.TickCount;
+		static System.Random s_Rng = new System.Random(s_Seed);
 
 		Random() { }
 

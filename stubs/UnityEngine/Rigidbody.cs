@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody (engine not available): keeps its motion state; forces change velocity at once, nothing is simulated.
+// Stand-in for UnityEngine.Rigidbody (engine not available): keeps its motion state; forces change velocity at once, and Physics' fixed step moves the body.
 namespace UnityEngine
 {
 	public class Rigidbody : Component
@@ -6,6 +6,7 @@ namespace UnityEngine
 		internal Vector3 m_velocity = Vector3.zero;
 		internal Vector3 m_angularVelocity = Vector3.zero;
 		internal float m_mass = 1f;
+		internal float m_drag;
 		internal bool m_isKinematic;
 		internal RigidbodyConstraints m_constraints = RigidbodyConstraints.None;
 
@@ -25,6 +26,12 @@ namespace UnityEngine
 		{
 			get { return m_mass; }
 			set { m_mass = value; }
+		}
+
+		public float drag
+		{
+			get { return m_drag; }
+			set { m_drag = value; }
 		}
 
 		public bool isKinematic

@@ -33,6 +33,12 @@ namespace UnityEngine
 			return new Bounds(worldCenter(), Vector3.one * (2f * worldRadius()));
 		}
 
+		internal override Vector3 core(Vector3 toward, out float radius)
+		{
+			radius = worldRadius();
+			return worldCenter();
+		}
+
 		internal override float distanceTo(Vector3 point)
 		{
 			return Mathf.Max(0f, (point - worldCenter()).magnitude - worldRadius());

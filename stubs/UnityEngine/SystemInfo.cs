@@ -1,5 +1,9 @@
-// Stand-in for UnityEngine.SystemInfo (engine not available): fixed values describing a plain desktop with no graphics device.
+// Stand-in for UnityEngine.SystemInfo (engine not available): a plain desktop with no graphics device; processors, memory and the
+// device id come from this machine.
+using System;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -7,7 +11,7 @@ namespace UnityEngine
 	{
 		public static string deviceModel { get { return "Stand-in desktop"; } }
 		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
-		public static string deviceUniqueIdentifier { get { return "0123456789abcdef0123456789abcdef01234567"; } }
+		public static string deviceUniqueIdentifier { get { return Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName))).ToLowerInvariant(); } }
 		public static int graphicsDeviceID { get { return 0; } }
 		public static string graphicsDeviceName { get { return "Null Device"; } }
 		public static string graphicsDeviceVendor { get { return "None"; } }
@@ -19,7 +23,7 @@ namespace UnityEngine
 		public static int maxTextureSize { get { return 4096; } }
 		public static NPOTSupport npotSupport { get { return NPOTSupport.Full; } }
 		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
-		public static int processorCount { get { return 4; } }
+		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static string processorType { get { return "Stand-in CPU"; } }
 		public static int supportedRenderTargetCount { get { return 4; } }
 		public static bool supports3DTextures { get { return true; } }
@@ -35,6 +39,6 @@ namespace UnityEngine
 		public static bool supportsStencil { get { return true; } }
 		public static bool supportsVertexPrograms { get { return true; } }
 		public static bool supportsVibration { get { return false; } }
-		public static int systemMemorySize { get { return 4096; } }
+		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20); } }
 	}
 }

@@ -36,11 +36,15 @@ public class GameplayTests : GameTest
 		return civ;
 	}
 
-	/// Eats the civilian with the head and runs the frames the kill takes to be counted.
-	static void eat(ZombieDroneBehaviour head, CivilianNPC civ, int frames = 20)
+	/// Runs frames, the line lapping, while the head runs into the civilian put in its way and the
+	/// kill is counted.
+	static void eat(int frames = 20)
 	{
-		LevelFixture.trigger(head.gameObject, civ.gameObject);
-		EngineHost.RunFrames(frames);
+		for (int i = 0; i < frames; i++)
+		{
+			EngineHost.RunFrame();
+			LevelFixture.lap();
+		}
 	}
 
 	[Fact]
@@ -62,14 +66,12 @@ public class GameplayTests : GameTest
 		Assert.Equal(new Vector3(1, 0, 0), snake.m_PlayerMoveVec);
 		Assert.False(snake.lastGestureMoveWasValue);
 
+		// Once the head has spent the speed it had up, the line runs straight.
+		EngineHost.RunFrames(10);
 		ZombieFollow.instance.OnPickupCivilian("Bob", "civi_1");
 		ZombieFollow.instance.OnPickupCivilian("Sue", "civi_2");
 		Vector3 start = head.transform.position;
-		for (int i = 1; i <= 20; i++)
-		{
-			head.transform.position = start + new Vector3(0.25f * i, 0, 0);
-			EngineHost.RunFrame();
-		}
+		EngineHost.RunFrames(20);
 		List<Transform> segments = ZombieFollow.instance.segments;
 		Assert.Equal(2, segments.Count);
 		float spacing = ZombieFollow.instance.segmentSpacing;
@@ -81,9 +83,8 @@ public class GameplayTests : GameTest
 	[Fact]
 	public void EatingACivilianAddsAZombieCountsAKillAndBuildsACombo()
 	{
-		ZombieDroneBehaviour head = startLevel();
-		EngineHost.SetAxis("Vertical", 1);
-		EngineHost.RunFrame();
+		startLevel();
+		LevelFixture.key("Horizontal", 1);
 		int kills = 0;
 		snake.eventDispatcher.addEventListener(KillCivilianEvent.KILL_CIVILIAN_EVENT, delegate { kills++; });
 		DisplayObjectContainer feedback = HUD.instance.screenMc.getChildByName<MovieClip>("feedback_confirm_container");
@@ -92,11 +93,11 @@ public class GameplayTests : GameTest
 		for (int i = 0; i < 9; i++)
 		{
 			Assert.Empty(GameDirector.instance.pickups);
-			CivilianNPC civ = civilian(head.transform.position, 1 + i % 3);
+			CivilianNPC civ = civilian(LevelFixture.ahead(1.2f), 1 + i % 3);
 			// The last one always drops pickups, the others never.
 			civ.destroyPickupChance = i == 8 ? 0 : 100;
 			civ.m_CurrPanicPickupCount = 0;
-			eat(head, civ);
+			eat();
 			if (feedback.numChildren > 0) messages.Add(feedback.getChildAt(feedback.numChildren - 1).name);
 		}
 		Assert.NotEmpty(GameDirector.instance.pickups);
@@ -132,16 +133,31 @@ public class GameplayTests : GameTest
 
 		Assert.True(played(SfxConstants.SFX_HUMAN_PANIC_FEMALE_ALL));
 		Assert.Equal(CivilianNPC.STATE_PANIC, near.npcState);
+		// It runs at its panic speed, less what its body's drag takes in the physics step.
 		EngineHost.RunFrame();
-		Assert.Equal(near.panicSpeed, near.rigidbody.velocity.magnitude, 3);
+		Assert.Equal(near.panicSpeed, near.rigidbody.velocity.magnitude * (1 + Time.fixedDeltaTime * near.rigidbody.drag), 3);
 		Assert.NotEqual(CivilianNPC.STATE_PANIC, far.npcState);
 		Assert.Contains(far.npcName, new[] { "Bob Smith", "Gary Hull" });
 		Assert.Contains(near.npcName, new[] { "Jane Doe", "Sue Ellen" });
 	}
 
+	/// The line moving right (along the top, clear of the walls) with followers spread out behind
+	/// the head, their colliders on. They join one at a time as eaten civilians do: added at once,
+	/// they would stand on one spot, where their colliders stop the head.
 	ZombieDroneBehaviour movingLine(int followers)
 	{
-		return LevelFixture.moving(startLevel(), followers);
+		ZombieDroneBehaviour head = startLevel();
+		LevelFixture.key("Horizontal", 1);
+		for (int i = 0; i < followers; i++)
+		{
+			ZombieFollow.instance.OnPickupCivilian("Bob", "civi_1");
+			EngineHost.RunFrames(4);
+		}
+		EngineHost.RunFrames(10);
+		snake.forceColliderQueue();
+		// No extra lives from the loadout: the first fatal hit ends the run.
+		snake.zombieLives = 0;
+		return head;
 	}
 
 
@@ -149,18 +165,34 @@ public class GameplayTests : GameTest
 	public void HittingAWallOrItsOwnLineHeadOnEndsTheRunAndBreaksTheLine()
 	{
 		ZombieDroneBehaviour head = movingLine(4);
-		GameObject wall = LevelFixture.placed("wall", "Obstacle", head.transform.position + Vector3.forward);
 		List<ZombieDroneBehaviour> line = ZombieFollow.instance.zombieGOs;
+		float z = head.transform.position.z;
 
-		// A glancing hit, and touching the zombies right behind the head, are ignored.
-		LevelFixture.collide(head.gameObject, wall, Vector3.right);
-		LevelFixture.collide(head.gameObject, line[1].gameObject, Vector3.back);
+		// A glancing hit on a wall just beside the way (it pushes the head aside) is ignored.
+		LevelFixture.placed("wall", "Obstacle", LevelFixture.ahead(1.5f) + Vector3.back * 0.7f);
+		EngineHost.RunFrames(20);
+		Assert.True(head.transform.position.z > z);
 		Assert.False(snake.isGameOver);
 
-		LevelFixture.collide(head.gameObject, line[3].gameObject, Vector3.back);
+		// So is running into the zombies right behind the head in a tight turn: up and back left,
+		// into line[0] (nearer than their two radii) ...
+		LevelFixture.key("Vertical", 1);
+		LevelFixture.key("Horizontal", -1);
+		float nearest = float.MaxValue;
+		for (int i = 0; i < 10; i++)
+		{
+			EngineHost.RunFrame();
+			nearest = Mathf.Min(nearest, (line[0].transform.position - head.transform.position).magnitude);
+		}
+		Assert.InRange(nearest, 0f, 0.5f);
+		Assert.False(snake.isGameOver);
+
+		// ... then down, onto line[2], ignored too, and on into line[3], head-on.
+		LevelFixture.key("Vertical", -1);
+		for (int i = 0; i < 10 && !snake.isGameOver; i++) EngineHost.RunFrame();
 		Assert.True(snake.isGameOver);
 		Assert.False(snake.playerInputEnabled);
-		EngineHost.RunFrames(30);
+		EngineHost.RunFrames(40);
 		Assert.False(head);
 		Assert.False(line[3]);
 	}
@@ -173,15 +205,21 @@ public class GameplayTests : GameTest
 		snake.OnLifeLost(hit);
 		Assert.False(snake.isGameOver);
 
-		ZombieDroneBehaviour head = LevelFixture.moving(LevelFixture.play(), 0);
-		GameObject wall = LevelFixture.placed("wall", "Obstacle", head.transform.position + Vector3.forward);
+		LevelFixture.moving(LevelFixture.play(), 0);
+		GameObject wall = LevelFixture.placed("wall", "Obstacle", LevelFixture.ahead());
 		snake.setNoDeathForSeconds(1);
-		LevelFixture.collide(head.gameObject, wall, Vector3.back);
+		EngineHost.RunFrames(3);
+		// The head ran into the wall head-on: its slow motion runs, the run goes on.
+		Assert.True(snake.isSelfCollideBulletTime);
 		Assert.False(snake.isGameOver);
 
-		// The hit's slow motion stretches the timer's second.
+		// The hit's slow motion stretches the timer's second. Then the head turns off along the
+		// wall and runs into it again.
 		EngineHost.RunFrames(150);
-		LevelFixture.collide(head.gameObject, wall, Vector3.back);
+		LevelFixture.key("Horizontal", 1);
+		EngineHost.RunFrames(10);
+		wall.transform.position = LevelFixture.ahead();
+		EngineHost.RunFrames(3);
 		Assert.True(snake.isGameOver);
 	}
 
@@ -209,24 +247,21 @@ public class GameplayTests : GameTest
 	[Fact]
 	public void AMineKillsTheHeadAndIsDisarmedByAFollower()
 	{
-		LevelFixture.registerPrefabs();
 		ZombieDroneBehaviour head = movingLine(4);
 		ZombieDroneBehaviour follower = ZombieFollow.instance.zombieGOs[3];
 
+		// A mine under the tail of the line, away from the head.
 		GameObject m1 = Object.Instantiate((GameObject)Resources.Load("prefabs/military/Mine"));
 		m1.transform.position = follower.transform.position;
-		EngineHost.RunFrame();
-		LevelFixture.trigger(m1, follower.gameObject);
-		EngineHost.RunFrames(3);
+		EngineHost.RunFrames(4);
 		Assert.True(m1.GetComponent<MineBehaivour>().statDisarmed);
 		Assert.Equal(1, HUD.instance.m_MinesDissarmed);
 		Assert.False(snake.isGameOver);
 
+		// A mine in the head's way.
 		GameObject m2 = Object.Instantiate((GameObject)Resources.Load("prefabs/military/Mine"));
-		m2.transform.position = head.transform.position;
-		EngineHost.RunFrame();
-		LevelFixture.trigger(m2, head.gameObject);
-		EngineHost.RunFrames(3);
+		m2.transform.position = LevelFixture.ahead();
+		EngineHost.RunFrames(4);
 		Assert.True(snake.isGameOver);
 		Assert.Equal(2, HUD.instance.m_LevelStats.minesDetonated);
 	}
@@ -241,26 +276,30 @@ public class GameplayTests : GameTest
 	{
 		ZombieDroneBehaviour head = movingLine(1);
 		ZombieDroneBehaviour follower = ZombieFollow.instance.zombieGOs[0];
-		PickupBehaviour pickup = dropPickup(head.transform.position + Vector3.right);
-		EngineHost.RunFrame();
-		LevelFixture.trigger(pickup.gameObject, head.gameObject);
+		// The head runs through a pickup still flying: it is not eaten.
+		PickupBehaviour pickup = dropPickup(LevelFixture.ahead(1.2f));
+		EngineHost.RunFrames(5);
 		Assert.Empty(HUD.instance.m_PickupsCollected);
 
+		// Landed, it is not eaten by a follower it lies against, only by the head running into it.
 		EngineHost.RunFrames(20);
-		LevelFixture.trigger(pickup.gameObject, follower.gameObject);
+		pickup.transform.position = follower.transform.position - snake.m_PlayerMoveVec * 0.5f;
+		EngineHost.RunFrame();
 		Assert.Empty(HUD.instance.m_PickupsCollected);
-		LevelFixture.trigger(pickup.gameObject, head.transform.FindChild("zomtrigger").gameObject);
+		pickup.transform.position = LevelFixture.ahead();
 		EngineHost.RunFrame();
 		Assert.Equal(new[] { pickup.itemEntry.name }, HUD.instance.m_PickupsCollected);
 		Assert.Equal(1, HUD.instance.m_LevelStats.pickupsCollectedTotal);
 		Assert.False(pickup);
 		Assert.Empty(GameDirector.instance.pickups);
 
+		// Beside the line's way (it runs right), one in the magnet's reach, one out of it: the near
+		// one is pulled in after the head until the head eats it.
 		head.gameObject.AddComponent<MagneticPickupBehaviour>();
-		PickupBehaviour near = dropPickup(head.transform.position + new Vector3(3, 0, 0));
-		PickupBehaviour far = dropPickup(head.transform.position + new Vector3(6, 0, 0));
-		EngineHost.RunFrames(60);
-		Assert.InRange((near.transform.position - head.transform.position).magnitude, 0f, 1f);
+		PickupBehaviour near = dropPickup(head.transform.position + new Vector3(0, 0, 3));
+		PickupBehaviour far = dropPickup(head.transform.position + new Vector3(0, 0, -6));
+		for (int i = 0; i < 300 && near; i++) EngineHost.RunFrame();
+		Assert.False(near);
 		Assert.False(far.GetComponent<MagneticPickupBehaviourTweener>());
 	}
 
@@ -268,7 +307,9 @@ public class GameplayTests : GameTest
 	public void AHayBaleTurnsTheLineAsideUntilEnoughZombiesThenBreaks()
 	{
 		ZombieDroneBehaviour head = movingLine(0);
-		GameObject hay = LevelFixture.placed("hay", "Obstacle", head.transform.position + Vector3.forward);
+		// Hay bales are tagged Destructable (as TankBossBehaviour finds them), not Obstacle: the head
+		// does not die on one.
+		GameObject hay = LevelFixture.placed("hay", "Destructable", LevelFixture.ahead());
 		GameObject gfx = new GameObject("gfx");
 		gfx.transform.parent = hay.transform;
 		gfx.AddComponent<MeshRenderer>();
@@ -276,16 +317,14 @@ public class GameplayTests : GameTest
 		bale.requireZombies = 5;
 		List<string> destroyed = new List<string>();
 		snake.eventDispatcher.addEventListener(DestroyObjectEvent.DESTROY_OBJECT_EVENT, e => destroyed.Add(((DestroyObjectEvent)e).destoryedObjectType));
-		EngineHost.RunFrame();
 
-		LevelFixture.collide(hay, head.gameObject, Vector3.forward);
 		EngineHost.RunFrames(40);
 		Assert.True(hay);
-		// With no input for a second, the line turns aside.
-		Assert.Equal(1f, Mathf.Abs(snake.m_PlayerMoveVec.x));
+		// With no input for a second, the line (running right) turns aside.
+		Assert.Equal(1f, Mathf.Abs(snake.m_PlayerMoveVec.z));
 
 		bale.requireZombies = 0;
-		LevelFixture.collide(hay, head.gameObject, Vector3.forward);
+		hay.transform.position = LevelFixture.ahead();
 		EngineHost.RunFrames(30);
 		Assert.False(hay);
 		Assert.Equal(new[] { "hay" }, destroyed);

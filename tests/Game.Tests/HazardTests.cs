@@ -6,11 +6,17 @@ public class HazardTests : GameTest
 {
 	SnakeController snake { get { return SnakeController.instance; } }
 
-	/// The level started, the line moving up with followers behind the head.
+	/// The level started, the line moving down the level with followers behind the head, clear of
+	/// the walls: it comes up from the start, turns along the top and down.
 	ZombieDroneBehaviour movingLine(int followers)
 	{
 		LevelFixture.load();
-		return LevelFixture.moving(LevelFixture.play(), followers);
+		ZombieDroneBehaviour head = LevelFixture.moving(LevelFixture.play(), followers);
+		LevelFixture.key("Horizontal", 1);
+		for (int i = 0; i < 150 && head.transform.position.x < -4; i++) EngineHost.RunFrame();
+		LevelFixture.key("Vertical", -1);
+		EngineHost.RunFrames(20);
+		return head;
 	}
 
 	public override void Dispose()
@@ -48,7 +54,6 @@ public class HazardTests : GameTest
 	public void AGrenadeACivilianDropsBlastsTheHeadAndATurretAndFades()
 	{
 		EngineHost.RegisterPrefab("prefabs/military/Grenade", grenade);
-		EngineHost.RegisterPrefab("prefabs/projectile_turret_1", rocket);
 		ZombieDroneBehaviour head = movingLine(2);
 		CivilianNPC civ = LevelFixture.civilian(head.transform.position + new Vector3(4, 0, 0));
 		EngineHost.RunFrame();
@@ -56,10 +61,11 @@ public class HazardTests : GameTest
 
 		GrenadeBehaivour g = Object.FindObjectOfType<GrenadeBehaivour>();
 		EngineHost.RunFrames(60);
-		// The physics engine moves the head onto it.
-		head.transform.position = g.transform.position;
+		// It lies in the head's way, and a turret just beyond holds the line there; the turret
+		// sleeps through it.
+		g.transform.position = LevelFixture.ahead();
 		GameObject t = turret(g.transform.position + new Vector3(0, 0, -0.5f));
-		LevelFixture.trigger(g.gameObject, head.gameObject);
+		t.GetComponent<TurretBehaivour>().startDelay = 10;
 		EngineHost.RunFrame();
 		Assert.NotEmpty(Object.FindObjectsOfType(typeof(GibBehaivour)));
 		Assert.False(snake.isGameOver);
@@ -120,11 +126,13 @@ public class HazardTests : GameTest
 		Vector3 toTarget = (ZombieFollow.instance.zombieGOs[0].transform.position - t.transform.position).normalized;
 		Assert.True(Vector3.Dot(p.dir, toTarget) > 0.99f);
 
-		// It passes its owner and other shots, and kills the head it reaches.
-		LevelFixture.trigger(p.gameObject, t);
-		LevelFixture.trigger(p.gameObject, rocket());
+		// It passes its owner and other shots it lies on, and kills the head it is put in the way of.
+		p.transform.position = t.transform.position;
+		rocket().transform.position = t.transform.position;
+		EngineHost.RunFrame();
 		Assert.False(snake.isGameOver);
-		LevelFixture.trigger(p.gameObject, head.gameObject);
+		p.transform.position = LevelFixture.ahead();
+		for (int i = 0; i < 5 && !snake.isGameOver; i++) EngineHost.RunFrame();
 		Assert.True(snake.isGameOver);
 		EngineHost.RunFrame();
 		Assert.False(p);
@@ -134,23 +142,30 @@ public class HazardTests : GameTest
 	public void AShotHitsOnlyZombiesAPlayerShotStopsAtDeploymentsAndAMissGoesAfterItsTime()
 	{
 		LevelFixture.load();
+		// Clear of the level's civilians.
+		Vector3 at = new Vector3(-8, 0, 0);
 		ProjectileBehaviour shot = rocket().GetComponent<ProjectileBehaviour>();
-		GameObject zombie = LevelFixture.placed("z", "zombieDrone", Vector3.zero);
+		shot.transform.position = at;
+		GameObject zombie = LevelFixture.placed("z", "zombieDrone", at + new Vector3(0, 0, 3));
 		List<float> hits = new List<float>();
 		zombie.AddComponent<DamageProbe>().hits = hits;
-		EngineHost.RunFrame();
 
-		LevelFixture.trigger(shot.gameObject, LevelFixture.placed("wall", "Obstacle", Vector3.zero));
-		LevelFixture.trigger(shot.gameObject, LevelFixture.placed("me", "Player", Vector3.zero));
-		LevelFixture.trigger(shot.gameObject, zombie);
+		// It passes a wall and a player it lies on, and hits the zombie it is moved onto.
+		LevelFixture.placed("wall", "Obstacle", at);
+		LevelFixture.placed("me", "Player", at);
+		EngineHost.RunFrame();
+		shot.transform.position = zombie.transform.position;
+		EngineHost.RunFrame();
 		Assert.Equal(new[] { 100f }, hits);
 		Assert.False(shot.enabled);
 
 		ProjectileBehaviour enemy = rocket().GetComponent<ProjectileBehaviour>();
 		enemy.isEnemy = true;
+		enemy.transform.position = at + new Vector3(0, 0, -3);
 		ProjectileBehaviour player = rocket().GetComponent<ProjectileBehaviour>();
+		player.transform.position = at + new Vector3(0, 0, -6);
+		LevelFixture.placed("tower", "PlayerDeployment", player.transform.position);
 		EngineHost.RunFrame();
-		LevelFixture.trigger(player.gameObject, LevelFixture.placed("tower", "PlayerDeployment", Vector3.zero));
 		Assert.False(player.enabled);
 		Assert.Single(hits);
 
@@ -172,7 +187,7 @@ public class HazardTests : GameTest
 		EngineHost.RegisterPrefab("prefabs/projectile_rocket", rocket);
 		ZombieDroneBehaviour head = movingLine(0);
 		GameObject s = new GameObject("sentry");
-		s.transform.position = head.transform.position + new Vector3(4, 0, 3);
+		s.transform.position = LevelFixture.ahead(3) + new Vector3(4, 0, 0);
 		GameObject beam = child(s, "beam");
 		gfx<MovieClipBehaviour>(s);
 		// The mask stands in the distance argument: 256 units.
@@ -180,8 +195,9 @@ public class HazardTests : GameTest
 		EngineHost.RunFrames(10);
 		Assert.Empty(projectiles());
 
-		// The head comes into the beam.
-		head.transform.position += new Vector3(0, 0, 3);
+		// The head turns onto the beam's line, comes into the beam and runs along it.
+		EngineHost.RunFrames(5);
+		LevelFixture.key("Horizontal", -1);
 		EngineHost.RunFrames(2);
 		ProjectileBehaviour p = Assert.Single(projectiles());
 		Assert.Equal(Vector3.left, p.dir);
@@ -200,12 +216,7 @@ public class HazardTests : GameTest
 		gfx<SoldierRenderableComponent>(s);
 		SoldierBehaviour soldier = s.AddComponent<SoldierBehaviour>();
 		soldier.enableQueueRayTest = false;
-		for (int i = 0; i < 90 && projectiles().Count == 0; i++)
-		{
-			// Nothing moves it by its velocity.
-			s.transform.position = head.transform.position + new Vector3(5, 0, 0);
-			EngineHost.RunFrame();
-		}
+		for (int i = 0; i < 90 && projectiles().Count == 0; i++) EngineHost.RunFrame();
 		ProjectileBehaviour p = Assert.Single(projectiles());
 		Assert.True(p.isEnemy);
 		Assert.Same(s, p.owner);
@@ -222,16 +233,21 @@ public class HazardTests : GameTest
 		return g;
 	}
 
+	/// The tank rolling between from and to, with a runover strip ahead of each end of it.
 	static TankBossBehaviour tank(Vector3 from, Vector3 to)
 	{
 		GameObject t = LevelFixture.placed("tank", "Enemy", from);
 		gfx<MovieClipBehaviour>(t).AddComponent<TopDownSortBehaivour>();
 		child(t, "marker0").transform.position = from;
 		child(t, "marker1").transform.position = to;
-		foreach (string n in new[] { "runoverTrigger0", "runoverTrigger1" })
+		for (int i = 0; i < 2; i++)
 		{
-			GameObject r = LevelFixture.placed(n, "Trigger", from, true);
-			r.transform.parent = t.transform;
+			GameObject r = child(t, "runoverTrigger" + i);
+			r.tag = "Trigger";
+			r.transform.localPosition = new Vector3(i == 0 ? -2.25f : 2.25f, 0, 0);
+			BoxCollider strip = r.AddComponent<BoxCollider>();
+			strip.size = new Vector3(1.5f, 1, 0.2f);
+			strip.isTrigger = true;
 			r.AddComponent<TriggerProxyBehaviour>();
 		}
 		return t.AddComponent<TankBossBehaviour>();
@@ -241,20 +257,22 @@ public class HazardTests : GameTest
 	public void TheTankRollsBetweenItsMarkersAndRunningOverTheLineKillsTheHead()
 	{
 		ZombieDroneBehaviour head = movingLine(3);
-		Vector3 a = head.transform.position + new Vector3(-3, 0, 4);
+		// Its way crosses the line's 6 ahead of the head.
+		Vector3 a = LevelFixture.ahead(6) + new Vector3(-2.5f, 0, 0);
 		TankBossBehaviour boss = tank(a, a + new Vector3(6, 0, 0));
 		boss.speed = 1;
 		EngineHost.RunFrames(15);
 		Assert.Equal(a.x + 3, boss.transform.position.x, 0);
-		EngineHost.RunFrames(16);
+		EngineHost.RunFrames(15);
 		Assert.Equal(a.x + 6, boss.transform.position.x, 0);
 		// On the way back only the trigger on that side runs over.
 		Assert.False(boss.transform.FindChild("runoverTrigger1").collider.enabled);
 
-		GameObject front = boss.transform.FindChild("runoverTrigger0").gameObject;
-		LevelFixture.trigger(front, head.gameObject);
+		// Coming back it runs over the line crossing its way: the head, which it spares, then the
+		// zombie behind it, which kills the head.
+		EngineHost.RunFrames(5);
 		Assert.False(snake.isGameOver);
-		LevelFixture.trigger(front, ZombieFollow.instance.zombieGOs[2].gameObject);
+		EngineHost.RunFrames(5);
 		Assert.True(snake.isGameOver);
 	}
 
@@ -267,21 +285,31 @@ public class HazardTests : GameTest
 			EngineHost.RegisterPrefab(n, () => dropped(name));
 		}
 		ZombieDroneBehaviour head = movingLine(3);
-		TankBossBehaviour boss = tank(head.transform.position + new Vector3(0, 0, 2), head.transform.position + new Vector3(6, 0, 2));
+		TankBossBehaviour boss = tank(LevelFixture.ahead(2), LevelFixture.ahead(2) + new Vector3(6, 0, 0));
 		boss.totalDamage = 8;
-		EngineHost.RunFrame();
 
-		// Four zombies hit for 4, once a second at most.
-		LevelFixture.collide(boss.gameObject, head.gameObject, Vector3.back);
-		LevelFixture.collide(boss.gameObject, head.gameObject, Vector3.back);
+		// Four zombies hit for 4, once a second at most: the head runs into it, steps aside and
+		// straight into it again, and slides past it.
+		for (int i = 0; i < 30 && boss.damage == 0; i++) EngineHost.RunFrame();
+		LevelFixture.key("Horizontal", -1);
+		EngineHost.RunFrame();
+		LevelFixture.key("Vertical", -1);
+		EngineHost.RunFrames(20);
 		Assert.Equal(4, boss.damage);
-		LevelFixture.collide(boss.gameObject, ZombieFollow.instance.zombieGOs[0].gameObject, Vector3.back);
-		EngineHost.RunFrames(31);
-		LevelFixture.collide(boss.gameObject, head.gameObject, Vector3.back);
+		// Round and into it from below, after the second.
+		LevelFixture.key("Horizontal", 1);
+		EngineHost.RunFrames(6);
+		LevelFixture.key("Vertical", 1);
+		for (int i = 0; i < 30 && boss.damage == 4; i++) EngineHost.RunFrame();
 		Assert.True(boss.isDestorying);
 		Assert.False(boss.collider.enabled);
 
-		for (int i = 0; i < 600 && !boss.nakedGuy; i++) EngineHost.RunFrame();
+		// The line laps clear of the walls while the boss drops.
+		for (int i = 0; i < 600 && !boss.nakedGuy; i++)
+		{
+			LevelFixture.lap();
+			EngineHost.RunFrame();
+		}
 		Assert.True(boss.tankDestroyed);
 		Assert.NotEmpty(Object.FindObjectsOfType(typeof(GibBehaivour)));
 		Assert.Equal("NakeBoss_1(Clone)", boss.nakedGuy.name);
@@ -301,25 +329,26 @@ public class HazardTests : GameTest
 	public void ADestructableTakesHeadHitsOnlyWhenItIsTheObjectiveSpawnsCiviliansThenBlowsUp()
 	{
 		ZombieDroneBehaviour head = movingLine(1);
-		ObjectiveDestructableBehaviour depot = destructable(head.transform.position + Vector3.forward);
+		// Half in the head's way: a glancing hit, which does not turn the line.
+		ObjectiveDestructableBehaviour depot = destructable(LevelFixture.ahead(1) + new Vector3(0.5f, 0, 0));
 		depot.civiliansPerAttack = 1;
 		EngineHost.RunFrame();
 		int civilians = GameDirector.instance.civilians.Count;
-
-		LevelFixture.collide(depot.gameObject, head.gameObject, Vector3.forward);
 		EngineHost.RunFrames(60);
 		Assert.Equal(0, depot.attackCount);
 
+		// The zombie behind the head brushes it, then the head runs into it head-on.
 		depot.isObjectiveAvailable = true;
-		LevelFixture.collide(depot.gameObject, ZombieFollow.instance.zombieGOs[0].gameObject, Vector3.forward);
-		LevelFixture.collide(depot.gameObject, head.gameObject, Vector3.forward);
+		depot.transform.position = ZombieFollow.instance.zombieGOs[0].transform.position + new Vector3(0.6f, 0, 0);
+		EngineHost.RunFrame();
+		depot.transform.position = LevelFixture.ahead(1);
 		EngineHost.RunFrames(90);
 		Assert.Equal(1, depot.attackCount);
 		Assert.Equal(civilians + 1, GameDirector.instance.civilians.Count);
 		// A head-on hit turns the line aside.
 		Assert.Equal(1f, Mathf.Abs(snake.m_PlayerMoveVec.x));
 
-		LevelFixture.collide(depot.gameObject, head.gameObject, Vector3.forward);
+		depot.transform.position = LevelFixture.ahead(1);
 		EngineHost.RunFrames(55);
 		Assert.True(depot.completed);
 		Assert.False(depot.collider.enabled);
@@ -328,12 +357,14 @@ public class HazardTests : GameTest
 		Assert.NotEmpty(Object.FindObjectsOfType(typeof(GibBehaivour)));
 	}
 
+	/// A till at pos whose trigger reaches the line passing 1 from it.
 	static T till<T>(Vector3 pos, SingleSupermarketCheckoutMission mission) where T : CheckoutBehaviour
 	{
 		GameObject c = LevelFixture.placed("till", "Untagged", pos);
 		gfx<StaticMovieClipBehaviour>(c, "indicator");
 		child(c, "PickupTarget").transform.position = pos + Vector3.forward;
 		GameObject proxy = LevelFixture.placed("trigger", "Trigger", pos, true);
+		proxy.GetComponent<SphereCollider>().radius = 1;
 		proxy.transform.parent = c.transform;
 		proxy.AddComponent<TriggerProxyBehaviour>();
 		T t = c.AddComponent<T>();
@@ -357,21 +388,20 @@ public class HazardTests : GameTest
 		ZombieDroneBehaviour head = movingLine(1);
 		SingleSupermarketCheckoutMission mission = checkoutMission("can_1", "burger_1");
 		CheckoutBehaviour c = till<CheckoutBehaviour>(head.transform.position + Vector3.right, mission);
-		GameObject proxy = c.transform.FindChild("trigger").gameObject;
 		EngineHost.RunFrame();
-
-		LevelFixture.trigger(proxy, head.gameObject);
 		Assert.Equal(2, mission.addedPickups.Count);
 
 		c.setCheckoutActive(true);
 		Assert.True(Object.FindObjectOfType<OffScreenIndicator>().trackObject == c.gameObject);
-		LevelFixture.trigger(proxy, ZombieFollow.instance.zombieGOs[0].gameObject);
-		LevelFixture.trigger(proxy, head.gameObject);
+		// Beside the line's way: the head passes it, then the zombie behind.
+		c.transform.position = LevelFixture.ahead(2) + Vector3.right;
+		for (int i = 0; i < 20 && mission.addedPickups.Count == 2; i++) EngineHost.RunFrame();
+		EngineHost.RunFrames(8);
 		Assert.Equal(new[] { "burger_1" }, mission.addedPickups);
 		PickupBehaviour item = Object.FindObjectOfType<PickupBehaviour>();
 		Assert.Equal("can_1", item.itemEntry.name);
 		Assert.False(item.collider.enabled);
-		EngineHost.RunFrames(40);
+		EngineHost.RunFrames(32);
 		Assert.Equal(0, mission.pickupsCheckedOut);
 		EngineHost.RunFrames(25);
 		Assert.Equal(1, mission.pickupsCheckedOut);
@@ -391,17 +421,16 @@ public class HazardTests : GameTest
 		c.steveDestrucable = steve;
 		c.leftMoveObject = child(c.gameObject, "left");
 		c.rightMoveObject = child(c.gameObject, "right");
-		GameObject proxy = c.transform.FindChild("trigger").gameObject;
 		EngineHost.RunFrame();
-
-		LevelFixture.trigger(proxy, head.gameObject);
 		Assert.Equal(3, steve.inner.currentFrame);
 		EngineHost.RunFrames(90);
 		Assert.Equal(1.1f, steve.transform.localScale.x, 3);
 		Assert.Equal(1, steve.inner.currentFrame);
 		Assert.False(steve.completed);
 
-		LevelFixture.trigger(proxy, head.gameObject);
+		// Beside the head again, far down the level.
+		c.transform.position = head.transform.position + Vector3.right;
+		EngineHost.RunFrame();
 		EngineHost.RunFrames(90);
 		Assert.Equal(1.2f, steve.transform.localScale.x, 3);
 		Assert.True(steve.completed);

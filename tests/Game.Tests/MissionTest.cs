@@ -21,9 +21,7 @@ public abstract class MissionTest : GameTest
 	protected static ZombieDroneBehaviour go()
 	{
 		ZombieDroneBehaviour head = LevelFixture.play();
-		EngineHost.SetAxis("Vertical", 1);
-		EngineHost.RunFrame();
-		EngineHost.SetAxis("Vertical", 0);
+		LevelFixture.key("Vertical", 1);
 		return head;
 	}
 
@@ -53,28 +51,39 @@ public abstract class MissionTest : GameTest
 		}
 	}
 
-	/// Runs frames, the head eating every civilian there is each 10th, until done holds.
+	/// Runs frames with the line lapping clear of the walls.
+	protected void lapping(int frames)
+	{
+		for (int f = 0; f < frames; f++)
+		{
+			run(1);
+			LevelFixture.lap();
+		}
+	}
+
+	/// Runs frames with the line lapping, a civilian in the head's way each 10th, until done holds.
 	protected void eatUntil(ZombieDroneBehaviour head, Func<bool> done, int frames = 3000)
 	{
 		for (int f = 0; f < frames && !done(); f++)
 		{
 			run(1);
-			if (f % 10 == 0)
-				foreach (CivilianNPC civ in GameDirector.instance.civilians.ToArray()) LevelFixture.trigger(head.gameObject, civ.gameObject);
+			LevelFixture.lap();
+			if (f % 10 == 0 && GameDirector.instance.civilians.Count > 0) GameDirector.instance.civilians[0].transform.position = LevelFixture.ahead();
 		}
 		Assert.True(done(), string.Join("|", seen));
 	}
 
-	/// Runs frames (eatUntil) until the mission's exit portal opens; returns it. While smashing, the
-	/// head also hits each objective that has become the target.
+	/// Runs frames (eatUntil) until the mission's exit portal opens; returns it. While smashing, each
+	/// objective that has become the target stands in the head's way each 30th frame.
 	protected LevelExitBehaviour exitOpens(ZombieDroneBehaviour head, MissionBehaviour mission, bool smashing = false)
 	{
 		LevelExitBehaviour exit = null;
+		int frame = 0;
 		eatUntil(head, () =>
 		{
-			if (smashing)
+			if (smashing && frame++ % 30 == 0)
 				foreach (ObjectiveDestructableBehaviour o in (ObjectiveDestructableBehaviour[])UnityEngine.Object.FindObjectsOfType(typeof(ObjectiveDestructableBehaviour)))
-					if (o.isObjectiveAvailable && !o.completed) LevelFixture.collide(o.gameObject, head.gameObject, Vector3.back);
+					if (o.isObjectiveAvailable && !o.completed) o.transform.position = LevelFixture.ahead(1.2f);
 			foreach (LevelExitBehaviour e in (LevelExitBehaviour[])UnityEngine.Object.FindObjectsOfType(typeof(LevelExitBehaviour)))
 				if (e.isOpen && e.completionMissionOnExit == mission) exit = e;
 			return exit != null;
@@ -82,12 +91,12 @@ public abstract class MissionTest : GameTest
 		return exit;
 	}
 
-	/// The head enters the exit portal: that completes the mission.
+	/// The head enters the exit portal, put in its way: that completes the mission.
 	protected void enter(LevelExitBehaviour exit, ZombieDroneBehaviour head, MissionBehaviour mission)
 	{
 		Assert.False(mission.missionState.completed);
-		LevelFixture.trigger(exit.gameObject, head.gameObject);
-		run(1);
+		exit.transform.position = LevelFixture.ahead(1.2f);
+		for (int f = 0; f < 30 && !mission.missionState.completed; f++) run(1);
 		Assert.True(mission.missionState.completed);
 		Assert.Contains(mission, manager.completedMissions);
 	}
@@ -119,7 +128,7 @@ public abstract class MissionTest : GameTest
 	/// A destructable objective of the level: smashed by one hit of the head once it is the target.
 	protected static ObjectiveDestructableBehaviour objective(string name, Vector3 pos)
 	{
-		GameObject o = LevelFixture.placed(name, "Obstacle", pos);
+		GameObject o = LevelFixture.placed(name, "Destructable", pos);
 		gfx<MovieClipBehaviour>(o);
 		ObjectiveDestructableBehaviour d = o.AddComponent<ObjectiveDestructableBehaviour>();
 		d.requiredAttacks = 1;

@@ -31,17 +31,15 @@ public class MissionTests : GameTest
 		return (T)manager.activeMissions.Find(m => m is T);
 	}
 
-	/// A civilian at the head, eaten once it has started.
+	/// A civilian in the head's way, eaten as the head runs into it.
 	void eat(ZombieDroneBehaviour head, string npcName = null, int frames = 20)
 	{
-		CivilianNPC civ = LevelFixture.civilian(head.transform.position);
-		EngineHost.RunFrame();
+		CivilianNPC civ = LevelFixture.civilian(LevelFixture.ahead());
 		if (npcName != null) civ.npcName = npcName;
-		LevelFixture.trigger(head.gameObject, civ.gameObject);
 		run(frames);
 	}
 
-	/// Every message the HUD showed, read after each frame.
+	/// Every message the HUD showed, read after each frame; the line laps clear of the walls.
 	readonly List<string> hud = new List<string>();
 
 	void run(int frames)
@@ -51,6 +49,7 @@ public class MissionTests : GameTest
 			string t = confirmText();
 			if (t != null && (hud.Count == 0 || hud[hud.Count - 1] != t)) hud.Add(t);
 			EngineHost.RunFrame();
+			LevelFixture.lap();
 		}
 	}
 
@@ -98,21 +97,22 @@ public class MissionTests : GameTest
 		return c.numChildren == 0 ? null : ((MovieClip)c.getChildAt(c.numChildren - 1)).getChildByName<TextField>("txt_count").text;
 	}
 
-	/// Runs frames until an exit portal for the mission is open, then sends the head into it.
+	/// Runs frames until an exit portal for the mission is open, then puts it in the head's way;
+	/// the head enters it.
 	void enterExitPortal(ZombieDroneBehaviour head, MissionBehaviour mission)
 	{
 		LevelExitBehaviour exit = null;
 		for (int i = 0; i < 600 && exit == null; i++)
 		{
-			EngineHost.RunFrame();
+			run(1);
 			foreach (LevelExitBehaviour e in (LevelExitBehaviour[])Object.FindObjectsOfType(typeof(LevelExitBehaviour)))
 				if (e.isOpen && e.completionMissionOnExit == mission) exit = e;
 		}
 		Assert.NotNull(exit);
 		Assert.True(GameDirector.instance.exitOpen);
 		Assert.False(mission.missionState.completed);
-		LevelFixture.trigger(exit.gameObject, head.gameObject);
-		EngineHost.RunFrame();
+		exit.transform.position = LevelFixture.ahead();
+		for (int i = 0; i < 30 && !mission.missionState.completed; i++) run(1);
 		Assert.True(mission.missionState.completed);
 	}
 
@@ -173,7 +173,8 @@ public class MissionTests : GameTest
 			PickupBehaviour pickup = PickupBehaviour.spawnRandomPickupAtPos(head.transform.position, head.transform.position, "civ", false).GetComponent<PickupBehaviour>();
 			pickup.setPickupEntry(StoreService.instance.getPickup(i == 0 ? "burger_1" : "can_1"));
 			run(20);
-			LevelFixture.trigger(pickup.gameObject, head.gameObject);
+			// landed: in the head's way
+			pickup.transform.position = LevelFixture.ahead();
 			run(40);
 		}
 		Assert.Equal(4, pickups.missionState.count);
@@ -182,12 +183,10 @@ public class MissionTests : GameTest
 
 		for (int i = 0; i < 5; i++)
 		{
-			GameObject hay = LevelFixture.placed("hay", "Obstacle", head.transform.position + Vector3.forward);
+			GameObject hay = LevelFixture.placed("hay", "Destructable", LevelFixture.ahead(1.5f));
 			new GameObject("gfx").AddComponent<MeshRenderer>().transform.parent = hay.transform;
 			hay.AddComponent<HayBailBehaviour>().requireZombies = 0;
-			run(1);
-			LevelFixture.collide(hay, head.gameObject, Vector3.forward);
-			run(30);
+			run(40);
 		}
 		Assert.Equal(5, destroy.missionState.count);
 		Assert.True(destroy.missionState.completed);
@@ -196,9 +195,8 @@ public class MissionTests : GameTest
 
 		ZombieDroneBehaviour follower = ZombieFollow.instance.zombieGOs[5];
 		GameObject m = Object.Instantiate((GameObject)Resources.Load("prefabs/military/Mine"));
+		// it lands under a follower, which steps on it
 		m.transform.position = follower.transform.position;
-		run(1);
-		LevelFixture.trigger(m, follower.gameObject);
 		run(40);
 		Assert.Equal(1, mines.missionState.count);
 		Assert.False(mines.missionState.completed);

@@ -4,32 +4,17 @@ using Xunit;
 
 public class ObjectiveMissionTests : MissionTest
 {
-	/// The line moving up, its drones spaced out behind the head as they follow it.
-	ZombieDroneBehaviour spreadLine(ZombieDroneBehaviour head, int followers)
-	{
-		for (int i = 0; i < followers; i++) ZombieFollow.instance.OnPickupCivilian("Bob", "civi_1");
-		SnakeController.instance.forceColliderQueue();
-		for (int i = 0; i < 40; i++)
-		{
-			head.transform.position += new Vector3(0, 0, 0.25f);
-			EngineHost.RunFrame();
-		}
-		return head;
-	}
-
 	[Fact]
 	public void MinesDisarmedByFollowersCompleteTheMinesMission()
 	{
-		ZombieDroneBehaviour head = spreadLine(play("guzzleville_3"), 10);
+		LevelFixture.moving(play("guzzleville_3"), 10);
 		DissarmXMinesMission mines = levelMission<DissarmXMinesMission>();
-		// One mine a follower steps on; the blast reaches the drones next to it, never the head.
+		// One mine under a follower, which steps on it; the blast reaches the drones next to it, never the head.
 		foreach (int k in new[] { 3, 6, 9 })
 		{
 			GameObject m = Object.Instantiate((GameObject)Resources.Load("prefabs/military/Mine"));
 			m.transform.position = ZombieFollow.instance.zombieGOs[k].transform.position;
-			run(1);
-			LevelFixture.trigger(m, ZombieFollow.instance.zombieGOs[k].gameObject);
-			run(40);
+			lapping(40);
 		}
 		Assert.False(SnakeController.instance.isGameOver);
 		Assert.Equal(3, mines.missionState.count);

@@ -11,6 +11,7 @@ public class PerkAndLevelEndTests : GameTest
 	PlayerProgressVO progress { get { return GameConfigComponent.instance.playerProgress; } }
 	ZombieDroneBehaviour head;
 	string levelId = "guzzleville_2";
+	readonly List<string> logged = new List<string>();
 
 	public PerkAndLevelEndTests()
 	{
@@ -42,9 +43,20 @@ public class PerkAndLevelEndTests : GameTest
 		EngineHost.RunFrame();
 	}
 
+	/// Sets the line moving, towards the middle of the level.
+	void setMoving()
+	{
+		LevelFixture.key("Vertical", head.transform.position.z > 0 ? -1 : 1);
+	}
+
+	/// Runs s seconds of frames; a moving line laps clear of the walls.
 	static void runSeconds(float s)
 	{
-		EngineHost.RunFrames((int)(s * 30) + 2);
+		for (int f = 0; f < (int)(s * 30) + 2; f++)
+		{
+			EngineHost.RunFrame();
+			LevelFixture.lap();
+		}
 	}
 
 	[Fact]
@@ -119,7 +131,9 @@ public class PerkAndLevelEndTests : GameTest
 		Assert.True(GameDirector.instance.exitOpen);
 		Assert.Same(MissionManagerBehaviour.instance.activePrimaryMission, portal.completionMissionOnExit);
 
-		LevelFixture.trigger(portal.gameObject, head.gameObject);
+		// the portal in the way of the line, set moving
+		setMoving();
+		portal.transform.position = LevelFixture.ahead();
 		runSeconds(4);
 		Assert.True(MissionManagerBehaviour.instance.activePrimaryMission.missionState.completed);
 		Assert.True(CongaUIController.instance.endLevelIntance.screenActive);
@@ -152,10 +166,11 @@ public class PerkAndLevelEndTests : GameTest
 		Assert.False(slots[1].perkInstance.activated);
 
 		click(slots[0]);
-		GameObject m = mine(head.transform.position);
-		EngineHost.RunFrame();
-		LevelFixture.trigger(m, head.gameObject);
-		EngineHost.RunFrames(3);
+		// a mine in the way of the line, set moving
+		setMoving();
+		GameObject m = mine(LevelFixture.ahead(1.2f));
+		EngineHost.RunFrames(6);
+		Assert.True(m.GetComponent<MineBehaivour>().m_mineActivated);
 		Assert.False(snake.isGameOver);
 		Assert.Equal(2, snake.zombieLives);
 
@@ -185,6 +200,7 @@ public class PerkAndLevelEndTests : GameTest
 	LevelEndScreen winLevel()
 	{
 		playWithPerks();
+		Application.RegisterLogCallback((text, trace, type) => logged.Add(text));
 		for (int i = 0; i < 3; i++) ZombieFollow.instance.OnPickupCivilian("Bob", "civi_1");
 		EngineHost.RunFrames(10);
 		HUD.instance.m_PickupsCollected.AddRange(new[] { "can_1", "burger_1" });
@@ -207,6 +223,8 @@ public class PerkAndLevelEndTests : GameTest
 	public void CashingInAWonLevelPaysTheLineAndStashAwardsStarsLevelsUpAndUnlocksTheNextLevel()
 	{
 		LevelEndScreen end = winLevel();
+		// the platform's app rating prompt, after a won level
+		Assert.Contains(logged, l => l.StartsWith("AppRatingPrompt: would ask"));
 		LevelProgressVO level = progress.getLevelProgressForLevelId("guzzleville_2");
 		Assert.Equal(4, level.LastLevelStats.lengthAtEnd);
 		Assert.Equal(4, level.LastLevelStats.maxLength);

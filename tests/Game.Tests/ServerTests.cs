@@ -69,6 +69,21 @@ public class ServerTests : GameTest
 	}
 
 	[Fact]
+	public void TheConsolesManifestCodeGoesWithTheNextManifestCheck()
+	{
+		System.Collections.Concurrent.ConcurrentQueue<string> requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
+		server.log = requests.Enqueue;
+		new GameConfigVO { enableConsole = true }.saveToPrefs();
+		startMenu();
+		Program.run("frames 200");
+		Program.run("key Tab");
+		Program.run("type dev.manifest_code 7");
+		Program.run("gui Submit");
+		ManifestDownloaderComponent.instance.syncManifest(false);
+		runUntil(() => requests.Any(r => r.Contains("&dc=7")));
+	}
+
+	[Fact]
 	public void ANewerManifestIsInstalledAndItsDataUsed()
 	{
 		server.loadManifest(manifestFolder("v2", 42));
@@ -130,7 +145,6 @@ public class ServerTests : GameTest
 	public void TheBetaCheckOffersANewerBuild()
 	{
 		startMenu();
-		BetaUserCheckVersion check = CoreApplication.instance.gameObject.AddComponent<BetaUserCheckVersion>();
 		runUntil(() => EngineHost.guiLines.Any(l => l.Contains("A new version is available")));
 		EngineHost.PressGuiButton("Ignore this version");
 		EngineHost.RunFrame();

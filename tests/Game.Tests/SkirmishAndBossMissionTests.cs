@@ -3,13 +3,13 @@ using Xunit;
 
 public class SkirmishAndBossMissionTests : MissionTest
 {
-	/// Drops a pickup of the selector next to the head; the head takes it once it landed.
+	/// Drops a pickup of the selector next to the head; once landed it lies in the head's way and the head takes it.
 	void pickUp(ZombieDroneBehaviour head, string selector)
 	{
 		GameObject p = PickupBehaviour.spawnRandomPickupAtPos(head.transform.position, head.transform.position + Vector3.right, selector);
-		run(60);
-		LevelFixture.trigger(p, head.gameObject);
-		run(1);
+		lapping(20);
+		p.transform.position = LevelFixture.ahead();
+		for (int f = 0; f < 30 && p; f++) run(1);
 	}
 
 	[Fact]
@@ -50,15 +50,12 @@ public class SkirmishAndBossMissionTests : MissionTest
 		wood.collectTargetTotal = 2;
 		wood.objectiveTargetTotal = GameDirector.instance.adjustedZombieCount + 2;
 		pickUp(head, "hay_destroy");
-		run(40);
+		lapping(40);
 		Assert.Contains("bar 1", seen);
 		pickUp(head, "hay_destroy");
-		eatUntil(head, () =>
-		{
-			if (target.isObjectiveAvailable && !target.completed) LevelFixture.collide(target.gameObject, head.gameObject, Vector3.back);
-			return target.completed;
-		});
-		enterExit(head, wood);
+		LevelExitBehaviour exit = exitOpens(head, wood, true);
+		Assert.True(target.completed);
+		enter(exit, head, wood);
 		Assert.DoesNotContain("hay_destroy", manager.activePickupSelectors);
 	}
 
@@ -80,9 +77,10 @@ public class SkirmishAndBossMissionTests : MissionTest
 		Assert.Same(shop, till.supermarketMission);
 		shop.objectiveTotal = 1;
 		pickUp(head, "supermarket_checkout");
-		run(40);
+		lapping(40);
 		Assert.True(till.checkoutActive);
-		LevelFixture.trigger(till.transform.FindChild("trigger").gameObject, head.gameObject);
+		// the till's trigger in the head's way
+		till.transform.FindChild("trigger").position = LevelFixture.ahead();
 		enterExit(head, shop);
 		Assert.Equal(1, shop.pickupsCheckedOut);
 		Assert.Contains("bar 1", seen);
@@ -114,10 +112,16 @@ public class SkirmishAndBossMissionTests : MissionTest
 		});
 		EndBossMission1 fight = levelMission<EndBossMission1>();
 		boss.totalDamage = 60;
+		// The tank holds still where it is put: in the head's way each 40th frame (it takes a hit a second), as is the boss once out.
+		boss.tankMoveEnabled = false;
+		int frame = 0;
 		eatUntil(head, () =>
 		{
-			if (boss.collider.enabled) LevelFixture.collide(boss.gameObject, head.gameObject, Vector3.back);
-			if (boss.nakedGuy && !boss.nakedGuy.completed) LevelFixture.collide(boss.nakedGuy.gameObject, head.gameObject, Vector3.back);
+			if (frame++ % 40 == 0)
+			{
+				if (boss.collider.enabled) boss.transform.position = LevelFixture.ahead(1.2f);
+				if (boss.nakedGuy && !boss.nakedGuy.completed) boss.nakedGuy.transform.position = LevelFixture.ahead(1.2f);
+			}
 			return seen.Contains("LEVEL COMPLETE!");
 		}, 6000);
 		Assert.True(boss.tankDestroyed);

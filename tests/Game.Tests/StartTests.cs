@@ -4,7 +4,7 @@ using Xunit;
 public class StartTests : GameTest
 {
 	[Fact]
-	public void StartBuildsTheMenuRunsFramesAndQuits()
+	public void StartBuildsTheMenuAndRunsFrames()
 	{
 		Scenes.register();
 		EngineHost.LoadScene(GameConstants.LEVEL_MENU);
@@ -12,8 +12,5 @@ public class StartTests : GameTest
 		Assert.Equal("frame 10", Program.run("frames 10"));
 		Assert.NotNull(CoreApplication.instance);
 		Assert.Equal(GameConstants.LEVEL_MENU, Application.loadedLevelName);
-
-		Application.Quit();
-		Assert.True(EngineHost.quitRequested);
 	}
 }

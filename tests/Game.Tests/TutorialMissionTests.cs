@@ -26,36 +26,16 @@ public class TutorialMissionTests : MissionTest
 		return g;
 	}
 
-	static GameObject copyOf(string prefab)
+	/// Runs frames until the head has come level with target on its way.
+	void reach(GameObject target)
 	{
-		return (GameObject)Object.Instantiate(Resources.Load(prefab));
+		for (int f = 0; f < 300 && Vector3.Dot(target.transform.position - SnakeController.instance.currentHead.transform.position, SnakeController.instance.m_PlayerMoveVec) > 0; f++) run(1);
 	}
 
 	[Fact]
 	public void TheTutorialWalksItsStepsFromTheFirstSwipeToTheExit()
 	{
-		EngineHost.RegisterPrefab(GameConstants.TUT_START_CIV_DRONE_PREFAB, () => copyOf(ZombieFollow.ZOMBIE_DRONE_1));
-		EngineHost.RegisterPrefab(GameConstants.TUT_PICKUP1, () => copyOf(GameConstants.PICKUP_TEMPLATE));
-		// the turn-back arrows, with the three targets to reach in turn
-		EngineHost.RegisterPrefab(GameConstants.TUT_SWIPEBACK1, () =>
-		{
-			GameObject s = new GameObject("TutorialSwipeBack");
-			s.AddComponent<MovieClipBehaviour>();
-			for (int i = 1; i <= 3; i++)
-			{
-				GameObject t = copyOf(GameConstants.PICKUP_TEMPLATE);
-				t.name = "TutMovebackTargetPickupTrigger_" + i;
-				t.transform.parent = s.transform;
-			}
-			return s;
-		});
-		LevelFixture.load("guzzleville_1_tut_1", () =>
-		{
-			at("TutStartPos1", new Vector3(0, 0, -2));
-			at("TutPickupPos1", new Vector3(3, 0, -2));
-			at("SwipeBackPos1", new Vector3(0, 0, 3));
-			at("TutCivSpawn1", new Vector3(-3, 0, 0));
-		});
+		LevelFixture.load("guzzleville_1_tut_1");
 		Tutorial1Mission tut = Assert.IsType<Tutorial1Mission>(manager.activePrimaryMission);
 		until(text("ID_TUT_HOWDY"));
 		until(text("ID_TUT_SWIPELEFT"));
@@ -76,34 +56,34 @@ public class TutorialMissionTests : MissionTest
 		key("Vertical", -1);
 		until(text("ID_TUT_WOOOP"));
 		until(text("ID_TUT_MOVE_TO_ITEM"));
-		key("Horizontal", 1);
+		// right from the start the head runs into the item
 		ZombieDroneBehaviour head = SnakeController.instance.currentHead;
-		GameObject item = ((PickupBehaviour)Object.FindObjectOfType(typeof(PickupBehaviour))).gameObject;
-		LevelFixture.trigger(item, head.gameObject);
+		key("Horizontal", 1);
 		until(text("ID_TUT_WHAT_THE"));
 		until(text("ID_TUT_BRAINZ"));
 		Assert.NotSame(head, SnakeController.instance.currentHead);
 		head = SnakeController.instance.currentHead;
 		until(text("ID_TUT_RIGHT_DOWN_LEFT"));
-		// right, down, left: each swipe reaches the next green arrow
+		// right, down, left: each swipe, made where the head has come level with the last green
+		// arrow, reaches the next
 		string[] turns = { "Horizontal", "Vertical", "Horizontal" };
 		for (int i = 0; i < 3; i++)
 		{
 			key(turns[i], i == 0 ? 1 : -1);
-			LevelFixture.trigger(GameObject.Find("TutMovebackTargetPickupTrigger_" + (i + 1)), head.gameObject);
-			run(2);
+			reach(GameObject.Find("TutMovebackTargetPickupTrigger_" + (i + 1)));
 		}
 		Assert.Contains(text("ID_TUT_SWIPE_DOWN_THEN_LEFT"), seen);
 		until(text("ID_TUT_OH_YEAH"));
 		until(text("ID_TUT_EATHUMAN"));
 		Assert.Equal(GameConstants.PLAYERSPEED_NORMAL, SnakeController.instance.moveSpeed);
-		// the humans it sends, eaten one by one as they come
+		// the humans it sends, each put in the lapping line's way as they come, eaten one by one
 		key("Horizontal", -1);
 		LevelExitBehaviour exit = null;
 		for (int f = 1; f < 3000 && exit == null; f++)
 		{
 			run(1);
-			if (f % 90 == 0 && GameDirector.instance.civilians.Count > 0) LevelFixture.trigger(head.gameObject, GameDirector.instance.civilians[0].gameObject);
+			LevelFixture.lap();
+			if (f % 90 == 0 && GameDirector.instance.civilians.Count > 0) GameDirector.instance.civilians[0].transform.position = LevelFixture.ahead();
 			exit = (LevelExitBehaviour)Object.FindObjectOfType(typeof(LevelExitBehaviour));
 		}
 		Assert.Same(tut, exit.completionMissionOnExit);

@@ -45,8 +45,6 @@ namespace UnityEngine
 
 		public static bool isEditor { get { return false; } }
 
-		public static bool isPlaying { get { return true; } }
-
 		public static RuntimePlatform platform
 		{
 			get

@@ -6,12 +6,6 @@ namespace UnityEngine
 		internal Vector3 m_center = Vector3.zero;
 		internal Vector3 m_size = Vector3.one;
 
-		public Vector3 center
-		{
-			get { return m_center; }
-			set { m_center = value; }
-		}
-
 		public Vector3 size
 		{
 			get { return m_size; }

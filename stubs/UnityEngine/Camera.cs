@@ -28,24 +28,11 @@ namespace UnityEngine
 			}
 		}
 
-		public bool orthographic
-		{
-			get { return m_orthographic; }
-			set { m_orthographic = value; }
-		}
-
 		// Half the height of the view, in world units (orthographic cameras).
 		public float orthographicSize
 		{
 			get { return m_orthographicSize; }
 			set { m_orthographicSize = value; }
-		}
-
-		// Vertical field of view in degrees (perspective cameras).
-		public float fieldOfView
-		{
-			get { return m_fieldOfView; }
-			set { m_fieldOfView = value; }
 		}
 
 		// The part of the screen the camera draws to, in 0..1 screen units.

@@ -8,30 +8,6 @@ namespace UnityEngine
 		internal float m_height = 2f;
 		internal int m_direction = 1;
 
-		public Vector3 center
-		{
-			get { return m_center; }
-			set { m_center = value; }
-		}
-
-		public float radius
-		{
-			get { return m_radius; }
-			set { m_radius = value; }
-		}
-
-		public float height
-		{
-			get { return m_height; }
-			set { m_height = value; }
-		}
-
-		public int direction
-		{
-			get { return m_direction; }
-			set { m_direction = value; }
-		}
-
 		// The capsule in world space: the segment a-b swept by radius r.
 		void worldShape(out Vector3 a, out Vector3 b, out float r)
 		{

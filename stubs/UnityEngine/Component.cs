@@ -40,8 +40,6 @@ namespace UnityEngine
 
 		public Camera camera { get { return GetComponent(typeof(Camera)) as Camera; } }
 
-		public AudioSource audio { get { return GetComponent(typeof(AudioSource)) as AudioSource; } }
-
 		// ---- components of the same GameObject ----
 
 		public T GetComponent<T>() where T : Component
@@ -52,11 +50,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			return (object)m_gameObject == null ? null : m_gameObject.GetComponent(type);
-		}
-
-		public T[] GetComponents<T>() where T : Component
-		{
-			return (object)m_gameObject == null ? new T[0] : m_gameObject.GetComponents<T>();
 		}
 
 		public T GetComponentInChildren<T>() where T : Component
@@ -76,49 +69,14 @@ namespace UnityEngine
 			if ((object)m_gameObject != null) m_gameObject.SendMessage(methodName);
 		}
 
-		public void SendMessage(string methodName, object value)
-		{
-			if ((object)m_gameObject != null) m_gameObject.SendMessage(methodName, value);
-		}
-
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{
 			if ((object)m_gameObject != null) m_gameObject.SendMessage(methodName, options);
 		}
 
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			if ((object)m_gameObject != null) m_gameObject.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			if ((object)m_gameObject != null) m_gameObject.SendMessageUpwards(methodName);
-		}
-
 		public void SendMessageUpwards(string methodName, object value)
 		{
 			if ((object)m_gameObject != null) m_gameObject.SendMessageUpwards(methodName, value);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			if ((object)m_gameObject != null) m_gameObject.SendMessageUpwards(methodName, value, options);
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			if ((object)m_gameObject != null) m_gameObject.BroadcastMessage(methodName);
-		}
-
-		public void BroadcastMessage(string methodName, object value)
-		{
-			if ((object)m_gameObject != null) m_gameObject.BroadcastMessage(methodName, value);
-		}
-
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			if ((object)m_gameObject != null) m_gameObject.BroadcastMessage(methodName, value, options);
 		}
 
 		// ---- engine hooks ----

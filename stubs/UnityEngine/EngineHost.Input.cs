@@ -1,4 +1,4 @@
-// Host-side API of the engine stand-in (not Unity's): input (keys, mouse, touches, axes, screen size) and IMGUI (recorded lines, button presses, typing).
+// Host-side API of the engine stand-in (not Unity's): input (key taps, mouse position, touches, axes) and IMGUI (recorded lines, button presses, typing).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,22 +11,10 @@ namespace UnityEngine
 			Input.hostPressKey(k);
 		}
 
-		// Holds or releases a key from the next frame on.
-		public static void SetKey(KeyCode k, bool held)
-		{
-			Input.hostSetKey(k, held);
-		}
-
 		// Pixels from the bottom left of the screen.
 		public static void SetMousePosition(Vector3 p)
 		{
 			Input.hostSetMousePosition(p);
-		}
-
-		// Holds or releases mouse button b (0 left, 1 right, 2 middle) from the next frame on.
-		public static void SetMouseButton(int b, bool held)
-		{
-			Input.hostSetKey(Input.mouseKey(b), held);
 		}
 
 		// The fingers on the screen, until the next call (SetTouches() lifts them all).
@@ -39,12 +27,6 @@ namespace UnityEngine
 		public static void SetAxis(string name, float v)
 		{
 			Input.hostSetAxis(name, v);
-		}
-
-		// Screen.width/height (1024x768 until set; Reset restores it).
-		public static void SetScreen(int width, int height)
-		{
-			Screen.internalSetSize(width, height);
 		}
 
 		// The IMGUI labels, buttons, text fields and window titles of the last frame's OnGUI, e.g.

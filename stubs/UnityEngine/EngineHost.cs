@@ -105,11 +105,6 @@ namespace UnityEngine
 			if (tick != null && !s_tickers.Contains(tick)) s_tickers.Add(tick);
 		}
 
-		public static void RemoveTicker(Action tick)
-		{
-			s_tickers.Remove(tick);
-		}
-
 		// The live root objects of the scene, in creation order.
 		public static List<GameObject> rootObjects()
 		{

@@ -32,11 +32,6 @@ namespace UnityEngine
 			m_activeState = !m_isAsset;
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		public Transform transform { get { return m_transform; } }
 
 		public GameObject gameObject { get { return this; } }
@@ -58,8 +53,6 @@ namespace UnityEngine
 
 		// ---- active flags ----
 
-		public bool activeSelf { get { return m_activeSelf; } }
-
 		public bool activeInHierarchy
 		{
 			get
@@ -68,20 +61,6 @@ namespace UnityEngine
 				Transform p = m_transform.m_parent;
 				return (object)p == null || p.m_gameObject.activeInHierarchy;
 			}
-		}
-
-		// Unity 4's flag: reads the hierarchy state, writes like SetActive.
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
-		public void SetActive(bool value)
-		{
-			if (m_activeSelf == value) return;
-			m_activeSelf = value;
-			refreshActivation();
 		}
 
 		// Delivers Awake/OnEnable or OnDisable to this object and its children where the
@@ -116,10 +95,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return GetComponent(typeof(Rigidbody)) as Rigidbody; } }
 
 		public Renderer renderer { get { return GetComponent(typeof(Renderer)) as Renderer; } }
-
-		public Camera camera { get { return GetComponent(typeof(Camera)) as Camera; } }
-
-		public AudioSource audio { get { return GetComponent(typeof(AudioSource)) as AudioSource; } }
 
 		// ---- components ----
 
@@ -296,12 +271,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			List<GameObject> list = new List<GameObject>();
@@ -335,57 +304,18 @@ namespace UnityEngine
 			deliver(methodName, value, true, options, 0);
 		}
 
-		public void SendMessageUpwards(string methodName)
-		{
-			deliver(methodName, null, false, SendMessageOptions.RequireReceiver, 1);
-		}
-
 		public void SendMessageUpwards(string methodName, object value)
 		{
 			deliver(methodName, value, true, SendMessageOptions.RequireReceiver, 1);
 		}
 
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			deliver(methodName, null, false, options, 1);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			deliver(methodName, value, true, options, 1);
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			deliver(methodName, null, false, SendMessageOptions.RequireReceiver, 2);
-		}
-
-		public void BroadcastMessage(string methodName, object value)
-		{
-			deliver(methodName, value, true, SendMessageOptions.RequireReceiver, 2);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			deliver(methodName, null, false, options, 2);
-		}
-
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			deliver(methodName, value, true, options, 2);
-		}
-
-		// direction: 0 this object, 1 this and its parents, 2 this and its children.
+		// direction: 0 this object, 1 this and its parents.
 		internal void deliver(string methodName, object value, bool hasValue, SendMessageOptions options, int direction)
 		{
 			List<GameObject> targets = new List<GameObject>();
 			if (direction == 1)
 			{
 				for (Transform t = m_transform; (object)t != null; t = t.m_parent) targets.Add(t.m_gameObject);
-			}
-			else if (direction == 2)
-			{
-				collectSubtree(targets);
 			}
 			else
 			{

@@ -6,8 +6,7 @@ namespace UnityEngine
 {
 	public class Input
 	{
-		// What the host holds down now, and the one-frame taps it asked for (PressKey).
-		static readonly HashSet<KeyCode> s_hostHeld = new HashSet<KeyCode>();
+		// The one-frame taps the host asked for (PressKey).
 		static readonly HashSet<KeyCode> s_taps = new HashSet<KeyCode>();
 		// What the current frame sees, and what the previous frame saw (for Down/Up).
 		static readonly HashSet<KeyCode> s_frameHeld = new HashSet<KeyCode>();
@@ -93,12 +92,6 @@ namespace UnityEngine
 			s_taps.Add(key);
 		}
 
-		internal static void hostSetKey(KeyCode key, bool held)
-		{
-			if (held) s_hostHeld.Add(key);
-			else s_hostHeld.Remove(key);
-		}
-
 		internal static void hostSetMousePosition(Vector3 position)
 		{
 			s_mousePosition = position;
@@ -116,11 +109,10 @@ namespace UnityEngine
 
 		// ---- frame hooks (EngineHost.RunFrame) ----
 
-		// The frame sees what the host holds plus the taps asked for since the last frame.
+		// The frame sees the taps asked for since the last frame.
 		internal static void internalBeginFrame()
 		{
 			s_frameHeld.Clear();
-			s_frameHeld.UnionWith(s_hostHeld);
 			s_frameHeld.UnionWith(s_taps);
 			s_frameTaps.Clear();
 			s_frameTaps.UnionWith(s_taps);
@@ -135,7 +127,6 @@ namespace UnityEngine
 
 		internal static void internalReset()
 		{
-			s_hostHeld.Clear();
 			s_taps.Clear();
 			s_frameHeld.Clear();
 			s_lastFrameHeld.Clear();

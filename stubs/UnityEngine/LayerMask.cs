@@ -1,13 +1,9 @@
-// Stand-in for UnityEngine.LayerMask (engine not available): a bit mask of layers, with Unity's built-in layer names.
+// Stand-in for UnityEngine.LayerMask (engine not available): a bit mask of layers.
 namespace UnityEngine
 {
 	public struct LayerMask
 	{
-		static readonly string[] s_LayerNames = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
-
 		int m_Mask;
-
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
 
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 
@@ -15,32 +11,6 @@ namespace UnityEngine
 		{
 			LayerMask mask = new LayerMask();
 			mask.m_Mask = intVal;
-			return mask;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < s_LayerNames.Length ? s_LayerNames[layer] : "";
-		}
-
-		public static int NameToLayer(string layerName)
-		{
-			if (string.IsNullOrEmpty(layerName)) return -1;
-			for (int i = 0; i < s_LayerNames.Length; i++)
-			{
-				if (s_LayerNames[i] == layerName) return i;
-			}
-			return -1;
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames)
-			{
-				int layer = NameToLayer(n);
-				if (layer != -1) mask |= 1 << layer;
-			}
 			return mask;
 		}
 	}

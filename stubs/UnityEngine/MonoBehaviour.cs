@@ -274,19 +274,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine co in Coroutine.s_running)
-			{
-				if (ReferenceEquals(co.m_owner, this) && ReferenceEquals(co.m_routine, routine)) co.m_done = true;
-			}
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null && ReferenceEquals(routine.m_owner, this)) routine.m_done = true;
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine co in Coroutine.s_running)
@@ -302,7 +289,6 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public string methodName;
 			public double at;
-			public double repeatRate;
 			public bool cancelled;
 		}
 
@@ -310,21 +296,10 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			addInvoke(methodName, time, -1);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			addInvoke(methodName, time, repeatRate);
-		}
-
-		void addInvoke(string methodName, float time, float repeatRate)
-		{
 			PendingInvoke p = new PendingInvoke();
 			p.owner = this;
 			p.methodName = methodName;
 			p.at = Time.s_time + time;
-			p.repeatRate = repeatRate;
 			s_invokes.Add(p);
 		}
 
@@ -344,24 +319,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool IsInvoking()
-		{
-			foreach (PendingInvoke p in s_invokes)
-			{
-				if (ReferenceEquals(p.owner, this) && !p.cancelled) return true;
-			}
-			return false;
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			foreach (PendingInvoke p in s_invokes)
-			{
-				if (ReferenceEquals(p.owner, this) && !p.cancelled && p.methodName == methodName) return true;
-			}
-			return false;
-		}
-
 		// Calls the invokes that are due (once a frame, after the coroutines).
 		internal static void runInvokes()
 		{
@@ -376,8 +333,7 @@ namespace UnityEngine
 					continue;
 				}
 				if (Time.s_time < p.at - 1e-6) continue;
-				if (p.repeatRate > 0) p.at += p.repeatRate;
-				else p.cancelled = true;
+				p.cancelled = true;
 				if (!callByName(p.owner, p.methodName, null, false, false))
 				{
 					Debug.LogError("Trying to Invoke method: " + p.owner.GetType().Name + "." + p.methodName + " couldn't be called.");

@@ -32,11 +32,6 @@ namespace UnityEngine
 
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID()
-		{
-			return m_instanceId;
-		}
-
 		// A destroyed object counts as null.
 		internal static bool isNull(Object o)
 		{
@@ -96,12 +91,6 @@ namespace UnityEngine
 		{
 			if (isNull(obj)) return;
 			EngineHost.queueDestroy(obj, t);
-		}
-
-		public static void DestroyImmediate(Object obj)
-		{
-			if (isNull(obj)) return;
-			EngineHost.destroyNow(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)

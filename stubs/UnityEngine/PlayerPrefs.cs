@@ -74,23 +74,6 @@ namespace UnityEngine
 			store.ints[key] = value;
 		}
 
-		public static float GetFloat(string key)
-		{
-			return GetFloat(key, 0f);
-		}
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			float v;
-			return store.floats.TryGetValue(key, out v) ? v : defaultValue;
-		}
-
-		public static void SetFloat(string key, float value)
-		{
-			DeleteKey(key);
-			store.floats[key] = value;
-		}
-
 		public static string GetString(string key)
 		{
 			return GetString(key, "");
@@ -108,26 +91,12 @@ namespace UnityEngine
 			store.strings[key] = value ?? "";
 		}
 
-		public static bool HasKey(string key)
-		{
-			Store s = store;
-			return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
-		}
-
 		public static void DeleteKey(string key)
 		{
 			Store s = store;
 			s.ints.Remove(key);
 			s.floats.Remove(key);
 			s.strings.Remove(key);
-		}
-
-		public static void DeleteAll()
-		{
-			Store s = store;
-			s.ints.Clear();
-			s.floats.Clear();
-			s.strings.Clear();
 		}
 
 		public static void Save()

@@ -15,9 +15,5 @@ namespace UnityEngine
 		public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
 		public Collider collider { get { return m_Collider; } }
-
-		public Transform transform { get { return m_Collider ? m_Collider.transform : null; } }
-
-		public Rigidbody rigidbody { get { return m_Collider ? m_Collider.attachedRigidbody : null; } }
 	}
 }

@@ -16,18 +16,6 @@ namespace UnityEngine
 			set { m_velocity = value; }
 		}
 
-		public Vector3 angularVelocity
-		{
-			get { return m_angularVelocity; }
-			set { m_angularVelocity = value; }
-		}
-
-		public float mass
-		{
-			get { return m_mass; }
-			set { m_mass = value; }
-		}
-
 		public float drag
 		{
 			get { return m_drag; }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Screen (engine not available): a screen of the size the host sets (EngineHost.SetScreen), 1024x768 by default.
+// Stand-in for UnityEngine.Screen (engine not available): a screen 1024x768 by default, resized by SetResolution.
 namespace UnityEngine
 {
 	public class Screen

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Collision (engine not available): contact data; the engine makes none, the level's code and tests build and send them.
+// Stand-in for UnityEngine.Collision (engine not available): contact data, made by the physics step for OnCollisionEnter.
 namespace UnityEngine
 {
 	public class Collision
@@ -6,7 +6,7 @@ namespace UnityEngine
 		GameObject m_gameObject;
 		ContactPoint[] m_contacts;
 
-		public Collision(GameObject gameObject, params ContactPoint[] contacts)
+		internal Collision(GameObject gameObject, params ContactPoint[] contacts)
 		{
 			m_gameObject = gameObject;
 			m_contacts = contacts ?? new ContactPoint[0];

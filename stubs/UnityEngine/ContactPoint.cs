@@ -5,7 +5,7 @@ namespace UnityEngine
 	{
 		Vector3 m_Normal;
 
-		public ContactPoint(Vector3 normal)
+		internal ContactPoint(Vector3 normal)
 		{
 			m_Normal = normal;
 		}

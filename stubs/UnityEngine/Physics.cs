@@ -86,13 +86,14 @@ namespace UnityEngine
 				body.transform.position += new Vector3(v.x, 0f, v.z) * dt;
 			}
 			List<Collider> colliders = liveColliders(AllLayers);
+			Rigidbody[] bodies = colliders.Select(c => c.attachedRigidbody).ToArray();
 			HashSet<long> touching = new HashSet<long>();
 			for (int i = 0; i < colliders.Count; i++)
 			{
 				for (int j = i + 1; j < colliders.Count; j++)
 				{
 					Collider a = colliders[i], b = colliders[j];
-					Rigidbody ba = a.attachedRigidbody, bb = b.attachedRigidbody;
+					Rigidbody ba = bodies[i], bb = bodies[j];
 					bool trigger = a.m_isTrigger || b.m_isTrigger;
 					bool moving = (ba && !ba.m_isKinematic) || (bb && !bb.m_isKinematic);
 					if (!a.m_enabled || !b.m_enabled || (object)ba == bb || !(trigger ? ba || bb : moving)) continue;

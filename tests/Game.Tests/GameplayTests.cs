@@ -142,22 +142,10 @@ public class GameplayTests : GameTest
 	}
 
 	/// The line moving right (along the top, clear of the walls) with followers spread out behind
-	/// the head, their colliders on. They join one at a time as eaten civilians do: added at once,
-	/// they would stand on one spot, where their colliders stop the head.
+	/// the head, their colliders on.
 	ZombieDroneBehaviour movingLine(int followers)
 	{
-		ZombieDroneBehaviour head = startLevel();
-		LevelFixture.key("Horizontal", 1);
-		for (int i = 0; i < followers; i++)
-		{
-			ZombieFollow.instance.OnPickupCivilian("Bob", "civi_1");
-			EngineHost.RunFrames(4);
-		}
-		EngineHost.RunFrames(10);
-		snake.forceColliderQueue();
-		// No extra lives from the loadout: the first fatal hit ends the run.
-		snake.zombieLives = 0;
-		return head;
+		return LevelFixture.moving(startLevel(), followers, "Horizontal");
 	}
 
 

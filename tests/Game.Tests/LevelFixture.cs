@@ -53,10 +53,10 @@ public static class LevelFixture
 		return SnakeController.instance.currentHead;
 	}
 
-	/// The line moving up with followers spread out behind the head.
-	public static ZombieDroneBehaviour moving(ZombieDroneBehaviour head, int followers)
+	/// The line moving along axis (up, unless asked) with followers spread out behind the head.
+	public static ZombieDroneBehaviour moving(ZombieDroneBehaviour head, int followers, string axis = "Vertical")
 	{
-		key("Vertical", 1);
+		key(axis, 1);
 		for (int i = 0; i < followers; i++) ZombieFollow.instance.OnPickupCivilian("Bob", "civi_1");
 		// No extra lives from the loadout: the first fatal hit ends the run.
 		SnakeController.instance.zombieLives = 0;

@@ -32,6 +32,10 @@ public class LevelStatsVO : ValueObject
 	public int gibsCollected = 0;
 	public int pickupsCollectedTotal = 0;
 	public int minesDetonated = 0;
+	public int totalMinesDisarmed = 0;
+	public int totalX2Combos = 0;
+	public int totalX3Combos = 0;
+	public int totalX4Combos = 0;
 
 	// best
 	public int maxLength = 0;
@@ -78,6 +82,10 @@ public class LevelStatsVO : ValueObject
 		other.gibsCollected += gibsCollected;
 		other.pickupsCollectedTotal += pickupsCollectedTotal;
 		other.minesDetonated += minesDetonated;
+		other.totalMinesDisarmed += lastMinesDisarmed;
+		other.totalX2Combos += lastX2Combos;
+		other.totalX3Combos += lastX3Combos;
+		other.totalX4Combos += lastX4Combos;
 
 		if (maxLength > other.maxLength)
 		{

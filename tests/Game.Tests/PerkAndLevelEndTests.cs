@@ -202,6 +202,7 @@ public class PerkAndLevelEndTests : GameTest
 		playWithPerks();
 		Application.RegisterLogCallback((text, trace, type) => logged.Add(text));
 		for (int i = 0; i < 3; i++) ZombieFollow.instance.OnPickupCivilian("Bob", "civi_1");
+		for (int i = 0; i < 2; i++) ComboManagerBehaviour.instance.AddCivilian();
 		EngineHost.RunFrames(10);
 		HUD.instance.m_PickupsCollected.AddRange(new[] { "can_1", "burger_1" });
 		MissionManagerBehaviour.instance.activePrimaryMission.completeMission();
@@ -228,6 +229,8 @@ public class PerkAndLevelEndTests : GameTest
 		LevelProgressVO level = progress.getLevelProgressForLevelId("guzzleville_2");
 		Assert.Equal(4, level.LastLevelStats.lengthAtEnd);
 		Assert.Equal(4, level.LastLevelStats.maxLength);
+		// the run's combos in the totals that the stats screen shows
+		Assert.Equal(1, level.LastLevelStats.totalX2Combos);
 		Assert.Equal(1, level.completedCount);
 		// The mission's star filled the first xp level, which pays 250 coins.
 		Assert.Equal(2, progress.xpLevel);

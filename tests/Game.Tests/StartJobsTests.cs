@@ -178,8 +178,8 @@ public class StartJobsTests : GameTest
 		Program.run("click LevelInfoScreen/inner/btn_stats");
 		Program.run("frames 30");
 		Assert.True(CongaUIController.instance.isTopModal(Object.FindObjectOfType<StatsScreen>()));
-		// its rows in English
-		Assert.Null(find<TextField>(t => t.text != null && t.text.StartsWith("ID_")));
+		// its rows in English, each with its value
+		Assert.Null(find<TextField>(t => t.text != null && (t.text.StartsWith("ID_") || t.text.EndsWith(": "))));
 		Program.run("click " + TOWN + "m0");
 		Program.run("frames 30");
 		Program.run("click LevelInfoScreen/inner/btn_skirmish");

@@ -105,8 +105,10 @@ public class AnalyticsComponent : CoreComponentBehaviour, IAnalyticsImplementati
         if (debug)
             Debug.Log("AnalyticsComponent:track " + trackId + ", queueSz: " + m_TrackQueue.Count);
 
-        // Nothing is ever written to m_LastUUID except inside this block, which needs it
-        // non-empty. A change can therefore only be reported if m_LastUUID was set beforehand.
+        // m_LastUUID is seeded with the current UUID on the first call, so later calls can
+        // compare against it and report a change.
+        if (string.IsNullOrEmpty(m_LastUUID))
+            m_LastUUID = UUID.uuid;
         if (enableUUIDChangeTrack && !string.IsNullOrEmpty(m_LastUUID) && UUID.uuid != m_LastUUID)
         {
             if (debug)

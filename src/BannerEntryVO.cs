@@ -106,6 +106,14 @@ public class BannerEntryVO : ValueObject {
             return false;
           }
 
+        } else if (cond.op == BannerConditionVO.OP_NOT_EQ) {
+
+          string lVal = "" + props[cond.p];
+          if (cond.valStr == lVal) {
+            if (verbose) { Debug.Log("BannerTriggerConditionVO.eval[" + id + "] index " + i + " FAIL ! '" + cond.valStr + "' != '" + lVal + "'"); }
+            return false;
+          }
+
         } else {
           // An unknown operator only logs and counts as passed.
           Debug.LogWarning("BannerTriggerConditionVO.eval[" + id + "] index " + i + " unsuported op " + cond.op);

@@ -93,10 +93,15 @@ public class BannerScreen : CongaUIScreen
         
         MovieClipPlayer.unloadSwf ( uri.swf );
         
-        // When activation bailed out early there is no clip to tween away, so only the component
-        // is destroyed.
+        // When activation bailed out early there is no clip to tween away, so the clip is taken
+        // off the stage and the component is destroyed.
         if ( inner == null )
         {
+            if ( screen != null )
+            {
+                MovieClipOverlayCameraBehaviour.instance.stage.removeChild ( screen );
+                screen = null;
+            }
             UnityEngine.Object.Destroy ( this );
             return;
         }

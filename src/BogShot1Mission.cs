@@ -23,7 +23,7 @@ public class BogShot1Mission : SingleDestructableCollection
         m_Intro.introIgnoreCivilians.Add(UnityEngine.GameObject.Find(char_2));
         BogObjective = (ObjectiveDestructableBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ObjectiveDestructableBehaviour));
         // Without an objective in the scene the freeze and look-at setup is skipped; the intro
-        // still reads BogObjective.name.
+        // then skips its look-at calls too.
         if (BogObjective ==null) return;
         // Freezes everyone except the two speakers.
         setAllCivsCanMove(false,new string[]{char_1, char_2},true);
@@ -34,8 +34,11 @@ public class BogShot1Mission : SingleDestructableCollection
 
     public override IEnumerator OnMissionCivilianIntro()
     {
-        civLookAtObject(char_1, BogObjective.name, true);
-        civLookAtObject(char_2, BogObjective.name, true);
+        if (BogObjective != null)
+        {
+            civLookAtObject(char_1, BogObjective.name, true);
+            civLookAtObject(char_2, BogObjective.name, true);
+        }
 
         yield return StartCoroutine(WaitOrSkip(2.0f, 0.1f, 1.0f));
 
@@ -45,8 +48,11 @@ public class BogShot1Mission : SingleDestructableCollection
         npcSay(char_1, "ID_MISSION_BOGSHOT_INTROSPEECH_2", true, char_2);
         yield return StartCoroutine(WaitOrSkip(2.0f, 0.1f, 1.0f));
 
-        civLookAtObject(char_1, BogObjective.name, true);
-        civLookAtObject(char_2, BogObjective.name, true);
+        if (BogObjective != null)
+        {
+            civLookAtObject(char_1, BogObjective.name, true);
+            civLookAtObject(char_2, BogObjective.name, true);
+        }
 
         // Clears speech bubbles before civilians are released.
         NarritiveSpeechBehaviour.removeAll();

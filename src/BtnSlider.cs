@@ -129,6 +129,7 @@ public class BtnSlider : Widget
     protected void onUpCap ( CEvent e )
     {
         m_Down = false;
+        btn.stopDrag ();
         btn.stage.removeEventListener ( MouseEvent.MOUSE_MOVE, onDrag );
         stage.removeEventListener ( MouseEvent.MOUSE_UP, onUpCap );
     }
@@ -159,7 +160,9 @@ public class BtnSlider : Widget
         // Returns the handle to where the drag began so a parent scroll does not change the value.
         btn.x = m_StartX;
         btn.stopDrag ();
+        m_Value = ( btn.x - m_ConstrainRect.x ) / m_ConstrainRect.width;
         _updateSliderLabel ();
+        writeToVO ();
     }
     
     protected void _updateSliderLabel ()

@@ -74,7 +74,7 @@ public class ButtonUtils {
     }
 
     public static void autoFitButtonText(MovieClip btn) {
-        autoFitButtonText(btn, Vector2.zero, 1);
+        autoFitButtonText(btn, Vector2.zero, 0.1f);
     }
 
     /// <summary>

@@ -242,6 +242,11 @@ public class CivilianNPC : NPCBehaviour
 	    registeredWithDirector = false;
 	}
 
+	private void OnDestroy()
+	{
+	    OnDestory();
+	}
+
 	void FixedUpdate ()
 	{
 	    if(m_Anim != null){
@@ -936,7 +941,7 @@ public class CivilianNPC : NPCBehaviour
 	        var dropCount = UnityEngine.Random.Range(destroyPickupRandMin, destroyPickupRandMax) * SnakeController.instance.perkPickupAmtMultiplier;
 	        for (var j = 0; j < dropCount; j++)
 	        {
-	            PickupBehaviour.spawnRandomPickup(gameObject, pickupFilterName, true);
+	            PickupBehaviour.spawnRandomPickup(gameObject, destoryPickupFilterName, true);
 	        }
 	    }
         

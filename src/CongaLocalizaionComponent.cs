@@ -170,7 +170,7 @@ public class CongaLocalizaionComponent : CoreComponentBehaviour
             var progress = playerProgress.getLevelProgressForLevelId(level.uniqueLevelId);
 
             if (progress == null)
-                return string.Empty;
+                continue;
 
             if (progress.LastLevelStats.maxLength > record)
                 record = progress.LastLevelStats.maxLength;
@@ -194,7 +194,7 @@ public class CongaLocalizaionComponent : CoreComponentBehaviour
             var progress = playerProgress.getLevelProgressForLevelId(level.uniqueLevelId);
 
             if (progress == null)
-                return string.Empty;
+                continue;
 
             if (progress.LastLevelStats.maxLength > record)
                 record = progress.LastLevelStats.maxLength;

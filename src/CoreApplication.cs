@@ -229,6 +229,7 @@ public class  CoreApplication :  MonoBehaviour {
         /// check for level change 
         if (Application.loadedLevel != m_LastLoadedLevelId){
             m_LastLoadedLevelId = Application.loadedLevel;
+            fireLevelChangeEvent();
         }
 
 

@@ -56,6 +56,7 @@ public class CreditsScreen : CongaUIScreen
 	public DisplayObjectContainer m_VignetteContainer;
 	public float startTime;
 	private float m_PauseDownTime;
+	private Vector2 m_PauseDownPos;
 	
 	public float last_moveOffsetX = -1f;
 	public float last_moveOffsetY = -1f;
@@ -269,11 +270,21 @@ public class CreditsScreen : CongaUIScreen
 		}
 		
 		m_PauseDownTime = Time.time;
+		m_PauseDownPos = Input.mousePosition;
 	}
 	
 	private void onPauseUp(CEvent e)
 	{
-		// A release always leaves the screen. Nothing here checks the press time.
+		// A release leaves the screen only when it ends a counted press that did not drag.
+		if (m_PauseDownTime <= 0f) {
+			return;
+		}
+		m_PauseDownTime = 0f;
+		if (Vector2.Distance(Input.mousePosition, m_PauseDownPos) > touchClickDist) {
+			return;
+		}
+		stage.removeEventListener(MouseEvent.MOUSE_DOWN, onPauseDown);
+		stage.removeEventListener(MouseEvent.MOUSE_UP, onPauseUp);
 		backToMenu();
 	}
 	
@@ -314,7 +325,10 @@ public class CreditsScreen : CongaUIScreen
 			speed = 75f;
 			for (var i = 0; i < m_Mist.Count; i++ )
 			{
-				m_Mist[i].x += speed * Time.deltaTime;
+				if (m_Mist[i] != null)
+				{
+					m_Mist[i].x += speed * Time.deltaTime;
+				}
 			}
 		}
 

@@ -42,9 +42,9 @@ public class DissarmXMinesMission : MissionBehaviour
         // Only increases are taken; a lower HUD value leaves the count unchanged.
         if (newitemCount > m_LastItemCount)
         {
-            // The HUD total is copied as is, so the count is the total disarmed this session, not
-            // a delta.
-            m_Count = m_LastItemCount = missionState.count = newitemCount;
+            // The rise in the HUD total is added to the saved count.
+            m_Count = missionState.count = m_Count + (newitemCount - m_LastItemCount);
+            m_LastItemCount = newitemCount;
 
             // we only clog the hud up with progress updates under certain conditions
             if (GameConfigVO.instance.enableMissionHudProgress && UnityEngine.Time.time - m_LastHudUpdate > 1.0f && m_ProgressCount != m_Count)

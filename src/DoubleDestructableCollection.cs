@@ -67,6 +67,7 @@ public class DoubleDestructableCollection : BaseObjectiveMissionBehaviour
 		// A negative total skips the collection stage and goes straight to objective1.
 		if (collectTargetTotal > 0)
 		{
+			currentObjective = objective1;
 			StartCoroutine(DoCollectionMission());
 		}else{
 			currentObjective = objective1;

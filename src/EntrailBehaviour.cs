@@ -41,6 +41,12 @@ public class EntrailBehaviour : MonoBehaviour
         }
     }
 
+    // Start covers the first use; later reuses come through OnPoolEnable.
+    public void OnPoolEnable()
+    {
+        Start();
+    }
+
     void FixedUpdate()
     {
         totalTime += Time.fixedDeltaTime;

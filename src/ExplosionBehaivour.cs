@@ -52,7 +52,8 @@ public class ExplosionBehaivour : MonoBehaviour {
 
             if (this.destroyTween == ExplosionBehaivourDestroyTween.scaleToZero) {
                 // Release waits for the tween, so the object stays visible while shrinking;
-                // further ticks can still queue more tweens until totalTime passes maxTime again.
+                // ticking stops meanwhile so no further tween is queued.
+                this.enabled = false;
                 pumpkin.tweener.Tweener.addTween(gameObject, pumpkin.tweener.Tweener.Hash("scale", Vector3.zero)).OnComplete(() => {                    
                     this.releaseObject();
                 });
@@ -107,6 +108,10 @@ public class ExplosionBehaivour : MonoBehaviour {
             mcb.enabled = true;
 	        mcb.movieClip.gotoAndPlay(1);
 		}
+        StaticMovieClipBehaviour smcb = bulletObj.GetComponentInChildren<StaticMovieClipBehaviour>();
+        if (smcb) {
+            smcb.enabled = true;
+        }
         bulletObj.GetComponentInChildren<MeshRenderer>().enabled = true;
         SpriteSheetMovieClipBehaviour spriteSheet = bulletObj.GetComponentInChildren<SpriteSheetMovieClipBehaviour>();
         if (spriteSheet) {

@@ -17,7 +17,7 @@ public class GameConstants
 
 	public static string WORLD_W1 			= "w1";
 	public static string WORLD_W2 			= "w2";
-	public static string WORLD_W3 			= "w2";
+	public static string WORLD_W3 			= "w3";
 
 	public static string USABLE_PERK		= "USABLE_PERK";
 	public static string PLAYERENHANCE_PERK	= "PLAYERENHANCE_PERK";

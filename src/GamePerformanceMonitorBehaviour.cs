@@ -129,8 +129,8 @@ public class GamePerformanceMonitorBehaviour : MonoBehaviour
 		// Interval ended - update fps and start new interval
 		timeleft -= Time.deltaTime;
 		// FPS is averaged per frame as timeScale/dt, so a paused or slowed game lowers the figure.
-		// A zero deltaTime gives infinity here.
-		accum += Time.timeScale/Time.deltaTime;
+		// A zero deltaTime adds nothing here.
+		if (Time.deltaTime > 0) accum += Time.timeScale/Time.deltaTime;
 		++frames;
 
 		if( timeleft <= 0.0 )
@@ -150,7 +150,7 @@ public class GamePerformanceMonitorBehaviour : MonoBehaviour
 		// Update perf tracker
 		if (m_PerfStats != null)
 		{
-			if (lastFps < m_PerfStats.minFps || m_PerfStats.minFps == -1)
+			if (frames == 0 && (lastFps < m_PerfStats.minFps || m_PerfStats.minFps == -1))
 			{
 				m_PerfStats.minFps = lastFps;
 			}

@@ -904,12 +904,14 @@ public class HUD : MonoBehaviour
 					// of starting a second fade.
 					if (activeConfirm.ending)
 					{
+						Tweener.removeTweens(activeConfirm.mc);
 						confirm_container.removeChild(activeConfirm.mc);
 						activeConfirm = null;
 					}
 					else
 					{
 						activeConfirm.ending = true;
+						ConfirmQueueEntry endingConfirm = activeConfirm;
 						Tweener.removeTweens(activeConfirm.mc);
 						Tweener.addTween(activeConfirm.mc, Tweener.Hash(
 							"alpha",
@@ -917,8 +919,11 @@ public class HUD : MonoBehaviour
 							"time",
 							0.2f
 							)).OnComplete(delegate() {
-							confirm_container.removeChild(activeConfirm.mc);
-							activeConfirm = null;
+							if (activeConfirm == endingConfirm)
+							{
+								confirm_container.removeChild(endingConfirm.mc);
+								activeConfirm = null;
+							}
 						});
 						
 					}
@@ -1655,7 +1660,7 @@ public class HUD : MonoBehaviour
 					// Unmuffling fades back up to 5000 and muffling fades down to the configured
 					// cutoff. Stopping the previous fade first keeps two fades from fighting over
 					// the same filter.
-					StartCoroutine(FadeLowPass(setting==false?5000:GameConfigVO.instance.pauseLowPassFilter));
+					StartCoroutine("FadeLowPass", setting==false?5000f:GameConfigVO.instance.pauseLowPassFilter);
 				}
 			}
 		}
@@ -1671,10 +1676,10 @@ public class HUD : MonoBehaviour
 		float t = 0;
 		
 		
-		// Runs until t passes 1 and is clamped to exactly 1, so the final iteration always writes
+		// Runs until t reaches 1 and is clamped to exactly 1, so the final iteration always writes
 		// the target cutoff. At 0.35 per second the fade takes about 2.9 seconds of scaled time;
 		// if the time scale is zero, t never advances and the loop keeps yielding.
-		while (t <= 1.0  )
+		while (t < 1.0  )
 		{
 			if (!filter)
 			{

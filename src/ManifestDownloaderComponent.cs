@@ -596,7 +596,7 @@ public class ManifestDownloaderComponent : CoreComponentBehaviour
 					string errorReson = "Local Failed to read local storage resource file '" + readFilename + "'";
 					
 					this.pugeCurrentManifest( errorReson );
-					this.installDefaultManifest();
+					yield return StartCoroutine( this.installDefaultManifest() );
 					
 					yield break;
 				}
@@ -607,7 +607,7 @@ public class ManifestDownloaderComponent : CoreComponentBehaviour
 					string errorReson = "local cached resourceName '" + resourceName + "' validation fail, got " + dlHash + ", expected " + hash;
 					
 					this.pugeCurrentManifest( errorReson );
-					this.installDefaultManifest();
+					yield return StartCoroutine( this.installDefaultManifest() );
 					
 					yield break;
 				}
@@ -627,7 +627,7 @@ public class ManifestDownloaderComponent : CoreComponentBehaviour
 			} 
 			else if (filename.EndsWith (".unity3d"))
 			{
-				string readFilename = "file://" + localStorageDir + "/" + filename;
+				string readFilename = "file://" + localStorageDir + "/" + this.getStorageFlatFilenameFromResource( filename );
 
 				if (this.verboseLogging)
 				{
@@ -1010,6 +1010,7 @@ public class ManifestDownloaderComponent : CoreComponentBehaviour
 		}
 
 		if( m_IsOffline ) {
+			resourceProvider.isOfflineLocal = true;
 			return;
 		}
 		m_IsOffline = true;
@@ -1085,7 +1086,7 @@ public class ManifestDownloaderComponent : CoreComponentBehaviour
 			string errorReson = "Local Failed to read local storage resource file '" + readFilename + "'";
 			
 			this.pugeCurrentManifest( errorReson );
-			this.installDefaultManifest();
+			yield return StartCoroutine( this.installDefaultManifest() );
 			
 			yield break;
 		}
@@ -1101,7 +1102,7 @@ public class ManifestDownloaderComponent : CoreComponentBehaviour
 		{
 			string errorReson = "local cached resourceName '" + resourceName + "' validation fail, got " + dlHash + ", expected " + hash;
 			this.pugeCurrentManifest( errorReson );
-			this.installDefaultManifest();
+			yield return StartCoroutine( this.installDefaultManifest() );
 			yield break;
 		}
 		

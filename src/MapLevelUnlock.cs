@@ -348,11 +348,11 @@ public class MapLevelUnlock
 
         // Set marker to unlocked and fly it up from the little grave
         fromMarker.stopAll();
-        float marketPosY = fromMarker.y;
+        float marketPosY = fromMapTile.y + fromMarker.y;
         fromMarkerOverlay.visible = true;
         fromMarkerOverlay.gotoAndStop("unlocked");
         // Starts the overlay at y = 500 and tweens it to the source marker's y in 0.75 seconds.
-        // That y is tile-local, while the overlay lives in screenContent.
+        // That y is offset by the tile to match screenContent, where the overlay lives.
         fromMarkerOverlay.y = 500;
         fromMarkerOverlay.padlock.visible = false;
         fromMarkerOverlay.label = ""+fromLevelInfo.dayNumber;
@@ -428,7 +428,6 @@ public class MapLevelUnlock
                 walkZombies[i].update();
                 if(!walkZombies[i].isDone){
                     allZombiesDone = false;
-                    break;
                 }
             }
             fromMapTile.forceSortY();

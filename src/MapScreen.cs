@@ -1291,6 +1291,9 @@ public class MapScreen : CongaUIScreen
 		{
 			if (m_LetterBoxMc != null)
 			{
+				MovieClip letterBoxMc = m_LetterBoxMc;
+				pumpkin.display.Sprite clickOverlay = m_ScreenClickOverlay;
+				
 				DisplayObject topLetterBox = m_LetterBoxMc.getChildByName<MovieClip>("top");
 				DisplayObject bottomLetterBox = m_LetterBoxMc.getChildByName<MovieClip>("bottom");
 				
@@ -1303,7 +1306,7 @@ public class MapScreen : CongaUIScreen
 					.OnComplete(
 						delegate()
 						{
-							removeLetterbox();
+							removeLetterbox(letterBoxMc, clickOverlay);
 						});
 				
 				// If the layout profile changes during the exit tween, the letterbox is removed at
@@ -1311,7 +1314,7 @@ public class MapScreen : CongaUIScreen
 				m_LetterBoxMc.addEventListener("LayoutGUIProfileChange", 
 					delegate(CEvent e) 
 						{
-							removeLetterbox();
+							removeLetterbox(letterBoxMc, clickOverlay);
 						});
 			}
 			
@@ -1319,14 +1322,20 @@ public class MapScreen : CongaUIScreen
 		}
 	}
 	
-	void removeLetterbox()
+	void removeLetterbox(MovieClip letterBoxMc, pumpkin.display.Sprite clickOverlay)
 	{
-		stage.removeChild(m_LetterBoxMc);
-		stage.removeChild(m_ScreenClickOverlay);
+		if (letterBoxMc.parent != null)
+			stage.removeChild(letterBoxMc);
+		if (clickOverlay.parent != null)
+			stage.removeChild(clickOverlay);
 		
-		m_LetterBoxMc = null;
-		m_ScreenClickOverlay = null;
-		m_LetterboxConfirm = null;
+		// A letterbox shown again meanwhile stays.
+		if (m_LetterBoxMc == letterBoxMc)
+		{
+			m_LetterBoxMc = null;
+			m_ScreenClickOverlay = null;
+			m_LetterboxConfirm = null;
+		}
 	}
 	
 	public void onMarkerClick(CEvent e)

@@ -62,6 +62,7 @@ public class NarritiveSpeechBehaviour : MonoBehaviour
 	{
 		if(g_confirmation)
 		{
+			g_confirmation.enabled = false;
 			g_confirmation.GetComponent<Renderer>().enabled = false;
 		}
 	}

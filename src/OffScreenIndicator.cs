@@ -13,7 +13,7 @@ public class OffScreenIndicator : MonoBehaviour
 		// A destroyed target compares false here yet is not a true null, so this branch tells
 		// "target destroyed" apart from "never assigned" and only auto-destroys in the first case.
 		if (!trackObject) {
-			if (autoDestroy && trackObject != null) {
+			if (autoDestroy && (object)trackObject != null) {
 				destroyIndicator();
 			}
 			
@@ -47,7 +47,7 @@ public class OffScreenIndicator : MonoBehaviour
 	public void destroyIndicator() {
 		// Does not destroy the object; it is parked far off screen and unlinked so Update returns
 		// early from then on.
-		if (trackObject == null) return;
+		if ((object)trackObject == null) return;
 
 		transform.position = new Vector3(-1000, -1000, -1000);
 		trackObject = null;

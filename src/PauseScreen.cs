@@ -278,9 +278,10 @@ public class PauseScreen : CongaUIScreen
 	{
 		ButtonUtils.bounceAnim(e.currentTarget as DisplayObject);
 		
-		// Index 0 is treated as the tutorial. Leaving it completes the primary mission and unlocks
-		// the next level before the map loads.
-		if (m_LevelInfo.townLevelIndex == 0)
+		// The first level of town 0, outside survival, is treated as the tutorial. Leaving it
+		// completes the primary mission and unlocks the next level before the map loads.
+		if (m_LevelInfo.townLevelIndex == 0 && m_LevelInfo.parentTown.townId == 0
+			&& !m_LevelInfo.isSurvival)
 		{
 			Debug.Log("Skipping tutorial mission");
 			if (MissionManagerBehaviour.instance.activePrimaryMission)
@@ -304,7 +305,10 @@ public class PauseScreen : CongaUIScreen
 		}
 		
 		
-		Analytics.track(GameConstants.TRACK_PAUSE_EXIT, CoreApplication.Hash("levelId", HUD.instance.m_LevelInfo.uniqueLevelId));
+		if (HUD.instance)
+		{
+			Analytics.track(GameConstants.TRACK_PAUSE_EXIT, CoreApplication.Hash("levelId", HUD.instance.m_LevelInfo.uniqueLevelId));
+		}
 		
 		GameSoundManager.instance.playSfx(SfxConstants.SFX_MAP_BACK_TO_MENU);
 	}
@@ -369,7 +373,7 @@ public class PauseScreen : CongaUIScreen
 		Dictionary<string, object> playerinfo = GameButtonTweens.addLinkLocalParams(CoreApplication.Hash("levelInfo", m_LevelInfo));
 		
 		PumpkinSocial.instance.postFacebook(Localization.t("ID_SOCIAL_PAUSE_FB", CoreApplication.Hash("levelInfo", m_LevelInfo)),
-		                                    Localization.t("ID_SOCIAL_PAUSE_FB_LINK", playerinfo), m_CaptureResult.frames[0]);
+		                                    Localization.t("ID_SOCIAL_PAUSE_FB_LINK", playerinfo), m_CaptureResult != null ? m_CaptureResult.frames[0] : null);
 		
 		GameSoundManager.instance.playSfx(SfxConstants.SFX_SOCIAL_FB_BTN_CLICK1);
 	}

@@ -31,6 +31,11 @@ public class PhysicsQueryQueue : MonoBehaviour
 
 	public void addQueue(GameObject target, OnProcessPhysicsQuery res)
 	{
+		if (ignoreQueue != null)
+		{
+			ignoreQueue.Remove(res);
+		}
+
 		// A callback already waiting is not queued twice.
 		if (!queue.Contains(res))
 		{
@@ -48,7 +53,10 @@ public class PhysicsQueryQueue : MonoBehaviour
 			{
 				ignoreQueue = new List<OnProcessPhysicsQuery>();
 			}
-			ignoreQueue.Add(res);	
+			if (!ignoreQueue.Contains(res))
+			{
+				ignoreQueue.Add(res);
+			}
 		}
 	}
 
@@ -67,6 +75,8 @@ public class PhysicsQueryQueue : MonoBehaviour
 
 					if (ignoreQueue != null && ignoreQueue.Count > 0 && ignoreQueue.Contains(res))
 					{
+						ignoreQueue.Remove(res);
+
 						// Skipped entries do not use up the single call allowed per step.
 						i--;
 						

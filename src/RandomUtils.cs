@@ -56,13 +56,13 @@ public class RandomUtils
 	{
 		var weights = new List<float>();
 		var variants = new List<float>();
-		foreach ( int v in data.Keys ) {
+		foreach ( float v in data.Keys ) {
 			variants.Add( v );
 			weights.Add( data[ v ] );
 		}
 		
-		int wID = randomWeightedId( variants );
-		return  weights[ wID ];
+		int wID = randomWeightedId( weights );
+		return  variants[ wID ];
 	}
 	
 }

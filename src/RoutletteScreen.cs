@@ -330,6 +330,8 @@ public class RoutletteScreen : CongaUIScreen
     private void onCommitBet()
     {
         playerProgress.offsetCoins(-playerCoinsBet);
+        m_BetComiited = true;
+        spinning = true;
     }
 
     public void onRed(CEvent e)
@@ -594,6 +596,8 @@ public class RoutletteScreen : CongaUIScreen
     private void onWinContinue(CEvent e)
     {
         (e.currentTarget as MovieClip).mouseEnabled = false;
+        inner.getChildByName<MovieClip>("btn_continue").mouseEnabled = false;
+        inner.getChildByName<MovieClip>("btn_close").mouseEnabled = false;
         ButtonUtils.bounceAnim(e.currentTarget as DisplayObject);
         GameSoundManager.instance.playSfx(SfxConstants.SFX_ROULETTE_CONTINUE_CLICK);
 
@@ -744,9 +748,9 @@ public class RoutletteScreen : CongaUIScreen
         }
 
         innerRotationBaseStart = innerRotationBase;
-        // The slot number is used directly as the angle index, shifted by SLOT_ZERO_OFFSET. For
-        // example, slot 7 gives -(9.72972 * (7 - 5)) = -19.459 degrees.
-        targetInnerRotationBase = -(SLOT_SIZE * (targetSlotId + SLOT_ZERO_OFFSET));
+        // The slot's position in allNumbers is used as the angle index, shifted by SLOT_ZERO_OFFSET.
+        // For example, slot 7 sits at index 31 and gives -(9.72972 * (31 - 5)) = -252.973 degrees.
+        targetInnerRotationBase = -(SLOT_SIZE * (Array.IndexOf(allNumbers, targetSlotId) + SLOT_ZERO_OFFSET));
         // Setting this to 0 starts the inner wheel's move toward its target. Update then returns
         // it to -1 when done, and frame 80 waits for that -1 before letting the spin end.
         targetInnerRotationLerpTime = 0;

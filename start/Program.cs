@@ -42,6 +42,8 @@ public static class Program
 		case "event":
 			DisplayObject target = find(words.Length > 1 ? words[1] : "");
 			if (target == null) return "no display object at " + arg;
+			// a tap does not reach an object that takes no mouse events
+			if (words[0] == "click" && !target.mouseEnabled) return "not mouse enabled: " + arg;
 			target.dispatchEvent(words[0] == "click" ? new MouseEvent(MouseEvent.CLICK) : new CEvent(words.Length > 2 ? words[2] : ""));
 			EngineHost.RunFrames(1);
 			return "ok";

@@ -224,6 +224,8 @@ public class StartJobsTests : GameTest
 		Program.run("frames 200");
 		Assert.Equal("WIN COINS X2", text("GambleContainer/inner/WinInner/msg_txt"));
 		Program.run("click GambleContainer/inner/WinInner/btn_continue");
+		// a tap on the close button while the winnings fly pays nothing more
+		Program.run("click GambleContainer/inner/WinInner/btn_close");
 		Program.run("frames 120");
 		Assert.Equal(1100, progress.coins);
 		Assert.Equal(GameConstants.LEVEL_MENU, Application.loadedLevelName);

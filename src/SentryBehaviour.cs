@@ -111,10 +111,8 @@ public class SentryBehaviour : MonoBehaviour
         while (!_targetFound)
         {
             RaycastHit hit;
-            // The fourth argument here is the layer mask passed in the distance position, because
-            // no maxDistance is given. It is converted to a float distance rather than used to
-            // filter layers.
-            if (Physics.Raycast(transform.position, _rocketMovementAngle, out hit, zombieLayerMask))
+            // The ray has no distance limit and only hits colliders on the layers in the layer mask.
+            if (Physics.Raycast(transform.position, _rocketMovementAngle, out hit, Mathf.Infinity, zombieLayerMask))
             {
                 if (hit.collider.CompareTag("zomtrigger"))     
                 {

@@ -19,7 +19,12 @@ namespace UnityEngine
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance)
 		{
-			List<RaycastHit> hits = raycastAll(origin, direction, distance, DefaultRaycastLayers);
+			return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers);
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
+		{
+			List<RaycastHit> hits = raycastAll(origin, direction, distance, layerMask);
 			hitInfo = hits.Count > 0 ? hits[0] : new RaycastHit();
 			return hits.Count > 0;
 		}

@@ -190,8 +190,8 @@ public class HazardTests : GameTest
 		s.transform.position = LevelFixture.ahead(3) + new Vector3(4, 0, 0);
 		GameObject beam = child(s, "beam");
 		gfx<MovieClipBehaviour>(s);
-		// The mask stands in the distance argument: 256 units.
-		s.AddComponent<SentryBehaviour>().zombieLayerMask = 1 << 8;
+		// The head's trigger is on the default layer.
+		s.AddComponent<SentryBehaviour>().zombieLayerMask = 1 << 0;
 		EngineHost.RunFrames(10);
 		Assert.Empty(projectiles());
 

@@ -154,7 +154,7 @@ public class SoldierBehaviour : NPCBehaviour
         
                 var _vel = rigidbody.velocity;
                 // If velocity stays below the walking speed for more than 10 steps in a row, the
-                // soldier counts as stuck. It picks a new point and waits 10 steps.
+                // soldier counts as stuck. It keeps its scripted target and sets a 10 step sleep.
                 if (_vel.magnitude < speed)
                 {
                     m_StuckSteps++;
@@ -162,7 +162,6 @@ public class SoldierBehaviour : NPCBehaviour
                     {
                         m_StuckSteps = 0;
                         m_SleepSteps = 10;
-                        findNextMoveToPos(false);
                     }
                 }
                 else
@@ -420,12 +419,14 @@ public class SoldierBehaviour : NPCBehaviour
         // Look after the drones.
         if (m_Director.zombies.Count <= 0)
         {
+            npcState = STATE_IDLE_ROAM;
             return;
         }
 
         // This always targets the first zombie ZombieFollow is tracking, not the closest one.
         if (m_ZombieFollow.zombieGOs.Count == 0)
         {
+            npcState = STATE_IDLE_ROAM;
             return;
         }
 

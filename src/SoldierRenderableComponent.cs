@@ -50,9 +50,10 @@ public class SoldierRenderableComponent : MonoBehaviour
     public int animPrefixId;
     /// <summary>
     /// Key layout is angleFrame &lt;&lt; 8 | 1 &lt;&lt; animId, e.g. angle 3 walking gives 3
-    /// &lt;&lt; 8 | 1 &lt;&lt; 1 = 770. Static, so all sheets share one map.
+    /// &lt;&lt; 8 | 1 &lt;&lt; 1 = 770. Shared per cacheKey, so each sheet has its own map.
     /// </summary>
-    private static Dictionary<int, int> animIdMap = new Dictionary<int, int> ();
+    private Dictionary<int, int> animIdMap = new Dictionary<int, int> ();
+    private static Dictionary<string, Dictionary<int, int>> sharedAnimIdMaps = new Dictionary<string, Dictionary<int, int>> ();
 
     //granular player controls
     private bool m_Started;
@@ -86,6 +87,7 @@ public class SoldierRenderableComponent : MonoBehaviour
         // and the new sheet replaces the cached entry.
         if (!sharedSpriteSheets.ContainsKey (cacheKey) || sharedSpriteSheets [cacheKey].lastMaterial == null) {
             sharedSpriteSheets [cacheKey] = spriteSheet;
+            sharedAnimIdMaps [cacheKey] = animIdMap = new Dictionary<int, int> ();
             m_SwfRenderable = new Sprite ();
             m_SwfRenderable.scaleX = drawScale.x;
             m_SwfRenderable.scaleY = drawScale.y;
@@ -164,6 +166,7 @@ public class SoldierRenderableComponent : MonoBehaviour
             // Reuses the cached frame and anim tables but builds a separate mesh, so each instance
             // can show a different frame.
             AnimSpriteSheet sharedSheet = sharedSpriteSheets [cacheKey];
+            animIdMap = sharedAnimIdMaps [cacheKey];
             spriteSheet.frames = sharedSheet.frames;
             spriteSheet.anims = sharedSheet.anims;
 

@@ -127,8 +127,11 @@ public class TankBossBehaviour : PausableMonoBehaviour
         if (!tankDestroyed && tankMoveEnabled) {
             transform.position = Vector3.Lerp(a, b, time);
         }
-        // Overwrites the graphics' local position with the shake offset each frame.
-        mcb.transform.localPosition = m_ShakeOffset;
+        // Sets the graphics' local position to the saved offset plus the shake offset each frame
+        // until the tank is destroyed, so the head-drop tween can move it afterwards.
+        if (!tankDestroyed) {
+            mcb.transform.localPosition = m_GfxPos + m_ShakeOffset;
+        }
 
         if (Input.GetKeyDown(KeyCode.B)) {
             FireTank();

@@ -35,6 +35,7 @@ public class UniSWFVisualDebugger : MonoBehaviour
                 g_DebugSprites[i].parent.removeChild(g_DebugSprites[i]);
             }
         }
+        g_DebugSprites.Clear();
   
         Stage stage = MovieClipOverlayCameraBehaviour.instance.stage;
 

@@ -142,9 +142,8 @@ public class UniSWFXmlDump
             {
                 if (i > 0)
                     xmlStr += ", ";
-                // ToString is called before escaping, so a null entry throws here instead of
-                // printing "null".
-                xmlStr += xmlExcapeNodeContent(values[i].ToString());
+                // Entries go straight to the escape helper, so a null entry prints "null".
+                xmlStr += xmlExcapeNodeContent(values[i]);
             }
         }
         xmlStr += "</" + name + ">" + "\n";

@@ -350,7 +350,8 @@ public class ZombieDroneBehaviour : MonoBehaviour
     {
         this.gameObject.collider.enabled = true;
         gfx.renderer.enabled = true;
-        shadow.renderer.enabled = true;
+        if (shadow)
+            shadow.renderer.enabled = true;
     }
 
     public void SetAnimAngleFromMoveVec(Vector3 vec, bool force = false)
@@ -595,6 +596,8 @@ public class ZombieDroneBehaviour : MonoBehaviour
         this.enabled = true;
         if (m_Anim)
             m_Anim.enabled = true;
+        if (m_HeadAnim)
+            m_HeadAnim.enabled = true;
 
         // Physics comes back on because release made the body kinematic.
         rigidbody.isKinematic = false;

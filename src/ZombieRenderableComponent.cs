@@ -45,10 +45,11 @@ public class ZombieRenderableComponent : MonoBehaviour
 	public string cacheKey = string.Empty;
 	public uint animPrefixId;
 	/// <summary>
-	/// Static, so keys from every sprite sheet share one map. A later build overwrites earlier
-	/// frame ids for the same facing and kind.
+	/// Map of packed facing/kind keys to frame ids for this component's sprite sheet. Components
+	/// that share a cacheKey share the map built by the first one to wake.
 	/// </summary>
-	static private Dictionary<uint,int> animIdMap = new Dictionary<uint, int>();
+	private Dictionary<uint,int> animIdMap = new Dictionary<uint, int>();
+	static private Dictionary<string,Dictionary<uint,int>> sharedAnimIdMaps = new Dictionary<string, Dictionary<uint, int>>();
 
 	private bool m_Started = false;
 	public float topdownZScale=0;
@@ -108,6 +109,7 @@ public class ZombieRenderableComponent : MonoBehaviour
 		if( !sharedSpriteSheets.ContainsKey(cacheKey) || sharedSpriteSheets[cacheKey].lastMaterial == null)
 		{
 			sharedSpriteSheets[cacheKey] = spriteSheet;
+			sharedAnimIdMaps[cacheKey] = animIdMap = new Dictionary<uint, int>();
 			m_SwfRenderable = new Sprite();
 			m_SwfRenderable.scaleX = drawScale.x;
 			m_SwfRenderable.scaleY = drawScale.y;
@@ -228,6 +230,7 @@ public class ZombieRenderableComponent : MonoBehaviour
 		}
 		else{
 			var postSheet = sharedSpriteSheets[cacheKey];
+			animIdMap = sharedAnimIdMaps[cacheKey];
 			spriteSheet.frames = postSheet.frames;
 			spriteSheet.anims = postSheet.anims;
 			spriteSheet.animNameMap = postSheet.animNameMap;

@@ -22,7 +22,7 @@ namespace pumpkin.core.events
 		
 		public override string ToString ()
 		{
-			return string.Format ("[IOErrorEvent] " + error);
+			return string.Format ("[IOErrorEvent] {0}", error);
 		}		
 		
 	}

@@ -197,11 +197,12 @@ namespace pumpkin.core.net {
 
 				break;				
 			case STATE_WaitConnect:
-				// After 10000 ms without a connection the retry budget is reset to
+				// After 10000 ms without a connection an exhausted retry budget is reset to
 				// DEFAULT_CONNECT_RETRY. With the value 1, the next retry wait decrements it to 0
 				// and goes straight to NetFailed.
 				if((NetUtils.getTimer() - m_StateChangeTime) > WAIT_CONNECT_TIMEOUT) {
-					m_ConnectRetryCnt  = DEFAULT_CONNECT_RETRY;
+					if (m_ConnectRetryCnt <= 0)
+						m_ConnectRetryCnt  = DEFAULT_CONNECT_RETRY;
 					_setNetState(STATE_WaitForConRetry,"VOnUpdate:STATE_WaitConnect");
 				}
 				// Queued calls still run while waiting to connect, so the connect request itself
@@ -336,6 +337,7 @@ namespace pumpkin.core.net {
 				} else {	
 					
 					// clear all call queue if can not reconnect
+					if (newState != STATE_WaitConnect)
 						flushFailedCalls();
 						
 					// FAIL fires when leaving Connected, or when entering NetFailed from any

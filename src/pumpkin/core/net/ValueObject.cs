@@ -117,7 +117,7 @@ namespace pumpkin.core.net
 			{
 				// target is an array
 
-				Array arrayValue = (Array) Activator.CreateInstance(targetType);
+				Array arrayValue = null;
 
 				if (objectValue == null || (!(objectValue is Array) && !(objectValue is IList)))
 				{
@@ -132,9 +132,7 @@ namespace pumpkin.core.net
 					arrayValue = Array.CreateInstance(targetType.GetElementType(), newArray.Count);
 				}
 
-				// Only direct subclasses count as element objects here; deeper subclasses go
-				// through convertToTypeValue in the other loop.
-				if (targetType.GetElementType().BaseType == typeof(ValueObject)) // is array of objects
+				if (targetType.GetElementType().IsSubclassOf(typeof(ValueObject))) // is array of objects
 				{
 					for (int j = 0; j < newArray.Count; j++)
 					{
@@ -436,7 +434,7 @@ namespace pumpkin.core.net
 					arrayValue = Array.CreateInstance(f.FieldType.GetElementType(), newArray.Count);
 				}
 
-				if (f.FieldType.GetElementType().BaseType == typeof(ValueObject)) // is array of objects
+				if (f.FieldType.GetElementType().IsSubclassOf(typeof(ValueObject))) // is array of objects
 				{
 					for (int j = 0; j < newArray.Count; j++)
 					{
@@ -462,7 +460,7 @@ namespace pumpkin.core.net
 				SetFieldValue(f, m_Target, arrayValue);
 			}
 			// destination type is a dictionary TYPEOF_IDICTIONARY, intentionally not converting to .IsSubclassOf
-			else if (f.FieldType.Name.IndexOf("Dictionary") != -1)
+			else if (f.FieldType.Name.IndexOf("Dictionary") != -1 && !f.FieldType.IsInterface)
 			{	
 				Type[] genTypeArgs = f.FieldType.GetGenericArguments();
 				Type valType = null;
@@ -598,7 +596,7 @@ namespace pumpkin.core.net
 				}
 
 				IDictionary param_dict = (IDictionary) objectValue;
-				IDictionary dict = (IDictionary) Activator.CreateInstance(f.FieldType);
+				IDictionary dict = (IDictionary) Activator.CreateInstance(f.FieldType.IsInterface ? (genTypeArgs.Length == 2 ? typeof(Dictionary<,>).MakeGenericType(genTypeArgs) : typeof(Hashtable)) : f.FieldType);
 
 				if (valType != null && valType.BaseType == typeof(ValueObject))
 				{
@@ -947,6 +945,11 @@ namespace pumpkin.core.net
 							{
 								bFound = false;
 							}
+						}
+
+						else
+						{
+							bFound = object.Equals(srcField.GetValue(m_Target), dstField.GetValue(other));
 						}
 
 						break; // EARLY for(FieldInfo found something field to compare with

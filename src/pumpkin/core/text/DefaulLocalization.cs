@@ -245,6 +245,10 @@ namespace pumpkin.core.text
 								expression.Add(string.Empty);
 							}
 						}else{
+							if(expression.Count == 0)
+							{
+								expression.Add(string.Empty);
+							}
 							expression[expression.Count-1]+= c;
 						}
 					}

@@ -24,7 +24,7 @@ namespace pumpkin.core.text
 		public static ILocalization instance {			
 			get {
 				if (_instance == null) {
-						resetDefaults();
+						_instance = new DefaulLocalization ();
 				}
 				return _instance;
 			}

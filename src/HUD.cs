@@ -1198,7 +1198,7 @@ public class HUD : MonoBehaviour
 		{
 			if (m_LetterBoxMc != null)
 			{
-				
+				MovieClip letterBoxMc = m_LetterBoxMc;
 				m_LetterBoxTop = m_LetterBoxMc.getChildByName<MovieClip>("top");
 				m_LetterBoxBottom = m_LetterBoxMc.getChildByName<MovieClip>("bottom");
 				
@@ -1209,13 +1209,13 @@ public class HUD : MonoBehaviour
 				
 				Tweener.addTween(m_LetterBoxTop, Tweener.Hash("y", mcOrigLayout1.getFloat("y") - letterBoxOffset, "time",letterBoxTime));
 				Tweener.addTween(m_LetterBoxBottom, Tweener.Hash("y", mcOrigLayout2.getFloat("y") + letterBoxOffset, "time", letterBoxTime)).OnComplete( delegate () {
-					removeLetterbox();
+					removeLetterbox(letterBoxMc);
 				});
 
 				// A layout profile change during the close animation removes the letterbox right
 				// away instead of waiting for the tween.
 				m_LetterBoxMc.addEventListener("LayoutGUIProfileChange",delegate (CEvent e) {
-					removeLetterbox();
+					removeLetterbox(letterBoxMc);
 				});
 
 			}
@@ -1224,9 +1224,17 @@ public class HUD : MonoBehaviour
 		}
 	}
 	
-	private void removeLetterbox()
+	private void removeLetterbox(MovieClip letterBoxMc)
 	{
-		stage.removeChild(m_LetterBoxMc);
+		if (letterBoxMc.parent != null)
+		{
+			stage.removeChild(letterBoxMc);
+		}
+		// A letterbox shown again meanwhile stays, with its overlay.
+		if (m_LetterBoxMc != letterBoxMc)
+		{
+			return;
+		}
 		if (m_ScreenClickOverlay != null && m_ScreenClickOverlay.parent != null)
 		{
 			m_ScreenClickOverlay.parent.removeChild(m_ScreenClickOverlay);

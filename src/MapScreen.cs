@@ -574,10 +574,11 @@ public class MapScreen : CongaUIScreen
 			float mistSpeed = 75f;
 			
 			// Mist layers are moved only when clouds exists. The list holds whatever
-			// getChildByName returned, so a mist layer that was not found would be null here.
+			// getChildByName returned, so a mist layer that was not found is skipped.
 			for (int i=0; i<m_Mist.Count; i++)
 			{
-				m_Mist[i].x += mistSpeed * Time.deltaTime;
+				if (m_Mist[i] != null)
+					m_Mist[i].x += mistSpeed * Time.deltaTime;
 			}
 		}
 		

@@ -382,7 +382,7 @@ public class PauseScreen : CongaUIScreen
 	{
 		ButtonUtils.bounceAnim(e.currentTarget as DisplayObject);
 		
-		PumpkinSocial.instance.postTwitter(Localization.t("ID_SOCIAL_PAUSE_TW", CoreApplication.Hash("levelInfo", m_LevelInfo)), m_CaptureResult.frames[0]);
+		PumpkinSocial.instance.postTwitter(Localization.t("ID_SOCIAL_PAUSE_TW", CoreApplication.Hash("levelInfo", m_LevelInfo)), m_CaptureResult != null ? m_CaptureResult.frames[0] : null);
 		
 		GameSoundManager.instance.playSfx(SfxConstants.SFX_SOCIAL_TW_BTN_CLICK1);
 	}
@@ -402,9 +402,9 @@ public class PauseScreen : CongaUIScreen
 
 	void onUpdateRotationUIState(CEvent e = null)
 	{
-		// Depends on setLevelInfo having run first, and tests only townLevelIndex, unlike the
-		// check in setLevelInfo.
-		if (m_LevelInfo.townLevelIndex == 0)
+		// Depends on setLevelInfo having run first, and tests the same tutorial level as it.
+		if (m_LevelInfo.townLevelIndex == 0 && m_LevelInfo.parentTown.townId == 0
+			&& !m_LevelInfo.isSurvival)
 		{
 			menu_large_btn.visible = true;
 			menu_btn.visible = false;

@@ -286,8 +286,8 @@ public class  CoreApplication :  MonoBehaviour {
             {
                 AppEvent e = m_OnConfigure[0];
                 m_OnConfigure.RemoveAt(0);
-                CoreFrameworkEvent readyEvent = new CoreFrameworkEvent( CoreFrameworkEvent.CONFIGURE );
-                e( readyEvent );
+                CoreFrameworkEvent configureEvent = new CoreFrameworkEvent( CoreFrameworkEvent.CONFIGURE );
+                e( configureEvent );
             }
         }
 
@@ -665,15 +665,15 @@ public class  CoreApplication :  MonoBehaviour {
     public void fireOnFatalErrorEvent( string errorReason , string errorDetail ,
                                        ICoreComponent causeComponent = null, object errorReportData = null )
 	{
-		CoreFrameworkErrorEvent retainfErrorEvent = new CoreFrameworkErrorEvent( CoreFrameworkErrorEvent.FATALERROR );
-		retainfErrorEvent.errorReason = errorReason;
-		retainfErrorEvent.errorDetail = errorDetail;
-		retainfErrorEvent.causeComponent = causeComponent;
-		retainfErrorEvent.errorReportData = errorReportData;
+		CoreFrameworkErrorEvent errorEvent = new CoreFrameworkErrorEvent( CoreFrameworkErrorEvent.FATALERROR );
+		errorEvent.errorReason = errorReason;
+		errorEvent.errorDetail = errorDetail;
+		errorEvent.causeComponent = causeComponent;
+		errorEvent.errorReportData = errorReportData;
 
 		// if there are no error delegates registered - auto display a debuginfo box
 		if (m_OnFatalError.Count == 0){
-			Debug.LogError("CoreApplication:FatalError() errorReason: " + retainfErrorEvent.errorReason + ", detail: " + retainfErrorEvent.errorDetail);
+			Debug.LogError("CoreApplication:FatalError() errorReason: " + errorEvent.errorReason + ", detail: " + errorEvent.errorDetail);
 		}
 
 		// dispatch all handlers - they could throw UI/dialogs or reporting
@@ -683,7 +683,7 @@ public class  CoreApplication :  MonoBehaviour {
 			// an empty list and only logs.
 			AppErrorEvent eventCallback = m_OnFatalError[0];
 			m_OnFatalError.RemoveAt(0);
-			eventCallback( retainfErrorEvent );
+			eventCallback( errorEvent );
 		}
 
 		// Set after the handlers run; from here on Update does nothing and Start aborts.
@@ -705,15 +705,15 @@ public class  CoreApplication :  MonoBehaviour {
     /// <returns>a dictionary containing the 'hashed' key pair values</returns>
     public static Dictionary < String , object > Hash( params  object[] args ) {
 
-        Dictionary<String,object> retainDict = new Dictionary<String, object>();
+        Dictionary<String,object> hash = new Dictionary<String, object>();
         // An odd argument count returns null instead of a partial dictionary.
         if (args.Length % 2 != 0) { Debug.LogError("Hash requires an even number of args eg. Hash( 'valueA', 1,  'valueB',  2 ); " ); return null; }
         for ( var i = 0 ; i < args.Length - 1 ; i+=2 ){
             // Hash("a", 1, "b", 2) gives {a:1, b:2}; a non-string key becomes null and Add throws,
             // as does a repeated key.
-            retainDict.Add( args[i] as String, args[i+1] );
+            hash.Add( args[i] as String, args[i+1] );
         }
-        return retainDict;
+        return hash;
     }
 
 

@@ -87,8 +87,8 @@ public class DebugManager : MonoBehaviour
 
     void onLog(CEvent e)
     {
-        LogEvent badboy = e as LogEvent;
-        DebugConsole.LogAppend( badboy.logStr );
+        LogEvent logEvent = e as LogEvent;
+        DebugConsole.LogAppend( logEvent.logStr );
     }
 
     /// <summary>

@@ -29,7 +29,7 @@ public class DevConsoleCommands : MonoBehaviour
         ConsoleCommands.AddCommand("mission.randomMissions","",      mission_randomMissions); 
         ConsoleCommands.AddCommand("perk.addPerk",          "",      perk_addPerk); 
         ConsoleCommands.AddCommand("perk.addSlot",          "",      perk_addSlot); 
-        ConsoleCommands.AddCommand("editor.default_editor_level","", default_default_editor_level);
+        ConsoleCommands.AddCommand("editor.default_editor_level","", editor_default_editor_level);
         ConsoleCommands.AddCommand("player.resetProgress",  "",       player_resetProgress);
         ConsoleCommands.AddCommand("player.save",           "",       player_save);
         ConsoleCommands.AddCommand("player.xplevel",        "",       player_xpLevel);
@@ -76,7 +76,7 @@ public class DevConsoleCommands : MonoBehaviour
     /// The value is read back with GetInt but stored with SetString. The stored test mission is
     /// deleted whenever the level changes.
     /// </summary>
-    void default_default_editor_level(string[] args)
+    void editor_default_editor_level(string[] args)
     {
         if (args.Length < 2)
         {
@@ -266,8 +266,8 @@ public class DevConsoleCommands : MonoBehaviour
             return;
         }
 
-        int newXP= int.Parse(args[1]);
-        GameConfigComponent.instance.playerProgress.xpStarProgress = newXP;
+        int newStars= int.Parse(args[1]);
+        GameConfigComponent.instance.playerProgress.xpStarProgress = newStars;
         GameConfigComponent.instance.playerProgress.saveToPrefs();
 
         CongaUIController.instance.eventDispatcher.dispatchEvent(new PlayerLevelUpEvent());    
@@ -460,10 +460,10 @@ public class DevConsoleCommands : MonoBehaviour
     /// </summary>
     void dev_linkIdent(string[] args)
     {
-        string inputParams = args[1];        
-        Debug.Log("Linking email '" + inputParams + "' to uuid '" + UUID.uuid);
+        string email = args[1];        
+        Debug.Log("Linking email '" + email + "' to uuid '" + UUID.uuid);
 
-        pumpkin.analytics.Analytics.track(GameConstants.TRACK_DEV_IDENT, CoreApplication.Hash("email", inputParams));        
+        pumpkin.analytics.Analytics.track(GameConstants.TRACK_DEV_IDENT, CoreApplication.Hash("email", email));        
     }
 
 

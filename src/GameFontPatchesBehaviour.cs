@@ -45,7 +45,7 @@ public class FontPatchData
 		foreach (string key in charDict.Keys)
 		{
 			char c = key[0];
-			charWidths[c] = (float)ValueObject.convertToFloat(charDict[key]);
+			charWidths[c] = ValueObject.convertToFloat(charDict[key]);
 		}
 
 		if (dict.ContainsKey("spaceWidth"))

@@ -1026,14 +1026,14 @@ public class ManifestDownloaderComponent : CoreComponentBehaviour
 	/// <returns>The platform identifier.</returns>
 	public string generatePlatformIdentifier()
 	{
-		string warehouse = Application.platform.ToString() 
+		string platformInfo = Application.platform.ToString() 
 			+ SystemInfo.deviceModel.ToString() 
 				+ SystemInfo.deviceType.ToString()
 				+ SystemInfo.graphicsDeviceID.ToString();
 
 		System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
 
-		byte[] bytes = encoding.GetBytes(warehouse);
+		byte[] bytes = encoding.GetBytes(platformInfo);
 
 		return Md5Sum(bytes);
 

@@ -164,10 +164,10 @@ public class PlayerProgressVO : ValueObject {
     LevelProgressVO maxProg = null;
     for (int i = 0; i < levelInfoList.Count; i++) {
       MapLevelInfoVO levelInfoVO = levelInfoList[i];
-      LevelProgressVO progourOfInter = GameConfigComponent.instance.playerProgress.getLevelProgressForLevelId(levelInfoVO.uniqueLevelId);
-      if (progourOfInter != null && progourOfInter.isUnlocked && levelInfoVO.dayNumber > maxDay) {
+      LevelProgressVO levelProgress = GameConfigComponent.instance.playerProgress.getLevelProgressForLevelId(levelInfoVO.uniqueLevelId);
+      if (levelProgress != null && levelProgress.isUnlocked && levelInfoVO.dayNumber > maxDay) {
         maxDay = levelInfoVO.dayNumber;
-        maxProg = progourOfInter;
+        maxProg = levelProgress;
       }
     }
     return maxProg;

@@ -77,8 +77,8 @@ public class TownEntryVO : ValueObject {
 		get {
 			for(int i = 0; i < levels.Count; i++){
 				MapLevelInfoVO levelInfoVO = levels[i];
-				LevelProgressVO progourOfInter = GameConfigComponent.instance.playerProgress.getLevelProgressForLevelId(levelInfoVO.uniqueLevelId, false);
-				if(progourOfInter != null && progourOfInter.available == true)
+				LevelProgressVO levelProgress = GameConfigComponent.instance.playerProgress.getLevelProgressForLevelId(levelInfoVO.uniqueLevelId, false);
+				if(levelProgress != null && levelProgress.available == true)
 					return true;
 			}
 			return false;

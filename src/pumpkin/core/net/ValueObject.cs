@@ -780,9 +780,9 @@ namespace pumpkin.core.net
 
 			if (from is IDictionary)
 			{
-				IDictionary parap = (IDictionary) from;
+				IDictionary fromDict = (IDictionary) from;
 
-				foreach (DictionaryEntry i in parap)
+				foreach (DictionaryEntry i in fromDict)
 				{
 					ValueObject vop = null;
 					// Going through the target's own setAttribute lets a subclass override
@@ -1054,11 +1054,11 @@ namespace pumpkin.core.net
 			}
 			else if (obj is float)
 			{
-				return (float)(float)obj;										
+				return (float)obj;										
 			}
 			else if (obj is double)
 			{
-				return (double)(double)obj;										
+				return (double)obj;										
 			}
 			else if (obj is string)
 			{
@@ -1087,7 +1087,7 @@ namespace pumpkin.core.net
 			}
 			else if (obj is float)
 			{
-				return (float)(float)obj;										
+				return (float)obj;										
 			}
 			else if (obj is double)
 			{

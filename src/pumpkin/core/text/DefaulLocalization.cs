@@ -104,7 +104,7 @@ namespace pumpkin.core.text
 			
 			string keyName = currentState.args[2];
 			
-			float keyVal = ValueObject.convertToFloat(currentState.args[3]);
+			float threshold = ValueObject.convertToFloat(currentState.args[3]);
 			
 			float condittionVal = 0;
 			if(currentState.keyValues != null && currentState.keyValues.ContainsKey(keyName))
@@ -113,7 +113,7 @@ namespace pumpkin.core.text
 			}
 
 			
-			if(condittionVal > keyVal)
+			if(condittionVal > threshold)
 			{
 				return translate (singleString,currentState.keyValues);
 			}
@@ -332,22 +332,22 @@ namespace pumpkin.core.text
 		{
 			string resource = name;
 			
-			string xml = CoreResources.Load(resource, typeof(string)) as string;
+			string text = CoreResources.Load(resource, typeof(string)) as string;
 			
-			if(xml == null)
+			if(text == null)
 			{
 				resource = Localization.resourcePrefix+name+Localization.resourceFileExt;
-				xml = CoreResources.Load(resource, typeof(string)) as string;
+				text = CoreResources.Load(resource, typeof(string)) as string;
 			}
 			
-			if(xml == null)
+			if(text == null)
 			{
 				name = Localization.defaultLocale;
 				resource = Localization.resourcePrefix+name+Localization.resourceFileExt;
-				xml = CoreResources.Load(resource, typeof(string)) as string;
+				text = CoreResources.Load(resource, typeof(string)) as string;
 			
 					
-				if(xml == null)
+				if(text == null)
 				{
 					return false;
 				}
@@ -356,11 +356,11 @@ namespace pumpkin.core.text
 			localResourceName = resource;
 			if(resource.ToLower().EndsWith(".xml"))
 			{
-				return parseXml(xml,name);
+				return parseXml(text,name);
 			}
 			else if(resource.ToLower().EndsWith(".json"))
 			{
-				return parseJson(xml,name);
+				return parseJson(text,name);
 			}
 			
 			Debug.LogError("Failed to load localization resource '"+name+"'");

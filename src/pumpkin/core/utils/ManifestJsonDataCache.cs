@@ -14,15 +14,14 @@ namespace pumpkin.core.utils
 		/// </summary>
 		public static T getManifestResourceItem<T>(string resourceName) where T : ValueObject
 		{
-			string a = (string)CoreResources.Load(resourceName, typeof(string));
+			string json = (string)CoreResources.Load(resourceName, typeof(string));
 			ValueObject valueObject = (ValueObject)Activator.CreateInstance(typeof(T));
-			ValueObject valueObject2 = valueObject;
-			if (string.IsNullOrEmpty(a))
+			if (string.IsNullOrEmpty(json))
 			{
 				return (T)null;
 			}
-			valueObject2.copyFrom(JSON.decode(a, true));
-			return valueObject2 as T;
+			valueObject.copyFrom(JSON.decode(json, true));
+			return valueObject as T;
 		}
 
 		/// <summary>
@@ -30,15 +29,14 @@ namespace pumpkin.core.utils
 		/// </summary>
 		public static T getManifestResourceItemNoCache<T>(string resourceName) where T : ValueObject
 		{
-			string a = (string)CoreResources.Load(resourceName, typeof(string));
+			string json = (string)CoreResources.Load(resourceName, typeof(string));
 			ValueObject valueObject = (ValueObject)Activator.CreateInstance(typeof(T));
-			ValueObject valueObject2 = valueObject;
-			if (string.IsNullOrEmpty(a))
+			if (string.IsNullOrEmpty(json))
 			{
 				return (T)null;
 			}
-			valueObject2.copyFrom(JSON.decode(a, true));
-			return valueObject2 as T;
+			valueObject.copyFrom(JSON.decode(json, true));
+			return valueObject as T;
 		}
 
 		/// <summary>

@@ -346,9 +346,9 @@ public class BaseObjectiveMissionBehaviour : MissionBehaviour
 	
 	public OffScreenIndicator addActivateIndicator(ObjectiveDestructableBehaviour destructable)
 	{
-		var gonow = addActivateIndicator(destructable.gameObject);
-		destructable.linkedGameObject.Add(gonow.gameObject);
-		return gonow;
+		var indicator = addActivateIndicator(destructable.gameObject);
+		destructable.linkedGameObject.Add(indicator.gameObject);
+		return indicator;
 	}
 	
 	

@@ -696,7 +696,7 @@ public class CivilianNPC : NPCBehaviour
 		}
 
 		// Normalize this because we need a heading.
-		var oldVelocity = m_MoveVec;
+		var previousMoveVec = m_MoveVec;
 		
 		m_MoveVec.x = pos.x - transform.position.x;
 		m_MoveVec.z = pos.z - transform.position.z;
@@ -705,7 +705,7 @@ public class CivilianNPC : NPCBehaviour
 
 		// Find the dot product between the last move refeance and the new
 		// move reference. This should let us decided if we are changing direction.
-		var dotProd = Vector3.Dot(oldVelocity, m_MoveVec);
+		var dotProd = Vector3.Dot(previousMoveVec, m_MoveVec);
 		
 		if (rigidbody != null)
 		{
@@ -769,7 +769,7 @@ public class CivilianNPC : NPCBehaviour
 			return;
 		}
 		
-		NarritiveSpeechBehaviour.speechBubble(pos, txt, time, parent, 0);
+		NarritiveSpeechBehaviour.speechBubble(pos, txt, time, parent, GameConstants.SPEECH_PRIORITY_CIVBARK);
 		g_LastNpcSay = Time.time;
 	}
 	

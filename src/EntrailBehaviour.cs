@@ -87,12 +87,12 @@ public class EntrailBehaviour : MonoBehaviour
     /// Resets a pooled effect: it grows from 0.1 to full scale over 2 seconds, then fades over 1
     /// second, which ends at the default 3-second release.
     /// </summary>
-    public static void initFromPool(GameObject bulletObj)
+    public static void initFromPool(GameObject entrailObj)
     {
-        var blt = bulletObj.GetComponent<EntrailBehaviour>();
-        blt.enabled = true;
+        var entrail = entrailObj.GetComponent<EntrailBehaviour>();
+        entrail.enabled = true;
 
-        var mc = bulletObj.GetComponentInChildren<MovieClipBehaviour>();
+        var mc = entrailObj.GetComponentInChildren<MovieClipBehaviour>();
         if (mc)
         {
             mc.enabled = true;
@@ -107,16 +107,16 @@ public class EntrailBehaviour : MonoBehaviour
             });
         }
 
-        var rend = bulletObj.GetComponentInChildren<MeshRenderer>();
+        var rend = entrailObj.GetComponentInChildren<MeshRenderer>();
         rend.enabled = true;
 
-        if (bulletObj.collider)
+        if (entrailObj.collider)
         {
-            bulletObj.collider.enabled = true;
+            entrailObj.collider.enabled = true;
         }
 
         // Restarts the lifetime so a reused effect is not released at once.
-        blt.totalTime = 0;
+        entrail.totalTime = 0;
     }
 
     public static GameObject create(string prefabName)

@@ -100,20 +100,20 @@ public class ExplosionBehaivour : MonoBehaviour {
     /// Inverse of releaseObject: re-enables the components and restarts animation at frame 1 for a
     /// pooled instance.
     /// </summary>
-    public static void initFromPool(GameObject bulletObj) {
-        ExplosionBehaivour explosion = bulletObj.GetComponent<ExplosionBehaivour>();
+    public static void initFromPool(GameObject explosionObj) {
+        ExplosionBehaivour explosion = explosionObj.GetComponent<ExplosionBehaivour>();
         explosion.enabled = true;
-        MovieClipBehaviour mcb = bulletObj.GetComponentInChildren<MovieClipBehaviour>();
+        MovieClipBehaviour mcb = explosionObj.GetComponentInChildren<MovieClipBehaviour>();
 		if (mcb) {
             mcb.enabled = true;
 	        mcb.movieClip.gotoAndPlay(1);
 		}
-        StaticMovieClipBehaviour smcb = bulletObj.GetComponentInChildren<StaticMovieClipBehaviour>();
+        StaticMovieClipBehaviour smcb = explosionObj.GetComponentInChildren<StaticMovieClipBehaviour>();
         if (smcb) {
             smcb.enabled = true;
         }
-        bulletObj.GetComponentInChildren<MeshRenderer>().enabled = true;
-        SpriteSheetMovieClipBehaviour spriteSheet = bulletObj.GetComponentInChildren<SpriteSheetMovieClipBehaviour>();
+        explosionObj.GetComponentInChildren<MeshRenderer>().enabled = true;
+        SpriteSheetMovieClipBehaviour spriteSheet = explosionObj.GetComponentInChildren<SpriteSheetMovieClipBehaviour>();
         if (spriteSheet) {
             spriteSheet.enabled = true;
             spriteSheet.spriteSheet.currentFrame = 1;
@@ -121,8 +121,8 @@ public class ExplosionBehaivour : MonoBehaviour {
             // Called once directly so the first frame shows now rather than on the next Update.
             spriteSheet.Update();
         }
-        if (bulletObj.collider) {
-            bulletObj.collider.enabled = true;
+        if (explosionObj.collider) {
+            explosionObj.collider.enabled = true;
         }
         // Only tweened effects can have had their scale changed, so only they need it restored.
         if (explosion.destroyTween != ExplosionBehaivourDestroyTween.none) {
@@ -144,11 +144,11 @@ public class ExplosionBehaivour : MonoBehaviour {
             if (maxPool != 0) {
                 maxActivePrefabs = maxPool;
             }
-            GameObject explodeBulletInstance = PrefabPoolBehaivour.instance.instancePrefab(prefabName, maxActivePrefabs, maxAllocPrefabs);
-            if (explodeBulletInstance) {
-                ExplosionBehaivour.initFromPool(explodeBulletInstance);
+            GameObject explosionInstance = PrefabPoolBehaivour.instance.instancePrefab(prefabName, maxActivePrefabs, maxAllocPrefabs);
+            if (explosionInstance) {
+                ExplosionBehaivour.initFromPool(explosionInstance);
             }
-            return explodeBulletInstance;
+            return explosionInstance;
 		}
 		else {
 			return ((GameObject)Instantiate(Resources.Load(prefabName)));

@@ -37,15 +37,15 @@ public class GibBehaivour : MonoBehaviour {
 
         // Assumes the "gfx" child found in Awake exists; gfx is set before Start because Awake
         // runs first.
-        smc = (StaticMovieClipBehaviour) gfx.GetComponent<StaticMovieClipBehaviour>();
+        smc = gfx.GetComponent<StaticMovieClipBehaviour>();
 
         if (smc) {
             this.gib_mc = smc.movieClip;
         }
         else {
-            MovieClipBehaviour mc = (MovieClipBehaviour)gfx.GetComponent<MovieClipBehaviour>();
+            MovieClipBehaviour mc = gfx.GetComponent<MovieClipBehaviour>();
             if (mc) { 
-                this.gib_mc = ((MovieClipBehaviour)gfx.GetComponent<MovieClipBehaviour>()).movieClip;
+                this.gib_mc = gfx.GetComponent<MovieClipBehaviour>().movieClip;
             }
             else {
                 SpriteSheetMovieClipBehaviour ssmc = gfx.GetComponent<SpriteSheetMovieClipBehaviour>();

@@ -13,7 +13,7 @@ public class MagneticPickupBehaviour : MonoBehaviour
 		/// </summary>
 		void Update ()
 		{	
-				Vector3 targetTran = transform.position;
+				Vector3 targetPos = transform.position;
 				PickupBehaviour[] pickups = (PickupBehaviour[])
 						FindObjectsOfType (typeof(PickupBehaviour));
 
@@ -25,7 +25,7 @@ public class MagneticPickupBehaviour : MonoBehaviour
 								continue;
 						}
 						
-						Vector3 dirVect = targetTran - pickups [i].transform.position;
+						Vector3 dirVect = targetPos - pickups [i].transform.position;
 						float dist = dirVect.magnitude;
 						// Pickups within magnetRange are grabbed. In snap mode a tweener takes
 						// over the movement. Otherwise the pickup is moved one step toward the
@@ -33,7 +33,7 @@ public class MagneticPickupBehaviour : MonoBehaviour
 						if (dist < magnetRange) {
 								if (snapToTarget) {
 										//tween the item to target
-										MagneticPickupBehaviourTweener mpb = (MagneticPickupBehaviourTweener)pickup.gameObject.AddComponent<MagneticPickupBehaviourTweener>();
+										MagneticPickupBehaviourTweener mpb = pickup.gameObject.AddComponent<MagneticPickupBehaviourTweener>();
 										mpb.targetTransform = transform;
 										mpb.pickup = pickup;
 								} else {

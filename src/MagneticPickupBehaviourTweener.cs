@@ -18,7 +18,7 @@ public class MagneticPickupBehaviourTweener : MonoBehaviour
 		{
 				// Only pickups in phase 10 are pulled in. Every other phase leaves the pickup
 				// where it is.
-				if (pickup.m_PhaseId != 10) {
+				if (pickup.m_PhaseId != PickupBehaviour.PHASE_LANDED) {
 						return;
 				}
 				

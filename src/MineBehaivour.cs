@@ -62,19 +62,19 @@ public class MineBehaivour : DropableObjectBehaviour
 		// that anim needs at least three frames.
 		var spin_frames = spriteSheet.activeAnim.frameIDs;
 
-		var anim2 = spriteSheet.anims[m_FlashAnim];
+		var anim = spriteSheet.anims[m_FlashAnim];
 
 		// The anim entry is read, changed and written back because the stored anim may be a value
 		// copy; changing only the local would not stick.
-		anim2.frameIDs = new int[]{spin_frames[0], spin_frames[1]};
+		anim.frameIDs = new int[]{spin_frames[0], spin_frames[1]};
 
-		spriteSheet.anims[ m_FlashAnim ] = anim2;
+		spriteSheet.anims[ m_FlashAnim ] = anim;
 
-		anim2 = spriteSheet.anims[ m_DecalAnim ];
+		anim = spriteSheet.anims[ m_DecalAnim ];
 
-		anim2.frameIDs = new int[]{spin_frames[2]};
+		anim.frameIDs = new int[]{spin_frames[2]};
 
-		spriteSheet.anims[ m_DecalAnim ] = anim2;
+		spriteSheet.anims[ m_DecalAnim ] = anim;
 
 		m_mineEnabled = true;
 

@@ -472,9 +472,9 @@ public class ObjectiveDestructableBehaviour : MonoBehaviour
 
 		while(explosionAmount > 0)
 		{
-			var SmokeFX = (GameObject)Instantiate(Resources.Load("prefabs/military/explosion") );
+			var explosionFx = (GameObject)Instantiate(Resources.Load("prefabs/military/explosion") );
 			
-			SmokeFX.transform.position = offsetPosition + Random.insideUnitSphere * 0.8f;
+			explosionFx.transform.position = offsetPosition + Random.insideUnitSphere * 0.8f;
 			
 			explosionAmount--;
 			

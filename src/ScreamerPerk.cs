@@ -22,12 +22,12 @@ public class ScreamerPerk : PerkBehaviour
 						return;
 				}
 		
-				Vector3 targetTran = ZombieFollow.instance.head.transform.position;
+				Vector3 headPos = ZombieFollow.instance.head.transform.position;
 				List<CivilianNPC> npcs = GameDirector.instance.civilians;
 				int i = 0;
 				while (i < npcs.Count) {
 						CivilianNPC npc = npcs [i];
-						Vector3 dirVect = targetTran - npc.transform.position;
+						Vector3 dirVect = headPos - npc.transform.position;
 						float dist = dirVect.magnitude;
 						// Only civilians not already panicking are switched, so state is not
 						// re-entered each frame.

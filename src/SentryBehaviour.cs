@@ -82,7 +82,7 @@ public class SentryBehaviour : MonoBehaviour
             }
         }
 
-        _beam                   = (GameObject)transform.FindChild("beam").gameObject;
+        _beam                   = transform.FindChild("beam").gameObject;
         // The DIR_* values start at 1, so subtracting 1 turns them into array indices. West (4)
         // reads entry 3.
         _beam.transform.localPosition = _beamPositionArray[_sentryAngle-1];
@@ -90,7 +90,7 @@ public class SentryBehaviour : MonoBehaviour
         _beamAngle.z = _sentryBeamAngle;
         _beam.transform.eulerAngles = _beamAngle;
 
-        _gfx                    = (GameObject)transform.FindChild("gfx").gameObject;
+        _gfx                    = transform.FindChild("gfx").gameObject;
         _mcb                    = _gfx.GetComponent<MovieClipBehaviour>().movieClip;
         // Frame numbers for the base graphic match the DIR_* values, so west shows frame 4.
         _mcb.gotoAndStop(_sentryAngle);                                             // bottom gfx angle.

@@ -179,10 +179,10 @@ public class SingleCivilianWaveMissionWithMillitary : BaseObjectiveMissionBehavi
 			civilianCount = GameDirector.instance.civilians.Count;
 			
 			// This is the number still needed, and it caps the spawn size.
-			int tgt = (this.objectiveTotal - zombieCount);
+			int remainingCnt = (this.objectiveTotal - zombieCount);
 			
 			//spawn more if required
-			if (civilianCount < 1 && tgt > 0)
+			if (civilianCount < 1 && remainingCnt > 0)
 			{
 				bonusCount++;
 				
@@ -195,9 +195,9 @@ public class SingleCivilianWaveMissionWithMillitary : BaseObjectiveMissionBehavi
 				}
 				
 				//track to-go, spawn no more than reaminaing to-go
-				if (cnt > tgt)
+				if (cnt > remainingCnt)
 				{
-					cnt = tgt;
+					cnt = remainingCnt;
 				}
 				
 				

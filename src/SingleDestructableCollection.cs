@@ -290,9 +290,9 @@ public class SingleDestructableCollection : BaseObjectiveMissionBehaviour
 		progressBar.setDesc("ID_MISSION_SINGLEDESTRUCTCOLLECT_GUZZLE_ALL_HUMANS");
 		int bonusCount = 0;
 		int spawnCount = 0;
-		int civilianCount = 0;
+		int zombieCount = 0;
 		// Starts at 0, so the first tick with any zombies can trigger speech.
-		int lastCivilianCount = 0;
+		int lastZombieCount = 0;
 		// Set once here, so the speech gate measures time since the stage began.
 		float lastProgressTime = Time.timeSinceLevelLoad;
 		GameSoundManager.instance.playSfx(SfxConstants.SFX_OBJECTIVE_NEW_1);
@@ -328,17 +328,17 @@ public class SingleDestructableCollection : BaseObjectiveMissionBehaviour
 			}
 
 			// update progress
-			civilianCount = GameDirector.instance.adjustedZombieCount;
+			zombieCount = GameDirector.instance.adjustedZombieCount;
 			int civTotal = GameDirector.instance.civilians.Count;
 
 
-			progressBar.setWaveProgress(civilianCount, objectiveTargetTotal, 1f, false);
+			progressBar.setWaveProgress(zombieCount, objectiveTargetTotal, 1f, false);
 
 
 			// Done when the zombie target is met. It is also done when no humans remain and bonus
 			// batches alone have spawned at least the target, so the player cannot be left with
 			// nothing to convert.
-			if (civilianCount >= objectiveTargetTotal || ((civTotal == 0) && (spawnCount >= objectiveTargetTotal)))
+			if (zombieCount >= objectiveTargetTotal || ((civTotal == 0) && (spawnCount >= objectiveTargetTotal)))
 			{
 				// allow objective to be used
 				Debug.Log("Objective complete");
@@ -356,11 +356,11 @@ public class SingleDestructableCollection : BaseObjectiveMissionBehaviour
 				}
 				break;
 			}
-			else if ((lastCivilianCount != civilianCount) && (Time.timeSinceLevelLoad - lastProgressTime > 5f))
+			else if ((lastZombieCount != zombieCount) && (Time.timeSinceLevelLoad - lastProgressTime > 5f))
 			{
 				// Example: target 12 with 5 zombies gives 7 to go, so speech has a 25% chance;
 				// with 5 or fewer to go it is always allowed.
-				int toGoCnt = objectiveTargetTotal - civilianCount;
+				int toGoCnt = objectiveTargetTotal - zombieCount;
 				bool allowSpeech = false;
 				// allow speech based on current total left ie if few left we alway check
 				if (toGoCnt > 5)
@@ -396,7 +396,7 @@ public class SingleDestructableCollection : BaseObjectiveMissionBehaviour
 				}
 			}
 			// Speech fires only on ticks where the zombie count changed.
-			lastCivilianCount = civilianCount;
+			lastZombieCount = zombieCount;
 
 		}
 

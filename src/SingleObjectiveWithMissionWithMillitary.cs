@@ -145,7 +145,7 @@ public class SingleObjectiveWithMissionWithMillitary : BaseObjectiveMissionBehav
 		int bonusCount = 0;
 		int spawnCount = 0;
 		int zombieCount = 0;
-		int lastCivilianCount = 0;
+		int lastZombieCount = 0;
 		float lastProgressTime = Time.timeSinceLevelLoad;
 		GameSoundManager.instance.playSfx(SfxConstants.SFX_OBJECTIVE_NEW_1);
 		while (!debugSkipNextObjective)
@@ -217,7 +217,7 @@ public class SingleObjectiveWithMissionWithMillitary : BaseObjectiveMissionBehav
 				}
 				break;
 			}
-			else if ((lastCivilianCount != zombieCount) && (Time.timeSinceLevelLoad - lastProgressTime > 5f))
+			else if ((lastZombieCount != zombieCount) && (Time.timeSinceLevelLoad - lastProgressTime > 5f))
 			{
 				// Example: target 12 with 5 zombies gives 7 to go, so speech has a 25% chance.
 				int toGoCnt = objectiveTargetTotal - zombieCount;
@@ -254,7 +254,7 @@ public class SingleObjectiveWithMissionWithMillitary : BaseObjectiveMissionBehav
 
 				}
 			}
-			lastCivilianCount = zombieCount;
+			lastZombieCount = zombieCount;
 
 		}
 

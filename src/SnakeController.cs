@@ -490,7 +490,7 @@ public class SnakeController : PausableMonoBehaviour
         float bulletSpeed = 5f;
         float bulletTimeScale = 0.3f;
 
-        float startTime =  Time.timeScale;
+        float startTimeScale =  Time.timeScale;
         float t = 0;
         float t2 = 0;
 
@@ -507,7 +507,7 @@ public class SnakeController : PausableMonoBehaviour
             if (t > 1)
                 t = 1;
 
-            setTimeScale(Mathf.Lerp(startTime, bulletTimeScale, t));
+            setTimeScale(Mathf.Lerp(startTimeScale, bulletTimeScale, t));
 
             if (t >= 1)
                 break;
@@ -521,7 +521,7 @@ public class SnakeController : PausableMonoBehaviour
         
 
      
-        startTime = Time.timeScale;
+        startTimeScale = Time.timeScale;
 
         float startOrhto = targetCamera.orthographicSize;
 
@@ -536,7 +536,7 @@ public class SnakeController : PausableMonoBehaviour
                 t = 1;
 
 
-            setTimeScale( Mathf.Lerp(startTime, 1f, t));
+            setTimeScale( Mathf.Lerp(startTimeScale, 1f, t));
 
 
 
@@ -578,13 +578,13 @@ public class SnakeController : PausableMonoBehaviour
 
             if (damageInfo.hitNormal.sqrMagnitude > 0)
             {
-                float averageDir = Vector3.Dot(damageInfo.hitNormal, swipeController.swipeDPadVector);
+                float hitSwipeDot = Vector3.Dot(damageInfo.hitNormal, swipeController.swipeDPadVector);
 
-                UnityEngine.Debug.Log("averageDir=" + swipeController.swipeDPadVector + ", " + averageDir);
+                UnityEngine.Debug.Log("averageDir=" + swipeController.swipeDPadVector + ", " + hitSwipeDot);
 
                 // Only a hit normal exactly opposite the swipe direction (dot == -1) counts. This
                 // assumes both vectors are unit axis-aligned.
-                if (averageDir == -1)
+                if (hitSwipeDot == -1)
                 {
                     UnityEngine.Debug.LogWarning("Ignoring death, player swiped last sec");
 

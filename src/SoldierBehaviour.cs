@@ -104,7 +104,7 @@ public class SoldierBehaviour : NPCBehaviour
     {
         // A level-bounds object with a collider must exist, or Start throws here.
         m_CameraRestriction = (GameObject.Find(GameConstants.OBJECT_LEVEL_BOUNDS_NAME)).collider.bounds;
-        StartCoroutine("TestCoroutine");
+        StartCoroutine("PlaceWithoutOverlap");
         m_Director = (GameDirector)FindObjectOfType(typeof(GameDirector));    
         m_ZombieFollow = (ZombieFollow)FindObjectOfType(typeof(ZombieFollow));
         m_Anim = GetComponentInChildren<SoldierRenderableComponent>();
@@ -600,10 +600,10 @@ public class SoldierBehaviour : NPCBehaviour
     {
         get
         {
-            SoldierRenderableComponent zombieRenderableComponent = getZombieRenderableComponent();
+            SoldierRenderableComponent renderable = getZombieRenderableComponent();
             foreach (string aName in SoldierRenderableComponent.animNameMappings.Keys)
             {
-                if (SoldierRenderableComponent.animNameMappings[aName] == zombieRenderableComponent.animPrefixId)
+                if (SoldierRenderableComponent.animNameMappings[aName] == renderable.animPrefixId)
                 {
                     return aName;
                 }
@@ -612,7 +612,7 @@ public class SoldierBehaviour : NPCBehaviour
         }
         set
         {
-            SoldierRenderableComponent zombieRenderableComponent = getZombieRenderableComponent();
+            SoldierRenderableComponent renderable = getZombieRenderableComponent();
             if (!SoldierRenderableComponent.animNameMappings.ContainsKey(value))
             {
                 Debug.Log("Unkown anim: " + value);
@@ -620,7 +620,7 @@ public class SoldierBehaviour : NPCBehaviour
             }
             // This looks the value up in ZombieRenderableComponent's mapping, while the key check
             // above uses SoldierRenderableComponent's.
-            zombieRenderableComponent.animPrefixId = (int)ZombieRenderableComponent.animNameMappings[value];
+            renderable.animPrefixId = (int)ZombieRenderableComponent.animNameMappings[value];
         }
     }
     
@@ -628,16 +628,16 @@ public class SoldierBehaviour : NPCBehaviour
     {
         get 
         {
-            SoldierRenderableComponent zombieRenderableComponent = getZombieRenderableComponent();
-            return zombieRenderableComponent.animPrefixId; 
+            SoldierRenderableComponent renderable = getZombieRenderableComponent();
+            return renderable.animPrefixId; 
         }
         
         set
         {
-            SoldierRenderableComponent zombieRenderableComponent = getZombieRenderableComponent();
-            zombieRenderableComponent.animPrefixId = value;
+            SoldierRenderableComponent renderable = getZombieRenderableComponent();
+            renderable.animPrefixId = value;
             // animDirty tells the renderer to pick up the new prefix id.
-            zombieRenderableComponent.animDirty = true;
+            renderable.animDirty = true;
         }
     }
 
@@ -658,7 +658,7 @@ public class SoldierBehaviour : NPCBehaviour
     
     #region "NPCS positioning issue"
     
-    IEnumerator TestCoroutine()
+    IEnumerator PlaceWithoutOverlap()
     {
         while (true)
         {
@@ -689,7 +689,7 @@ public class SoldierBehaviour : NPCBehaviour
                 }
                 else
                 {
-                    StopCoroutine("TestCoroutine");
+                    StopCoroutine("PlaceWithoutOverlap");
                     
                     // Physics is turned on here, and the soldier is snapped to y = 0.
                     rigidbody.isKinematic = false;

@@ -101,7 +101,7 @@ public class SoldierRenderableComponent : MonoBehaviour
             m_SwfRenderable.addChild (m_body);
             m_SwfRenderable.addChild (m_attack);
 
-            // the superf render wants the root element to be a stage
+            // the uniSWF renderer wants the root element to be a stage
             Stage uniswfStage = new Stage ();
             // The renderer needs a Stage at the root, so the sprite must be parented to one before
             // any frame is captured.
@@ -181,7 +181,7 @@ public class SoldierRenderableComponent : MonoBehaviour
         //side up because m_TargetAngleFrameId = 1;
         m_TargetAngleFrameId = 1;
 
-        setAnimPrefixId ((int)ANIM_IDLE);
+        setAnimPrefixId (ANIM_IDLE);
         m_Started = true;
 
         m_AutoMoveLastPos = transform.position;
@@ -198,7 +198,7 @@ public class SoldierRenderableComponent : MonoBehaviour
     {
         // Sets the field directly to idle without marking the animation dirty; only the angle
         // reset below forces the refresh.
-        animPrefixId = 0;
+        animPrefixId = ANIM_IDLE;
         //force the animation to update back
         m_lastAngle = -1;
         animDirty = true;
@@ -244,7 +244,7 @@ public class SoldierRenderableComponent : MonoBehaviour
             if (animDirty) {
                 if (m_TargetAngleFrameId != -1) {
                     animDirty = false;
-                    int anId = ((int)m_TargetAngleFrameId << 8 | 1 << animPrefixId);
+                    int anId = (m_TargetAngleFrameId << 8 | 1 << animPrefixId);
                     // The current frame index is saved and restored across playAnim, so a switch
                     // of angle or animation keeps the cycle phase instead of restarting.
                     int c = spriteSheet.currentFrameId;
@@ -275,7 +275,7 @@ public class SoldierRenderableComponent : MonoBehaviour
                 if (animDirty) {
                     if (m_TargetAngleFrameId != -1) {
                         animDirty = false;
-                        int anId = ((int)m_TargetAngleFrameId << 8 | 1 << animPrefixId);
+                        int anId = (m_TargetAngleFrameId << 8 | 1 << animPrefixId);
                         if (animIdMap.ContainsKey (anId)) {
                             m_lastAnimId = spriteSheet.playAnim (animIdMap [anId]);
                         }

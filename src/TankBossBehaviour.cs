@@ -164,10 +164,10 @@ public class TankBossBehaviour : PausableMonoBehaviour
     private void OnCollisionEnter(Collision collision)
     {
         if (collision.gameObject.tag == "zombieDrone") {
-            ZombieDroneBehaviour component2 = collision.gameObject.GetComponent<ZombieDroneBehaviour>();
+            ZombieDroneBehaviour drone = collision.gameObject.GetComponent<ZombieDroneBehaviour>();
             // Only the head drone damages the tank, and only while more than one zombie exists;
             // other drones are handled by the runover trigger.
-            if (!component2.isHead || GameDirector.instance.zombies.Count <= 1)
+            if (!drone.isHead || GameDirector.instance.zombies.Count <= 1)
             {
                 return;
             }
@@ -186,7 +186,7 @@ public class TankBossBehaviour : PausableMonoBehaviour
             }
             lastDamageTime = Time.time;
             StartCoroutine(Shake());
-            VeryBasicLevelBuilderBehaviour.instance.addSmokePop(component2.transform.position, 0.1f, true);
+            VeryBasicLevelBuilderBehaviour.instance.addSmokePop(drone.transform.position, 0.1f, true);
             GameSoundManager.instance.playSfx(SfxConstants.SFX_MAP_PROGRESS_SMOKE_POP);
 
             // Damage grows with the adjusted zombie count: above 20 it is 16, above 10 it is 9,
@@ -221,8 +221,8 @@ public class TankBossBehaviour : PausableMonoBehaviour
                 }
             }
         } else if (collision.gameObject.tag == "civilian") {
-            CivilianNPC component3 = collision.gameObject.GetComponent<CivilianNPC>();
-            component3.OnSpecialKill();
+            CivilianNPC civilian = collision.gameObject.GetComponent<CivilianNPC>();
+            civilian.OnSpecialKill();
         } else if ((bool)collision.gameObject.GetComponent<MineBehaivour>()) {
             MineBehaivour mine = collision.gameObject.GetComponent<MineBehaivour>();
             mine.enableDamage = false;

@@ -186,11 +186,11 @@ public class ZombieDroneBehaviour : MonoBehaviour
             // Dot of the move vector with the contact normal is -1 for a head-on hit, so this
             // value is near 0 head-on and near -1 for a glancing hit; only hits within 0.5 of
             // head-on kill.
-            float cross = -Vector3.Dot(m_SnakeController.m_PlayerMoveVec, collision.contacts[0].normal) - 1.0f;
+            float headOnOffset = -Vector3.Dot(m_SnakeController.m_PlayerMoveVec, collision.contacts[0].normal) - 1.0f;
 
             float dangerThreshold = 0.5f;
 
-            if (Mathf.Abs(cross) < dangerThreshold)
+            if (Mathf.Abs(headOnOffset) < dangerThreshold)
             {
 
                 m_SnakeController.SetSelectCollideBulletTime(1.0f);
@@ -219,17 +219,17 @@ public class ZombieDroneBehaviour : MonoBehaviour
 			{
 				// Same head-on test as the wall case, inverted: a glancing touch with the chain
 				// (more than 0.5 from head-on) is ignored.
-				float crosss = -Vector3.Dot (m_SnakeController.m_PlayerMoveVec, collision.contacts [0].normal) - 1.0f;
-				float dangerr = 0.5f;
+				float headOnOffset = -Vector3.Dot (m_SnakeController.m_PlayerMoveVec, collision.contacts [0].normal) - 1.0f;
+				float dangerThreshold = 0.5f;
 
-				if (Mathf.Abs (crosss) > dangerr)
+				if (Mathf.Abs (headOnOffset) > dangerThreshold)
 					return;
 
 				// Touching one of the first three chain entries is ignored, since those sit right
 				// behind the head and touch it during tight turns.
-				int ourPlace = ZombieFollow.instance.zombieGOs.IndexOf(that);
+				int otherPlace = ZombieFollow.instance.zombieGOs.IndexOf(that);
 
-				if(ourPlace<3)
+				if(otherPlace<3)
 					return;
 
 				// While self-collide bullet time is active, further self hits are ignored so one
@@ -278,14 +278,14 @@ public class ZombieDroneBehaviour : MonoBehaviour
         
 
         // disarm mine?
-        bool res = false;
+        bool hitMine = false;
         MineBehaivour mineBehaivour = null;
         if (damageInfo.causeObject)
         {
             mineBehaivour = damageInfo.causeObject.GetComponent<MineBehaivour>();
             if (mineBehaivour)
             {
-                res = true;
+                hitMine = true;
             }
         }
 
@@ -308,7 +308,7 @@ public class ZombieDroneBehaviour : MonoBehaviour
             return;
         }
 
-        if (res == true && AchievementManager.instance != null)
+        if (hitMine == true && AchievementManager.instance != null)
             AchievementManager.instance.notifyMineDeath();
 
         // some time after spawn no expensive deaths

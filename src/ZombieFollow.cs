@@ -111,18 +111,18 @@ public class ZombieFollow : PausableMonoBehaviour
 		GameObject zombie = (GameObject)Instantiate(Resources.Load(prefabName));
 		zombie.name = "TutCivZombieDrone5";
 		zombie.transform.position = pos;
-		ZombieDroneBehaviour zBehaviour = zombie.GetComponent<ZombieDroneBehaviour>() as ZombieDroneBehaviour;
+		ZombieDroneBehaviour zBehaviour = zombie.GetComponent<ZombieDroneBehaviour>();
 		zBehaviour.isIntroZombie = true;
 		zBehaviour.godmode = true;
 		segments.Add(zombie.transform);
-		zombieGOs.Add(zombie.GetComponent<ZombieDroneBehaviour>() as ZombieDroneBehaviour);
+		zombieGOs.Add(zombie.GetComponent<ZombieDroneBehaviour>());
 		breadcrumbs = new List<Vector3>();
 		// The newly added zombie becomes the head and is taken back out of both lists, so segments
 		// and zombieGOs only ever hold followers.
 		head = zombieGOs[0].transform;
 		zombieGOs.RemoveAt(0);
 		segments.RemoveAt(0);
-		m_SnakeController.currentHead = head.GetComponent<ZombieDroneBehaviour>() as ZombieDroneBehaviour;
+		m_SnakeController.currentHead = head.GetComponent<ZombieDroneBehaviour>();
 		m_CameraFollowBehaviour.targetObject = head.gameObject;
 		head.gameObject.rigidbody.isKinematic = false;	
 		GameObject temp = new GameObject();
@@ -167,8 +167,8 @@ public class ZombieFollow : PausableMonoBehaviour
 	public void PreloadFirstZombie(string civiName, Vector3 pos, string customPrefab, bool usePlayerSkin = true)
 	{
 		PlayerProgressVO playerProgress = GameConfigComponent.instance.playerProgress;
-		StoreItemEntryVO bodySkin = playerProgress.getSkinItem(1);
-		StoreItemEntryVO headSkin = playerProgress.getSkinItem(2);
+		StoreItemEntryVO bodySkin = playerProgress.getSkinItem(PlayerProgressVO.PART_BODY);
+		StoreItemEntryVO headSkin = playerProgress.getSkinItem(PlayerProgressVO.PART_HEAD);
 		
 		if (usePlayerSkin)
 		{
@@ -204,16 +204,16 @@ public class ZombieFollow : PausableMonoBehaviour
 			return;
 		}
 		
-		string randomZom = customPrefab;
+		string prefabName = customPrefab;
 		GameObject zombie;
 		
 		PlayerProgressVO playerProgress = GameConfigComponent.instance.playerProgress;
-		StoreItemEntryVO bodySkin = playerProgress.getSkinItem(1);
-		StoreItemEntryVO headSkin = playerProgress.getSkinItem(2);
+		StoreItemEntryVO bodySkin = playerProgress.getSkinItem(PlayerProgressVO.PART_BODY);
+		StoreItemEntryVO headSkin = playerProgress.getSkinItem(PlayerProgressVO.PART_HEAD);
 		
 		if (usePlayerSkin)		
 		{
-			randomZom = GameConstants.ZOMBIE_TEMPLATE_PREFAB;
+			prefabName = GameConstants.ZOMBIE_TEMPLATE_PREFAB;
 			
 			if (bodySkin == null)
 			{
@@ -234,22 +234,22 @@ public class ZombieFollow : PausableMonoBehaviour
 				// entry enumerates first.
 				civiName = civilianToZombieDictionary.Keys.First();//first civi
 			}
-			randomZom = civilianToZombieDictionary[civiName];				
+			prefabName = civilianToZombieDictionary[civiName];				
 		}
 
         // The null check is redundant with IsNullOrEmpty; either case picks a random drone prefab.
-        if (randomZom == null || string.IsNullOrEmpty(randomZom))
+        if (prefabName == null || string.IsNullOrEmpty(prefabName))
         {
-            Debug.LogError("CreateFirstZombie() spawned with null randomZom");
-            randomZom = dronePrefabs[UnityEngine.Random.Range(0, dronePrefabs.Count)];
+            Debug.LogError("CreateFirstZombie() spawned with null prefabName");
+            prefabName = dronePrefabs[UnityEngine.Random.Range(0, dronePrefabs.Count)];
         }
 		
-		zombie = PrefabPoolBehaivour.instance.instancePrefab(randomZom) as GameObject;
+		zombie = PrefabPoolBehaivour.instance.instancePrefab(prefabName);
 		zombie.transform.position = pos;
 		zombie.transform.rotation = this.transform.rotation;
 		zombie.name = "zombie_head";
 		
-		var zombieBehaviour = zombie.GetComponent<ZombieDroneBehaviour>() as ZombieDroneBehaviour;
+		var zombieBehaviour = zombie.GetComponent<ZombieDroneBehaviour>();
 		zombieBehaviour.isIntroZombie = true;
 		
 		//set up skins
@@ -259,7 +259,7 @@ public class ZombieFollow : PausableMonoBehaviour
 		}
 		
 		segments.Add(zombie.transform);
-		zombieGOs.Add(zombie.GetComponent<ZombieDroneBehaviour>() as ZombieDroneBehaviour);
+		zombieGOs.Add(zombie.GetComponent<ZombieDroneBehaviour>());
 		
 		breadcrumbs = new List<Vector3>();
 		
@@ -269,7 +269,7 @@ public class ZombieFollow : PausableMonoBehaviour
 		zombieGOs.RemoveAt(0);
 		segments.RemoveAt(0);
 		
-		m_SnakeController.currentHead = head.GetComponent<ZombieDroneBehaviour>() as ZombieDroneBehaviour;
+		m_SnakeController.currentHead = head.GetComponent<ZombieDroneBehaviour>();
 		m_CameraFollowBehaviour.targetObject = head.gameObject;
 
 		head.gameObject.rigidbody.isKinematic = false;
@@ -305,7 +305,7 @@ public class ZombieFollow : PausableMonoBehaviour
 			prefabName = civilianToZombieDictionary.Keys.First();//first civi			
 		}
 		
-		GameObject zombie = PrefabPoolBehaivour.instance.instancePrefab(civilianToZombieDictionary[prefabName]) as GameObject;
+		GameObject zombie = PrefabPoolBehaivour.instance.instancePrefab(civilianToZombieDictionary[prefabName]);
 		
 		// With no followers yet the new zombie spawns at the head; otherwise at the current tail.
 		if (segments.Count < 1) {
@@ -321,7 +321,7 @@ public class ZombieFollow : PausableMonoBehaviour
 		SnakeController.instance.queueEnableZombieColliderQueue(zombie);
 		zombie.gameObject.name = "zombie_"+segments.Count;
 		segments.Add(zombie.transform);
-		zombieGOs.Add(zombie.GetComponent<ZombieDroneBehaviour>() as ZombieDroneBehaviour);
+		zombieGOs.Add(zombie.GetComponent<ZombieDroneBehaviour>());
 		// Appends a crumb for every segment, not just the new one, so the list grows past
 		// segments.Count + 1; Update only reads the first entries.
 		for(int l = 0; l < segments.Count; l++)
@@ -380,7 +380,7 @@ public class ZombieFollow : PausableMonoBehaviour
 		// Removing the front crumb and appending the new head position keeps the crumb count equal
 		// to the follower count plus one.
 		breadcrumbs.RemoveAt(0);
-		m_SnakeController.currentHead = head.GetComponent<ZombieDroneBehaviour>() as ZombieDroneBehaviour;
+		m_SnakeController.currentHead = head.GetComponent<ZombieDroneBehaviour>();
 		m_CameraFollowBehaviour.targetObject = head.gameObject;
 		breadcrumbs.Add(head.position);
 	}
@@ -455,7 +455,7 @@ public class ZombieFollow : PausableMonoBehaviour
 		
 		// The head is put at index 0 so it is destroyed with the followers, first in forward order
 		// and last in reverse order.
-		zombieGOs.Insert(0, head.GetComponent<ZombieDroneBehaviour>() as ZombieDroneBehaviour);
+		zombieGOs.Insert(0, head.GetComponent<ZombieDroneBehaviour>());
 
         if (destroyReverse)
         {

@@ -229,15 +229,15 @@ public class ZombieRenderableComponent : MonoBehaviour
 			meshRenderer.material = spriteSheet.lastMaterial;
 		}
 		else{
-			var postSheet = sharedSpriteSheets[cacheKey];
+			var cachedSheet = sharedSpriteSheets[cacheKey];
 			animIdMap = sharedAnimIdMaps[cacheKey];
-			spriteSheet.frames = postSheet.frames;
-			spriteSheet.anims = postSheet.anims;
-			spriteSheet.animNameMap = postSheet.animNameMap;
-			spriteSheet.maxIndexMap = postSheet.maxIndexMap;
+			spriteSheet.frames = cachedSheet.frames;
+			spriteSheet.anims = cachedSheet.anims;
+			spriteSheet.animNameMap = cachedSheet.animNameMap;
+			spriteSheet.maxIndexMap = cachedSheet.maxIndexMap;
 			spriteSheet.generateMesh();
 			meshFilter.mesh = spriteSheet.mesh;
-			meshRenderer.material = postSheet.lastMaterial;
+			meshRenderer.material = cachedSheet.lastMaterial;
 		}
 
 		m_TargetAngleFrameId = 1;
@@ -257,7 +257,7 @@ public class ZombieRenderableComponent : MonoBehaviour
 	}
 
 	public void charNotAttacking(){
-		animPrefixId = 0;
+		animPrefixId = ANIM_IDLE;
 		m_lastAngle = -1;
 		animDirty = true;
 	}

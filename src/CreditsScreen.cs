@@ -223,8 +223,8 @@ public class CreditsScreen : CongaUIScreen
 		this.m_MaxScale = GameConfigVO.instance.maxMapScale;
 		// The longer screen side drives the zoom. For 2048px: 0.5/(1024/2048) = 1.0, times the
 		// config factor, then clamped to min/max by setZoom.
-		float width = (((Screen.width <= Screen.height)) ? Screen.height : Screen.width);
-		setZoom(0.5f / (1024f / (float)width) * GameConfigVO.instance.defaultMapScaleFactor , new Vector2((float)(Screen.width/2), (float)(Screen.height/2)));
+		float longSide = (((Screen.width <= Screen.height)) ? Screen.height : Screen.width);
+		setZoom(0.5f / (1024f / longSide) * GameConfigVO.instance.defaultMapScaleFactor , new Vector2((float)(Screen.width/2), (float)(Screen.height/2)));
 		this.constrainMap();
 	}
 
@@ -593,11 +593,11 @@ public class CreditsScreen : CongaUIScreen
 		newX = -pos.x;
 		newY = -pos.y;
 		
-		Vector2 rs = new Vector2(UnityEngine.Camera.main.pixelRect.width / 2, UnityEngine.Camera.main.pixelRect.height / 2);
+		Vector2 halfScreen = new Vector2(UnityEngine.Camera.main.pixelRect.width / 2, UnityEngine.Camera.main.pixelRect.height / 2);
 		// Half the camera rect is converted into content units by dividing out both the screen and
 		// inner scale. This centres pos on screen.
-		newX += rs.x / this.screen.scaleX / this.inner.scaleX;
-		newY +=  rs.y / this.screen.scaleY / this.inner.scaleY;
+		newX += halfScreen.x / this.screen.scaleX / this.inner.scaleX;
+		newY +=  halfScreen.y / this.screen.scaleY / this.inner.scaleY;
 		
 		if (tween) {
 			this.resetScroll();

@@ -110,15 +110,15 @@ public class GameButtonTweens {
     /// <summary>
     /// Same slide-in as the share buttons, with no click binding and a caller-chosen delay.
     /// </summary>
-    public static void levelInfoButtonRightTween(MovieClip tw_btn, float delay) {
+    public static void levelInfoButtonRightTween(MovieClip btn, float delay) {
 
-        Tweener.removeTweens(tw_btn);
-        Tweener.addTween(tw_btn, Tweener.Hash("x", MovieClipLayoutUtils.getSrcX(tw_btn), "time", 2.75f, "transition", pumpkin.tweener.Tweener.TransitionType.easeOutBounce, "delay", delay))
+        Tweener.removeTweens(btn);
+        Tweener.addTween(btn, Tweener.Hash("x", MovieClipLayoutUtils.getSrcX(btn), "time", 2.75f, "transition", pumpkin.tweener.Tweener.TransitionType.easeOutBounce, "delay", delay))
             .OnStart(()=>{
                 GameSoundManager.instance.playSfx(SfxConstants.SFX_SOCIAL_TW_BTN_SLIDE1);
             });
         
-        tw_btn.x = MovieClipLayoutUtils.getSrcX(tw_btn);
-        tw_btn.x -= (tw_btn.width + 10);
+        btn.x = MovieClipLayoutUtils.getSrcX(btn);
+        btn.x -= (btn.width + 10);
     }
 }

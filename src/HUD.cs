@@ -314,7 +314,7 @@ public class HUD : MonoBehaviour
 	{
 		m_Ready = true;
 		GameSoundManager.instance.preloadOnly = !GameConfigVO.instance.gameSoundDynamicLoad;
-		((Behaviour)MovieClipOverlayCameraBehaviour.instance).enabled = GameConfigVO.instance.enableHUD;
+		MovieClipOverlayCameraBehaviour.instance.enabled = GameConfigVO.instance.enableHUD;
 		GameConfigVO.instance.applyRendererQuality(true);
 		
 		updateOrhtoSize(true);

@@ -1048,16 +1048,16 @@ public class LevelEndScreen : CongaUIScreen {
 		Debug.Log("showLevelAddStars() " + rewardStars);
 		// setup arrays
 		PlayerLevelScreen levelScreen = CongaUIController.instance.showPlayerLevel(true);
-		List<MovieClip> m_IncomingAddTweenStars = new List<MovieClip>();
+		List<MovieClip> incomingStars = new List<MovieClip>();
 
 		for (int i = 0; i < rewardStars; ++i) {
-			m_IncomingAddTweenStars.Add(null);
+			incomingStars.Add(null);
 		}
 
 		yield return new WaitForSeconds(1);
 
 		Debug.Log("start animateStageStarsToFreeSlots() ");
-		yield return StartCoroutine(levelScreen.animateStageStarsToFreeSlots(m_IncomingAddTweenStars));
+		yield return StartCoroutine(levelScreen.animateStageStarsToFreeSlots(incomingStars));
 		Debug.Log("done animateStageStarsToFreeSlots() ");
 
 		Debug.Log("Level star anim done!");
@@ -1194,8 +1194,8 @@ public class LevelEndScreen : CongaUIScreen {
 		MovieClip item_container_clip = inner.getChildByName<MovieClip>("stash_clip");
 
 		
-		float zombieStartX = item_container_clip.x;
-		float zombieStartY = item_container_clip.y + item_container_clip.srcHeight / 2;
+		float itemStartX = item_container_clip.x;
+		float itemStartY = item_container_clip.y + item_container_clip.srcHeight / 2;
 		
 		// Need a sub-container so we have access to full and empty scroll sides for mask
 		DisplayObjectContainer scrollItemContainer = new DisplayObjectContainer();
@@ -1244,29 +1244,29 @@ public class LevelEndScreen : CongaUIScreen {
 				continue;
 			}
 			
-			MovieClip zombieMc = new MovieClip(entry.icon);
-			scrollItemContainer.addChild(zombieMc);
-			zombieMc.y = zombieStartY;
+			MovieClip itemMc = new MovieClip(entry.icon);
+			scrollItemContainer.addChild(itemMc);
+			itemMc.y = itemStartY;
 			
 			// Last 5 items are scrolled onto the empty side of screen
 			if (i >= itemCnt - itemsPerPage) {
-				zombieMc.x = zombieStartX + item_container_clip.width + itemWidth;
-				Tweener.addTween(zombieMc, Tweener.Hash(
-					"x", zombieStartX,
+				itemMc.x = itemStartX + item_container_clip.width + itemWidth;
+				Tweener.addTween(itemMc, Tweener.Hash(
+					"x", itemStartX,
 					"time", 0.5f));
-				zombieStartX += itemWidth;
+				itemStartX += itemWidth;
 			}
 			else {
-				zombieMc.x = item_container_clip.x + item_container_clip.width + itemWidth;
-				Tweener.addTween(zombieMc, Tweener.Hash(
-					"x", item_container_clip.x - zombieMc.width * 2,
+				itemMc.x = item_container_clip.x + item_container_clip.width + itemWidth;
+				Tweener.addTween(itemMc, Tweener.Hash(
+					"x", item_container_clip.x - itemMc.width * 2,
 					"time", 0.5f)).OnCompleteWithTarget(delegate(DisplayObject dispTarget) {
 					dispTarget.parent.removeChild(dispTarget);
 				});
 			}
 
-			zombieMc.scaleX = GameConstants.LEVELEND_ITEM_ICON_SCALE * entry.levelEndCountScale;
-			zombieMc.scaleY = GameConstants.LEVELEND_ITEM_ICON_SCALE * entry.levelEndCountScale;
+			itemMc.scaleX = GameConstants.LEVELEND_ITEM_ICON_SCALE * entry.levelEndCountScale;
+			itemMc.scaleY = GameConstants.LEVELEND_ITEM_ICON_SCALE * entry.levelEndCountScale;
 			item_cnt.text = stashCoinsReward.ToString("#,##0");
 
 			if (stashCoinsReward > 100) {

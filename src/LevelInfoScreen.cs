@@ -257,23 +257,23 @@ public class LevelInfoScreen : CongaUIScreen
 		MovieClip num_0 = day_container.getChildByName<MovieClip>("num_0");
 		MovieClip num_1 = day_container.getChildByName<MovieClip>("num_1");
 		// Day number is shown as up to two digit clips whose frame n+1 shows digit n, e.g. day 27
-		// gives g=2, r=7 so num_0 shows frame 3 and num_1 frame 8. Days of 100 or more give g
+		// gives tens=2, units=7 so num_0 shows frame 3 and num_1 frame 8. Days of 100 or more give tens
 		// above 9 and would ask for a frame past the digit clips.
-		int g = Mathf.FloorToInt(levelInfo.dayNumber / 10.0f);
-		int r = levelInfo.dayNumber % 10;
+		int tens = Mathf.FloorToInt(levelInfo.dayNumber / 10.0f);
+		int units = levelInfo.dayNumber % 10;
 
 		// Single-digit days hide the tens clip and put the units digit in num_0, so num_0 always
 		// holds the leading digit.
-		if (g <= 0)
+		if (tens <= 0)
 		{
 			num_1.visible = false;
-			num_0.gotoAndStop(r + 1);
+			num_0.gotoAndStop(units + 1);
 		}
 		else
 		{
 			num_1.visible = true;
-			num_0.gotoAndStop(g + 1);
-			num_1.gotoAndStop(r + 1);
+			num_0.gotoAndStop(tens + 1);
+			num_1.gotoAndStop(units + 1);
 		}
 
 		Rect day_container_rect_2 = day_container.getBounds(day_container.parent).rect;
@@ -298,7 +298,7 @@ public class LevelInfoScreen : CongaUIScreen
 		day_container.alpha = 0;
 		day_container.y = -(Screen.height + 250);
 
-		var levelSession = progress.getLevelProgressForLevelId(m_LevelInfo.uniqueLevelId, true);
+		var levelProgress = progress.getLevelProgressForLevelId(m_LevelInfo.uniqueLevelId, true);
 
 		// Loadout
 		loadout_container.clear();
@@ -353,7 +353,7 @@ public class LevelInfoScreen : CongaUIScreen
 		loadout_container.layoutCenter();
 
 		// Missions
-		MissionService.instance.generateAllMissionsForLevelInfo(m_LevelInfo, levelSession, true);
+		MissionService.instance.generateAllMissionsForLevelInfo(m_LevelInfo, levelProgress, true);
 
 		// All eight mission rows are blanked first so rows left over from a previous level do not
 		// stay visible when this level has fewer missions.
@@ -376,7 +376,7 @@ public class LevelInfoScreen : CongaUIScreen
 		}
 
 		// Buttons
-		if (levelSession.playCount > 0)
+		if (levelProgress.playCount > 0)
 		{
 			btn_stats.visible = true;
 			GameButtonTweens.levelInfoButtonRightTween(btn_stats, 0.1f);

@@ -309,17 +309,17 @@ public class LevelSkirmishScreen : CongaUIScreen
 		// Splits the day number into digits, e.g. day 27 gives 2 and 7, day 5 gives 0 and 5. Frame
 		// n+1 shows digit n, since frames start at 1. Only two digits are shown, so days of 100 or
 		// more show a wrong tens digit.
-		int cention = Mathf.FloorToInt(levelInfo.dayNumber / 10.0f);
+		int tens = Mathf.FloorToInt(levelInfo.dayNumber / 10.0f);
 		int ones = levelInfo.dayNumber % 10;
 		
 		// A single-digit day hides the second clip and shows its digit in num_0.
-		if (cention <= 0) {
+		if (tens <= 0) {
 			num_1.visible = false;
 			num_0.gotoAndStop(ones+1);
 		} else {
 			
 			num_1.visible = true;
-			num_0.gotoAndStop(cention+1);
+			num_0.gotoAndStop(tens+1);
 			num_1.gotoAndStop(ones+1);
 		}
 		
@@ -365,12 +365,12 @@ public class LevelSkirmishScreen : CongaUIScreen
 			icon.count = 0;
 			icon.addEventListener(MouseEvent.CLICK, onEquipSlot);
 			icon.addEventListener(MouseEvent.MOUSE_DOWN, onEquipSlotDown);
-			MovieClip aLabel = icon.getChildByName<MovieClip>("add_btn");
-			if (aLabel != null) {
-				aLabel.stop();
+			MovieClip addBtn = icon.getChildByName<MovieClip>("add_btn");
+			if (addBtn != null) {
+				addBtn.stop();
 				// Adds each slot's add button to the directional navigation; this uses
 				// interactionManager, which onActive creates.
-				interactionManager.buttons.Add(aLabel);
+				interactionManager.buttons.Add(addBtn);
 			}
 
 			StoreItemPurchasStateVO item = playerProgress.getLoadoutSlot(i);

@@ -61,12 +61,12 @@ public class MapLevelUnlock
             // A walk is only played when the previous level in the town is unlocked and is the
             // level the player last played; otherwise the code falls through to a single unlock
             // with no walk.
-            MapLevelInfoVO levelToLevelUnlockVO = levelInfo.getPrevTownLevel();
-            if(levelToLevelUnlockVO!=null){
-                LevelProgressVO prevLevelProgress = GameConfigComponent.instance.playerProgress.getLevelProgressForLevelId(levelToLevelUnlockVO.uniqueLevelId, true);
+            MapLevelInfoVO prevLevelInfo = levelInfo.getPrevTownLevel();
+            if(prevLevelInfo!=null){
+                LevelProgressVO prevLevelProgress = GameConfigComponent.instance.playerProgress.getLevelProgressForLevelId(prevLevelInfo.uniqueLevelId, true);
                 if(prevLevelProgress.isUnlocked) {
-                    if(levelToLevelUnlockVO.uniqueLevelId==GameConfigComponent.instance.playerProgress.lastPlayedLevel) {
-                        mapScreen.StartCoroutine(OnLevelUnlock(levelToLevelUnlockVO, levelInfo));
+                    if(prevLevelInfo.uniqueLevelId==GameConfigComponent.instance.playerProgress.lastPlayedLevel) {
+                        mapScreen.StartCoroutine(OnLevelUnlock(prevLevelInfo, levelInfo));
                         return true;
                     }
                 }else{
@@ -79,7 +79,7 @@ public class MapLevelUnlock
                      GameConfigComponent.instance.playerProgress.lastPlayedLevel = levelInfo.uniqueLevelId;
                     levelInfo.unlockLevel(false, true);
                     mapScreen.refreshMap();
-                    mapScreen.StartCoroutine(OnTownUnlock(levelToLevelUnlockVO, levelInfo));
+                    mapScreen.StartCoroutine(OnTownUnlock(prevLevelInfo, levelInfo));
                     return true;
                 }
             }

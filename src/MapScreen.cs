@@ -308,17 +308,17 @@ public class MapScreen : CongaUIScreen
 			// calc min zoom to fit diagonal height
 			float zoom;
 			
-			float x;
+			float longSide;
 			if (Screen.width <= Screen.height)
-				x = Screen.height;
+				longSide = Screen.height;
 			else
-				x = Screen.width;
+				longSide = Screen.width;
 			
 			// The zoom scales the map's 1024-unit reference to the longer screen side, then
 			// applies the configured factor. On a 2048 px long side with factor 1, zoom = 0.5 /
 			// (1024 / 2048) = 1.0. setZoom clamps the result to the min/max just assigned, so the
 			// limits must be set first.
-			zoom = (0.5f / (1024f / x)) * GameConfigVO.instance.defaultMapScaleFactorLow;
+			zoom = (0.5f / (1024f / longSide)) * GameConfigVO.instance.defaultMapScaleFactorLow;
 			setZoom(zoom, new Vector2(Screen.width / 2, Screen.height / 2));
 		}
 		else
@@ -329,13 +329,13 @@ public class MapScreen : CongaUIScreen
 			// calc min zoom to fit diagonal height
 			float zoom;
 			
-			float x;
+			float longSide;
 			if (Screen.width <= Screen.height)
-				x = Screen.height;
+				longSide = Screen.height;
 			else
-				x = Screen.width;
+				longSide = Screen.width;
 			
-			zoom = (0.5f / (1024f / x)) * GameConfigVO.instance.defaultMapScaleFactor;
+			zoom = (0.5f / (1024f / longSide)) * GameConfigVO.instance.defaultMapScaleFactor;
 			setZoom(zoom, new Vector2(Screen.width / 2, Screen.height / 2));
 			
 		}
@@ -502,10 +502,6 @@ public class MapScreen : CongaUIScreen
 			m_moveAccelerateX = 0;
 			m_moveAccelerateY = 0;
 			
-			float zoomInc = 1;
-			
-			newZoomInc = newZoomInc * zoomInc;
-			
 			float newScale = inner.scaleX + newZoomInc;
 			if (newScale < m_MinScale)
 				newScale = m_MinScale;
@@ -590,13 +586,8 @@ public class MapScreen : CongaUIScreen
 				m_moveAccelerateX = 0;
 				m_moveAccelerateY = 0;
 			
-				float zoomInc = 1;
-			
-				wheel = wheel * zoomInc;
-				
-				// The wheel axis value is added to the scale directly, with no multiplier, because
-				// zoomInc is 1. Wheel zoom is skipped while tweening, during a modal or during
-				// narrative.
+				// The wheel axis value is added to the scale directly, with no multiplier. Wheel
+				// zoom is skipped while tweening, during a modal or during narrative.
 				float newScale = inner.scaleX + wheel;
 				if (newScale < m_MinScale)
 					newScale = m_MinScale;
@@ -1123,11 +1114,11 @@ public class MapScreen : CongaUIScreen
 		setLookAtPosCenter(new Vector2(mapps.x, mapps.y), tween);
 	}
 	
-	public void setLookAtGambleIcon(string levelId, bool tween = true)
+	public void setLookAtGambleIcon(string gambleId, bool tween = true)
 	{
 		// The id must be "town:building", the form built in onGambleClick. An id with no colon
 		// throws at tokens[1].
-		string[] tokens = levelId.Split(':');
+		string[] tokens = gambleId.Split(':');
 	
 		string buildingName = tokens[1];
 		TownEntryVO townEntry = MapService.instance.getTownByName(tokens[0]);
@@ -1145,7 +1136,7 @@ public class MapScreen : CongaUIScreen
 		
 		if (mapTileFound == null)
 		{
-			Debug.LogError("setLookAtGambleIcon() Failed to MapTile for levelId: " + levelId);
+			Debug.LogError("setLookAtGambleIcon() Failed to MapTile for gambleId: " + gambleId);
 			return;
 		}
 		
@@ -1155,14 +1146,14 @@ public class MapScreen : CongaUIScreen
 		MovieClip tileLevelMc = mapTileFound.tileMc.getChildByName<MovieClip>(buildingName);
 		if (tileLevelMc == null)
 		{
-			Debug.LogError("Failed to get map level icon: " + levelId);
+			Debug.LogError("Failed to get map level icon: " + gambleId);
 			return;
 		}
 		
-		Vector2 ps = tileLevelMc.localToGlobal(new Vector2(0, 0));
-		Vector2 ps2 = screenContent.globalToLocal(ps);
+		Vector2 globalPos = tileLevelMc.localToGlobal(new Vector2(0, 0));
+		Vector2 mapPos = screenContent.globalToLocal(globalPos);
 		
-		setLookAtPosCenter(new Vector2(ps2.x, ps2.y), tween);
+		setLookAtPosCenter(new Vector2(mapPos.x, mapPos.y), tween);
 	}
 	
 	public TweenerObj setLookAtPosCenter(Vector2 pos, bool tween = true)

@@ -248,8 +248,8 @@ public class NameDatabase : CoreComponentBehaviour
 	                continue;
 	            }
 	            // The byte after ',' is the char id, compared by value.
-	            var ageVal = nameRawData[randSeek] ;
-	            if (ageVal == matchCharId) {
+	            var charId = nameRawData[randSeek] ;
+	            if (charId == matchCharId) {
 	                string idName = "";
 	                // Names are capped at 127 bytes, and a longer one is cut short without error.
 	                // Each byte becomes one char.
@@ -318,7 +318,7 @@ public class NameDatabase : CoreComponentBehaviour
 	                tries++;
 	                break;
 	            }
-	            var ageVal = nameRawData[seekP] ;
+	            var charId = nameRawData[seekP] ;
 	                string idName = "";
 	                for (int i = seekP + 1; i < seekP + 128; i++)
 	                {
@@ -338,7 +338,7 @@ public class NameDatabase : CoreComponentBehaviour
 	                }
 	                
 	                result.Add( idName );
-	                charIds.Add( ageVal );
+	                charIds.Add( charId );
 	                if ( result.Count >= cnt ) {
 	                	return seekP;
 	                }

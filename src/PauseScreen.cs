@@ -333,10 +333,10 @@ public class PauseScreen : CongaUIScreen
 		
 		i = 0;
 		
-		List<MissionStateVO> missions_tmp = GameConfigComponent.instance.playerProgress.getAllActiveMissionsForLevel(m_LevelInfo.uniqueLevelId);
-		for (int mi=0; mi<missions_tmp.Count; mi++)
+		List<MissionStateVO> activeMissions = GameConfigComponent.instance.playerProgress.getAllActiveMissionsForLevel(m_LevelInfo.uniqueLevelId);
+		for (int mi=0; mi<activeMissions.Count; mi++)
 		{
-			MissionStateVO mst = missions_tmp[mi];
+			MissionStateVO mst = activeMissions[mi];
 			
 			// Rows stop at MAX_ACTIVE_MISSIONS. The row name comes from i, but the index passed is
 			// the list position mi.
@@ -370,10 +370,10 @@ public class PauseScreen : CongaUIScreen
 	{
 		ButtonUtils.bounceAnim(e.currentTarget as DisplayObject);
 		
-		Dictionary<string, object> playerinfo = GameButtonTweens.addLinkLocalParams(CoreApplication.Hash("levelInfo", m_LevelInfo));
+		Dictionary<string, object> linkParams = GameButtonTweens.addLinkLocalParams(CoreApplication.Hash("levelInfo", m_LevelInfo));
 		
 		PumpkinSocial.instance.postFacebook(Localization.t("ID_SOCIAL_PAUSE_FB", CoreApplication.Hash("levelInfo", m_LevelInfo)),
-		                                    Localization.t("ID_SOCIAL_PAUSE_FB_LINK", playerinfo), m_CaptureResult != null ? m_CaptureResult.frames[0] : null);
+		                                    Localization.t("ID_SOCIAL_PAUSE_FB_LINK", linkParams), m_CaptureResult != null ? m_CaptureResult.frames[0] : null);
 		
 		GameSoundManager.instance.playSfx(SfxConstants.SFX_SOCIAL_FB_BTN_CLICK1);
 	}

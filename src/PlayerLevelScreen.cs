@@ -251,11 +251,11 @@ public class PlayerLevelScreen : CongaUIScreen
             MovieClip basestar = star_container_base.addItem();
             basestar.stop();
 
-            MovieClip cns;
-            cns = item.getChildByName<MovieClip>("base");
-            cns.gotoAndStop(2);
-            cns = basestar.getChildByName<MovieClip>("base");
-            cns.gotoAndStop(2);
+            MovieClip baseClip;
+            baseClip = item.getChildByName<MovieClip>("base");
+            baseClip.gotoAndStop(2);
+            baseClip = basestar.getChildByName<MovieClip>("base");
+            baseClip.gotoAndStop(2);
 
             basestar.visible = true;
 
@@ -300,13 +300,13 @@ public class PlayerLevelScreen : CongaUIScreen
     /// up to xpStarProgress + count - 1; for example, progress 3 with 2 incoming reveals slots 3
     /// and 4.
     /// </summary>
-    public IEnumerator animateStageStarsToFreeSlots(List<MovieClip> m_IncomingAddTweenStars)
+    public IEnumerator animateStageStarsToFreeSlots(List<MovieClip> incomingStars)
     {
 
         PlayerProgressVO playerProgress = GameConfigComponent.instance.playerProgress;
 
         int i = playerProgress.xpStarProgress;
-        while (i < (playerProgress.xpStarProgress + m_IncomingAddTweenStars.Count))
+        while (i < (playerProgress.xpStarProgress + incomingStars.Count))
         {
             MovieClip star = star_container.getItem(i);
 

@@ -244,18 +244,17 @@ public class RoutletteScreen : CongaUIScreen
 
     private void setActiveGoTitle(string titleName)
     {
-        GameObject TitleTemp = null;
-        GameObject TitleMain = GameObject.Find(titleName);
+        GameObject newTitle = GameObject.Find(titleName);
         //minimize exiting title
         if (m_CurrentTitle)
         {
             Tweener.addTween(m_CurrentTitle, Tweener.Hash("localPosition", m_TitlePos + new Vector3(0, 50, 0), "transition", Tweener.TransitionType.easeInQuad, "delay", 0));
-            m_CurrentTitle = TitleTemp;
+            m_CurrentTitle = null;
         }
-        else if (TitleMain)
+        else if (newTitle)
         {
         }
-        m_CurrentTitle = TitleMain;
+        m_CurrentTitle = newTitle;
         //maximize new title
         if (m_CurrentTitle)
         {
@@ -516,15 +515,15 @@ public class RoutletteScreen : CongaUIScreen
 
     private void refreshBetButtons()
     {
-        var yes = true;
+        var canBet = true;
         // Colour buttons stay dimmed and disabled until the total reaches minBetAmt. This blocks
         // zero bets unless there is a reward.
         if (minBetAmt > getTotalBet())
         {
-            yes = false;
+            canBet = false;
         }
-        red_btn.alpha = black_btn.alpha = yes ? 1 : 0.5f;
-        red_btn.mouseEnabled = black_btn.mouseEnabled = yes;
+        red_btn.alpha = black_btn.alpha = canBet ? 1 : 0.5f;
+        red_btn.mouseEnabled = black_btn.mouseEnabled = canBet;
     }
 
     private void onCoinsChange(CEvent e)
@@ -721,9 +720,9 @@ public class RoutletteScreen : CongaUIScreen
         int chance = GameConfigVO.instance.gambleWinChance;
         // Range(0, 100) on ints yields 0..99, so gambleWinChance is a percentage. With a chance of
         // 40, 40 of the 100 outcomes pick a winning colour.
-        bool yes = UnityEngine.Random.Range(0, 100) < chance;
+        bool isWin = UnityEngine.Random.Range(0, 100) < chance;
 
-        if (yes)
+        if (isWin)
         {
             if (isRed)
             {
@@ -814,10 +813,9 @@ public class RoutletteScreen : CongaUIScreen
         }
 
         var t = mcObj.localToGlobal(new Vector2(0, 0));
-        var p = new Vector2(t.x, t.y);
 
         // The screen y goes into world z, and ballYOffset sets the depth.
-        return new Vector3(p.x + transform.position.x, transform.position.z + p.y, ballYOffset);
+        return new Vector3(t.x + transform.position.x, transform.position.z + t.y, ballYOffset);
     }
 
     public static bool isLandedIdBlack(int num)

@@ -44,7 +44,7 @@ public class ScreenAutoDirInteractionManager
         if ( buttonNames != null && buttonNames.Length > 0 ) {
             this.buttons = new List<MovieClip>();
             for ( int i = 0; i < buttonNames.Length; i++ ) {
-                MovieClip child = (MovieClip)screen.getChildByName<MovieClip>( buttonNames[ i ] );
+                MovieClip child = screen.getChildByName<MovieClip>( buttonNames[ i ] );
                 if (child == null) {
                     continue;
                 }
@@ -189,9 +189,9 @@ public class ScreenAutoDirInteractionManager
                 continue;
             }
             
-            var relDir = m_Selected.localToGlobal( Vector2.zero );
+            var selectedPos = m_Selected.localToGlobal( Vector2.zero );
             var childOfs = child.localToGlobal( Vector2.zero );
-            var diff = new Vector2( childOfs.x - relDir.x, childOfs.y - relDir.y  ) ;
+            var diff = new Vector2( childOfs.x - selectedPos.x, childOfs.y - selectedPos.y  ) ;
             
             var dot = Vector2.Dot(diff.normalized, dir.normalized);
             // Hints are keyed by the selected name plus dir's string form, so addAbdDirHint must
@@ -216,7 +216,7 @@ public class ScreenAutoDirInteractionManager
                 continue;
             }
             
-            var dist = Vector2.Distance( new Vector2( relDir.x, relDir.y), new Vector2(  childOfs.x, childOfs.y) );
+            var dist = Vector2.Distance( new Vector2( selectedPos.x, selectedPos.y), new Vector2(  childOfs.x, childOfs.y) );
             var ds = new DispAngleState( mc, dot, dist, weightFactor );
             dispAngles.Add( ds );
             
@@ -301,7 +301,7 @@ public class ScreenAutoDirInteractionManager
     
         if ( m_Selected != null )  {
 			if (m_Selected is MovieClip )  {
-				var omc = (MovieClip)m_Selected;
+				var omc = m_Selected;
 				if (omc.totalFrames == 1) { // egg rect on victory 
 					var ohigh = omc.getChildByName<Sprite>("__auto_dummy_autohilite");
 					if (ohigh != null) {
@@ -318,7 +318,7 @@ public class ScreenAutoDirInteractionManager
         if ( m_Selected != null )  {
         	if ( hilite ) {
 				if (m_Selected is MovieClip )  {
-					var mc = (MovieClip)m_Selected;
+					var mc = m_Selected;
 					if (mc.totalFrames == 1) { // egg rect on victory 
 						var high = mc.getChildByName<Sprite>("__auto_dummy_autohilite");
 						if (high == null) {

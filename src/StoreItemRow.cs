@@ -344,12 +344,12 @@ public class StoreItemRow : Sprite
         }
         else if(item.itemClass==GameConstants.ITEMCLASS_CLOTHING)
         {
-            equipped_tick.visible = ( playerProgress.getSkinItem(1)==item || playerProgress.getSkinItem(2)==item);
+            equipped_tick.visible = ( playerProgress.getSkinItem(PlayerProgressVO.PART_BODY)==item || playerProgress.getSkinItem(PlayerProgressVO.PART_HEAD)==item);
             equip_btn.visible = itemCnt > 0 && !equipped_tick.visible && expanded;
             equipped_tick_small.visible=equipped_tick.visible;
             equipped_tick.visible = false;
 
-            if (item.partIdProp == 1)
+            if (item.partIdProp == PlayerProgressVO.PART_BODY)
             {
                 
                 iconContainer.scaleY = iconContainer.scaleX = 1.5f;

@@ -111,10 +111,10 @@ public static class Program
 		}
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(MovieClipBehaviour)))
 		{
-			Stage clips = ((MovieClipBehaviour)o).stage;
-			StringBuilder clip = new StringBuilder();
-			if (clips != null) print(clips, 0, 1, clip);
-			if (clip.ToString().Contains('"')) sb.Append(clip);
+			Stage clipStage = ((MovieClipBehaviour)o).stage;
+			StringBuilder clipText = new StringBuilder();
+			if (clipStage != null) print(clipStage, 0, 1, clipText);
+			if (clipText.ToString().Contains('"')) sb.Append(clipText);
 		}
 	}
 

@@ -109,7 +109,7 @@ namespace UnityEngine
 				case WaitNested:
 					return phase == WaitFrame && m_waitFrame < Time.s_frameCount && (m_nested == null || m_nested.m_done || Object.isNull(m_nested.m_owner));
 				case WaitWWW:
-					return phase == WaitFrame && m_waitFrame < Time.s_frameCount && ((object)m_www == null || m_www.isDone);
+					return phase == WaitFrame && m_waitFrame < Time.s_frameCount && (m_www == null || m_www.isDone);
 				default:
 					return phase == m_waitKind;
 			}

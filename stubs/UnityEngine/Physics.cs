@@ -143,11 +143,11 @@ namespace UnityEngine
 			depth = ra + rb - distance;
 			if (distance > 1e-5f) return depth > 0f;
 			// A core inside the other shape: out along the ground axis where the boxes overlap least.
-			Bounds ab = a.bounds, bbox = b.bounds;
-			float x = Mathf.Min(ab.max.x, bbox.max.x) - Mathf.Max(ab.min.x, bbox.min.x);
-			float z = Mathf.Min(ab.max.z, bbox.max.z) - Mathf.Max(ab.min.z, bbox.min.z);
+			Bounds boundsA = a.bounds, boundsB = b.bounds;
+			float x = Mathf.Min(boundsA.max.x, boundsB.max.x) - Mathf.Max(boundsA.min.x, boundsB.min.x);
+			float z = Mathf.Min(boundsA.max.z, boundsB.max.z) - Mathf.Max(boundsA.min.z, boundsB.min.z);
 			bool alongX = x < z;
-			float side = alongX ? ab.center.x - bbox.center.x : ab.center.z - bbox.center.z;
+			float side = alongX ? boundsA.center.x - boundsB.center.x : boundsA.center.z - boundsB.center.z;
 			normal = alongX ? new Vector3(side < 0f ? -1f : 1f, 0f, 0f) : new Vector3(0f, 0f, side < 0f ? -1f : 1f);
 			depth = alongX ? x : z;
 			return true;

@@ -153,7 +153,7 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
-	public void PickupsDisarmedMinesDestroyedObjectsAndUsedPerksCompleteTheirMissions()
+	public void PickupsDisarmedMinesDestroyedObjectsAndUsedPerksCountTowardsTheirMissions()
 	{
 		MovieClip.artChildren["slots_container"] = new[] { "PerkSlotIcon" };
 		PlayerPrefs.SetString("PlayerProgressVO_local", "{\"purchasedItems\": {\"fast_zombie_1\": {\"itemId\": \"fast_zombie_1\", \"count\": 2, \"slotId\": 0}}}");

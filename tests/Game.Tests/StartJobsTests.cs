@@ -141,7 +141,7 @@ public class StartJobsTests : GameTest
 		Assert.Equal("REALLY RESET GAME?", text("MessageBox2/inner/title_txt"));
 		Program.run("click MessageBox2/inner/ok_btn");
 		Program.run("frames 60");
-		Assert.Equal(1000, progress.coins);
+		Assert.Equal(GameConstants.DEFAULT_COINS, progress.coins);
 		Assert.Equal("1,000", text("MapHud/coins_container/coins_txt"));
 	}
 
@@ -249,7 +249,7 @@ public class StartJobsTests : GameTest
 		Program.run("click " + ROW + "StoreItemRow/buy_btn");
 		Program.run("frames 60");
 		Assert.Equal("Purchase failed", text("MessageBox1/inner/message_txt"));
-		Assert.Equal(1000, progress.coins);
+		Assert.Equal(GameConstants.DEFAULT_COINS, progress.coins);
 		Program.run("click MessageBox1/inner/ok_btn");
 		Program.run("frames 30");
 		Assert.True(CongaUIController.instance.isTopModal(Object.FindObjectOfType<StoreScreen>()));

@@ -153,9 +153,8 @@ public class SentryBehaviour : MonoBehaviour
         // -- Firing the Rocket...
         GameObject     projectileObject = null;
         
-        // This always loads the rocket prefab, whatever the projectile field says. The rocket is
-        // created new rather than taken from the pool.
-        projectileObject         = (GameObject)Instantiate(Resources.Load("prefabs/projectile_rocket"));
+        // The rocket is created new rather than taken from the pool.
+        projectileObject         = (GameObject)Instantiate(Resources.Load("prefabs/" + projectile));
         projectileObject.transform.position      = transform.position;
 
         Vector3    _visualAngle               = projectileObject.transform.eulerAngles;

@@ -502,7 +502,7 @@ public class SoldierBehaviour : NPCBehaviour
         for (int i=0; i< count; i++)
         {
             GameObject _projectileObj = null;
-            _projectileObj = (GameObject)Instantiate(Resources.Load("prefabs/projectile_rocket"));
+            _projectileObj = (GameObject)Instantiate(Resources.Load("prefabs/" + this.projectile));
             if (_projectileObj == null)
                 continue;
         

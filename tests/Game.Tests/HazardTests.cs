@@ -207,9 +207,10 @@ public class HazardTests : GameTest
 	}
 
 	[Fact]
-	public void ASoldierNearTheLineTurnsToItAndFiresARocket()
+	public void ASoldierNearTheLineTurnsToItAndFiresItsProjectile()
 	{
 		EngineHost.RegisterPrefab("prefabs/projectile_rocket", rocket);
+		EngineHost.RegisterPrefab("prefabs/bullet_pistol", () => { GameObject b = rocket(); b.name = "bullet_pistol"; return b; });
 		ZombieDroneBehaviour head = movingLine(1);
 		GameObject s = LevelFixture.placed("soldier", "Enemy", head.transform.position + new Vector3(5, 0, 0));
 		s.GetComponent<Rigidbody>().isKinematic = false;
@@ -218,6 +219,7 @@ public class HazardTests : GameTest
 		soldier.enableQueueRayTest = false;
 		for (int i = 0; i < 90 && projectiles().Count == 0; i++) EngineHost.RunFrame();
 		ProjectileBehaviour p = Assert.Single(projectiles());
+		Assert.StartsWith("bullet_pistol", p.name);
 		Assert.True(p.isEnemy);
 		Assert.Same(s, p.owner);
 		Assert.True(Vector3.Dot(p.dir, Vector3.left) > 0.99f);

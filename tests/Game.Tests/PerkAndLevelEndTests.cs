@@ -232,6 +232,7 @@ public class PerkAndLevelEndTests : GameTest
 		// the run's combos in the totals that the stats screen shows
 		Assert.Equal(1, level.LastLevelStats.totalX2Combos);
 		Assert.Equal(1, level.completedCount);
+		Assert.InRange(System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - level.lastPlayTime, 0, 5);
 		// The mission's star filled the first xp level, which pays 250 coins.
 		Assert.Equal(2, progress.xpLevel);
 		Assert.Equal(500 + 250, progress.coins);
